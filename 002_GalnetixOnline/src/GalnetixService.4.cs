@@ -1,0 +1,819 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Windows;
+using System.Xml.Linq;
+using Galnetix.Online.EventArguments;
+
+
+namespace Galnetix.Online
+{
+    /// <summary>
+    /// 优酷API服务接口
+    /// </summary>
+    public partial class GalnetixService
+    {
+        /// <summary>
+        /// 视频上传数据代理
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void UploadVideoProc(object sender, DoWorkEventArgs e)
+        {
+            VideoUploadArgs args = e.Argument as VideoUploadArgs;
+
+            if (args == null)
+                return;
+
+            UploadVideoProgressChangedArgs progressArgs = new UploadVideoProgressChangedArgs();
+
+            VideoUploadResult result = new VideoUploadResult();
+            ResultState resultState = new ResultState();
+            result.State = resultState;
+            result.PauseEvent = args.PauseEvent;
+            resultState.Success = false;
+
+            if (args.VideoStream == null || args.VideoStream.Length == 0)
+            {
+                resultState.Code = -11;
+                resultState.Description = "参数错误，没有供上传的视频";
+                InvokeEventHandler<VideoUploadResult>(bb, result);
+                return;
+            }
+
+            result.VideoStream = args.VideoStream;
+
+            if (!UserLoginSession.CheckIsUserLogin())
+            {
+                resultState.Code = -12;
+                resultState.Description = "请先登陆，再来上传视频";
+                InvokeEventHandler<VideoUploadResult>(bb, result);
+                return;
+            }
+
+            result.PauseEvent.WaitOne();
+            //检查退出信号，若是则不进行下去
+            if (SuperUploadServerConnector.ExitApplicationEvent.WaitOne(0))
+                return;
+
+            string urlApiBase;
+            Uri urlUri;
+            CookieContainer cookieContainer;
+            HttpWebRequest webRequest;
+
+            try
+            {
+                urlApiBase = Upload_Server;
+                urlUri = new Uri(urlApiBase);
+                cookieContainer = new CookieContainer();
+                cookieContainer.Add(urlUri, UserLoginSession.GetUserLoginCookie());
+
+                var  syncObj = new ManualResetEvent(false);
+
+                webRequest = null;
+
+                result.FileMD5Value = MD5Core.GetHashString(args.VideoStream);
+                var superServerName=string.Empty;
+
+                webRequest=(HttpWebRequest)WebRequest.Create(urlApiBase + "init");
+                webRequest.UserAgent = UserLoginSession.userAgent;
+                webRequest.Method = "GET";
+                webRequest.CookieContainer = cookieContainer;
+                webRequest.BeginGetResponse(ar =>
+                {
+                    HttpWebRequest request = ar.AsyncState as HttpWebRequest;
+                    HttpWebResponse response = null;
+
+                    try
+                    {
+                        response = request.EndGetResponse(ar) as HttpWebResponse;
+                        if (response.StatusCode == HttpStatusCode.OK)
+                        {
+                            using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                            {
+                                superServerName = sr.ReadToEnd().Trim(new char[] { '"', '\0' });
+                            }
+                        }
+
+                        response.Close();
+                    }
+                    catch (WebException ex)
+                    {
+                        if (ex.Response != null)
+                            ex.Response.Close();
+                        resultState.Code = -4;
+                        resultState.Description = ex.ToString();
+                    }
+                    catch (Exception ex)
+                    {
+                        resultState.Code = -3;
+                        resultState.Description = ex.ToString();
+                    }
+                    finally
+                    {
+                        syncObj.Set();
+                    }
+                }, webRequest);
+
+                progressArgs.Percent = 5;
+                syncObj.WaitOne(10 * 1000);
+                if (string.IsNullOrEmpty(superServerName))
+                {
+                    resultState.Code = -5;
+                    resultState.Description = "获取超级上传服务器失败";
+                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    return;
+                }
+
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+                result.SuperUploadServerName = superServerName.ToString();
+                syncObj.Reset();
+
+                string sid = null;
+                //添加视频信息字符串
+                var builder = new StringBuilder(urlApiBase);
+                builder.Append("addInfo?");
+                builder.Append("title=");
+                builder.Append(HttpUtility.UrlEncode(args.title));
+                if (!string.IsNullOrEmpty(args.memo))
+                {
+                    builder.Append("&memo=");
+                    builder.Append(HttpUtility.UrlEncode(args.memo));
+                }
+                builder.Append("&tags=");
+                builder.Append(HttpUtility.UrlEncode(args.tags));
+                builder.Append("&catIds=");
+                builder.Append(args.catIds);
+                builder.Append("&partnerid=YOUR_PARTNER_ID");
+
+                webRequest = (HttpWebRequest)WebRequest.Create(builder.ToString());
+                webRequest.UserAgent = UserLoginSession.userAgent;
+                webRequest.Method = "GET";
+                webRequest.CookieContainer = cookieContainer;
+                webRequest.BeginGetResponse(ar =>
+                {
+                    HttpWebRequest request = ar.AsyncState as HttpWebRequest;
+                    HttpWebResponse response = null;
+
+                    try
+                    {
+                        response = request.EndGetResponse(ar) as HttpWebResponse;
+                        if (response.StatusCode == HttpStatusCode.OK)
+                        {
+                            using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                            {
+                                string str = sr.ReadToEnd();
+                                var rs = sidRegx.Matches(str);
+                                if (rs.Count > 0)
+                                {
+                                    int errorCode = int.Parse(rs[0].Groups["errorcode"].Value);
+                                    if (errorCode < 1)
+                                    {
+                                        sid = rs[0].Groups["sid"].Value;
+                                    }
+                                    else
+                                    {
+                                        resultState.Code = -6;
+                                        switch (errorCode)
+                                        {
+                                            case 1: resultState.Description = "标题无效"; break;
+                                            case 2: resultState.Description = "标签无效"; break;
+                                            case 3: resultState.Description = "过多未完成任务"; break;
+                                            case 4: resultState.Description = "简介无效"; break;
+                                            default: resultState.Code = 0; break;
+                                        }
+                                    }
+                                }
+                            }
+                        }
+
+                        response.Close();
+                    }
+                    catch (WebException ex)
+                    {
+                        if (ex.Response != null)
+                            ex.Response.Close();
+                        resultState.Code = -4;
+                        resultState.Description = ex.ToString();
+                    }
+                    catch (Exception ex)
+                    {
+                        resultState.Code = -3;
+                        resultState.Description = ex.ToString();
+                    }
+                    finally
+                    {
+                        syncObj.Set();
+                    }
+                }, webRequest);
+
+                progressArgs.Percent = 8;
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+
+                syncObj.WaitOne(10 * 1000);
+
+                if (string.IsNullOrEmpty(sid))
+                {
+                    if (resultState.Code == 0)
+                    {
+                        resultState.Code = -7;
+                        resultState.Description = "提交上传信息失败";
+                    }
+                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    return;
+                }
+                result.Sid = sid;
+                syncObj.Reset();
+
+                //获取上传文件ID
+                string uploadFileID = null;
+                webRequest = (HttpWebRequest)WebRequest.Create(urlApiBase + "genFileID");
+                webRequest.UserAgent = UserLoginSession.userAgent;
+                webRequest.Method = "GET";
+                webRequest.CookieContainer = cookieContainer;
+                webRequest.BeginGetResponse(ar =>
+                    {
+                        HttpWebRequest request = ar.AsyncState as HttpWebRequest;
+                        HttpWebResponse response = null;
+
+                        try
+                        {
+                            response = request.EndGetResponse(ar) as HttpWebResponse;
+                            if (response.StatusCode == HttpStatusCode.OK)
+                            {
+                                using (StreamReader sr = new StreamReader(response.GetResponseStream()))
+                                {
+                                    uploadFileID = sr.ReadToEnd().Trim(new char[] { '"', '\0' });
+                                }
+                            }
+
+                            response.Close();
+                        }
+                        catch (WebException ex)
+                        {
+                            if (ex.Response != null)
+                                ex.Response.Close();
+                            resultState.Code = -4;
+                            resultState.Description = ex.ToString();
+                        }
+                        catch (Exception ex)
+                        {
+                            resultState.Code = -3;
+                            resultState.Description = ex.ToString();
+                        }
+                        finally
+                        {
+                            syncObj.Set();
+                        }
+                    }, webRequest);
+
+                progressArgs.Percent = 10;
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+
+                syncObj.WaitOne(10 * 1000);
+
+                if (string.IsNullOrEmpty(uploadFileID))
+                {
+                    resultState.Code = -8;
+                    resultState.Description = "获取上传文件ID失败";
+                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    return;
+                }
+
+                result.UploadFileID = uploadFileID;
+
+                UploadBinary(result, cookieContainer);
+            }
+            catch (Exception ex)
+            {
+                resultState.Code = -1;
+                resultState.Description = ex.ToString();
+                InvokeEventHandler<VideoUploadResult>(bb,result);
+            }
+        }
+        /// <summary>
+        /// 用户登陆开始异步事件
+        /// </summary>
+        public event EventHandler<UserLoginArgs> LoginUserBegin
+        {
+            add
+            {
+                EventHandler<UserLoginArgs> eventHandler = this.bc;
+                EventHandler<UserLoginArgs> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserLoginArgs> value2 = (EventHandler<UserLoginArgs>)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginArgs>>(ref this.bc, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+            remove
+            {
+                EventHandler<UserLoginArgs> eventHandler = this.bc;
+                EventHandler<UserLoginArgs> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserLoginArgs> value2 = (EventHandler<UserLoginArgs>)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginArgs>>(ref this.bc, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+        }
+        /// <summary>
+        /// 用户登陆结束异步事件
+        /// </summary>
+        public event EventHandler<UserLoginResult> LoginUserCompleted
+        {
+            add
+            {
+                EventHandler<UserLoginResult> eventHandler = this.bd;
+                EventHandler<UserLoginResult> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserLoginResult> value2 = (EventHandler<UserLoginResult>)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginResult>>(ref this.bd, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+            remove
+            {
+                EventHandler<UserLoginResult> eventHandler = this.bd;
+                EventHandler<UserLoginResult> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserLoginResult> value2 = (EventHandler<UserLoginResult>)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginResult>>(ref this.bd, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+        }
+        /// <summary>
+        /// 异步开始用户登陆
+        /// </summary>
+        /// <param name="arg"></param>
+        public void LoginUserAsync(UserLoginArgs arg)
+        {
+            this.InvokeEventHandler<UserLoginArgs>(this.bc, arg);
+            BackgroundWorker bw = new BackgroundWorker();
+            bw.DoWork += new DoWorkEventHandler(this.LoginUserWorkProc);
+            bw.RunWorkerAsync(arg);
+        }
+        /// <summary>
+        /// 用户登陆代理工作器
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void LoginUserWorkProc(object sender, DoWorkEventArgs e)
+        {
+            UserLoginArgs args = e.Argument as UserLoginArgs;
+            if (args == null)
+            {
+                return;
+            }
+
+            Dictionary<string, object> dictionary = new Dictionary<string, object>();
+            dictionary.Add("uname", HttpUtility.UrlEncode(args.uname));
+
+            string md5Password=MD5Core.GetHashString(args.pwd);
+            dictionary.Add("pwd", md5Password);
+            string text = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/login.xml", dictionary);
+            UserLoginResult result = new UserLoginResult();
+            result.k = args.pwd;
+            result.u = args.uname;
+            ResultState state = new ResultState();
+            result.State = state;
+            state.Success = false;
+            try
+            {
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(text);
+                httpwebRequest.UserAgent = UserLoginSession.userAgent;
+                httpwebRequest.Method = "POST";
+                httpwebRequest.BeginGetResponse(delegate (IAsyncResult ar)
+                {
+                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebResponse httpWebResponse = null;
+                    try
+                    {
+                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                        {
+                            object value = httpWebResponse.Headers["Set-Cookie"];
+                            if (value != null)
+                            {
+                                string text2 = value.ToString();
+                                int num = text2.IndexOf("v=");
+                                int num2 = text2.LastIndexOf("u=");
+                                int num3 = text2.IndexOf("YOUKUSESSID=");
+                                int num4 = text2.IndexOf("k=");
+                                if (num >= 0)
+                                {
+                                    int num5 = text2.IndexOf(";", num + 2);
+                                    if (num2 >= 0)
+                                    {
+                                        int num6 = text2.IndexOf(";", num2 + 2);
+                                        if (num3 >= 0)
+                                        {
+                                            int num7 = text2.IndexOf(";", num3);
+                                            if (num4 >= 0)
+                                            {
+                                                int num8 = text2.IndexOf(";", num4 + 2);
+                                                num5 -= 2;
+                                                num6 -= 2;
+                                                num8 -= 2;
+                                                num7 -= 2;
+                                                if (num5 > 0)
+                                                {
+                                                    string text3 = text2.Substring(num + 2, num5 - num);
+                                                    if (num6 > 0)
+                                                    {
+                                                        string text4 = text2.Substring(num2 + 2, num6 - num2);
+                                                        if (num7 > 0)
+                                                        {
+                                                            string text5 = text2.Substring(num3 + 12, num7 - num3 - 12);
+                                                            if (num8 > 0)
+                                                            {
+                                                                string text6 = text2.Substring(num4 + 2, num8 - num4);
+                                                                if (!string.IsNullOrEmpty(text3))
+                                                                {
+                                                                    result.v = text3;
+                                                                    if (!string.IsNullOrEmpty(text4))
+                                                                    {
+                                                                        result.u = text4;
+                                                                        if (!string.IsNullOrEmpty(text5))
+                                                                        {
+                                                                            result.y = text5;
+                                                                            if (!string.IsNullOrEmpty(text6))
+                                                                            {
+                                                                                result.k = text6;
+                                                                                result.State.Success = true;
+                                                                                UserLoginSession.UserLogout();
+                                                                                UserLoginSession.RefreshLoginSession(result.u, result.k, result.v, result.y);
+                                                                            }
+                                                                        }
+                                                                    }
+                                                                }
+                                                            }
+                                                        }
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                        httpWebResponse.Close();
+                    }
+                    catch (WebException ex)
+                    {
+                        if (ex.Response != null && ex.Response.ContentLength > 0L)
+                        {
+                            state.Code = -4;
+                            state.Description = "用户名或密码错误";
+                        }
+                        else
+                        {
+                            state.Code = -2;
+                            state.Description = ex.ToString();
+                        }
+                        if (ex.Response != null)
+                            ex.Response.Close();
+                    }
+                    catch (Exception ex2)
+                    {
+                        state.Code = -3;
+                        state.Description = ex2.ToString();
+                    }
+                    this.InvokeEventHandler<UserLoginResult>(this.bd, result);
+                }, httpwebRequest);
+            }
+            catch (Exception ex)
+            {
+                state.Code = -1;
+                state.Description = ex.ToString();
+                this.InvokeEventHandler<UserLoginResult>(this.bd, result);
+            }
+        }
+        /// <summary>
+        /// 用户注册开始异步事件
+        /// </summary>
+        public event EventHandler<UserRegArgs> RegisterUserBegin
+        {
+            add
+            {
+                EventHandler<UserRegArgs> eventHandler = this.be;
+                EventHandler<UserRegArgs> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserRegArgs> value2 = (EventHandler<UserRegArgs>)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegArgs>>(ref this.be, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+            remove
+            {
+                EventHandler<UserRegArgs> eventHandler = this.be;
+                EventHandler<UserRegArgs> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserRegArgs> value2 = (EventHandler<UserRegArgs>)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegArgs>>(ref this.be, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+        }
+        /// <summary>
+        /// 用户注册结束异步事件
+        /// </summary>
+        public event EventHandler<UserRegResult> RegisterUserCompleted
+        {
+            add
+            {
+                EventHandler<UserRegResult> eventHandler = this.bf;
+                EventHandler<UserRegResult> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserRegResult> value2 = (EventHandler<UserRegResult>)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegResult>>(ref this.bf, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+            remove
+            {
+                EventHandler<UserRegResult> eventHandler = this.bf;
+                EventHandler<UserRegResult> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<UserRegResult> value2 = (EventHandler<UserRegResult>)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegResult>>(ref this.bf, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+        }
+        /// <summary>
+        /// 异步开始用户注册
+        /// </summary>
+        /// <param name="arg"></param>
+        public void RegisterUserAsync(UserRegArgs arg)
+        {
+            this.InvokeEventHandler<UserRegArgs>(this.be, arg);
+            BackgroundWorker bw = new BackgroundWorker();
+            bw.DoWork += new DoWorkEventHandler(this.RegisterUserWorkProc);
+            bw.RunWorkerAsync(arg);
+        }
+        /// <summary>
+        /// 用户注册代理工作器
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void RegisterUserWorkProc(object sender, DoWorkEventArgs e)
+        {
+            UserRegArgs args = e.Argument as UserRegArgs;
+
+            if (args == null)
+            {
+                return;
+            }
+            
+            Dictionary<string, object> dictionary = new Dictionary<string, object>();
+            dictionary.Add("puid", HttpUtility.UrlEncode(args.puid));
+            dictionary.Add("email", HttpUtility.UrlEncode(args.email));
+            dictionary.Add("pwd", HttpUtility.UrlEncode(args.pwd));
+            string text = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/register.xml", dictionary);
+            UserRegResult result = new UserRegResult();
+            ResultState state = new ResultState();
+            result.State = state;
+            result.u = args.puid;
+            result.k = args.puid;
+            result.v = MD5Core.GetHashString(args.pwd);
+            state.Success = false;
+            try
+            {
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(text);
+                httpwebRequest.UserAgent = UserLoginSession.userAgent;
+                httpwebRequest.Method = "POST";
+                httpwebRequest.BeginGetResponse(delegate(IAsyncResult ar)
+                {
+                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebResponse httpWebResponse = null;
+                    try
+                    {
+                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        if (httpWebResponse.StatusCode == HttpStatusCode.OK)
+                        {
+                            XDocument resultDoc = XDocument.Load(httpWebResponse.GetResponseStream());
+                            string resStatus = resultDoc.Root.Element("status").Value;
+                            if (string.Equals("success", resStatus.ToLower()))
+                            {
+                                state.Success = true;
+                            }
+                            else
+                            {
+                                state.Code = -6;
+                            }
+                        }
+                        httpWebResponse.Close();
+                    }
+                    catch (WebException ex)
+                    {
+                        HttpWebResponse res = ex.Response as HttpWebResponse;
+                        if (res != null && res.StatusCode == HttpStatusCode.BadRequest)
+                        {
+                            try
+                            {
+                                state.Code = -4;
+                                XDocument resultDoc = XDocument.Load(res.GetResponseStream());
+                                string errCode = resultDoc.Root.Element("code").Value;
+                                switch(errCode)
+                                {
+                                    case "0": 
+                                        state.Description="用户名或email非法";
+                                        break;
+                                    case "1":
+                                        state.Description = "用户名存在";
+                                        break;
+                                    case "2":
+                                        state.Description="email存在";
+                                        break;
+                                    case "3":
+                                        state.Description="未知错误";
+                                        break;
+                                    default: break;
+                                }
+                            }
+                            catch (Exception eu)
+                            {
+                                state.Code = -5;
+                                state.Description = eu.ToString();
+                            }
+                        }
+                        else
+                        {
+                            state.Code = -2;
+                            state.Description = ex.ToString();
+                        }
+                        if (res != null)
+                            res.Close();
+                    }
+                    catch (Exception ex2)
+                    {
+                        state.Code = -3;
+                        state.Description = ex2.ToString();
+                    }
+
+                    this.InvokeEventHandler<UserRegResult>(this.bf, result);
+                }, httpwebRequest);
+            }
+            catch (Exception ex)
+            {
+                state.Code = -1;
+                state.Description = ex.ToString();
+                this.InvokeEventHandler<UserRegResult>(this.bf, result);
+            }
+        }
+        /// <summary>
+        /// 播放历史开始异步事件
+        /// </summary>
+        public event EventHandler<PlayHistoryArgs> PlayHistoryBegin
+        {
+            add
+            {
+                EventHandler<PlayHistoryArgs> eventHandler = this.bg;
+                EventHandler<PlayHistoryArgs> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<PlayHistoryArgs> value2 = (EventHandler<PlayHistoryArgs>)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgs>>(ref this.bg, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+            remove
+            {
+                EventHandler<PlayHistoryArgs> eventHandler = this.bg;
+                EventHandler<PlayHistoryArgs> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<PlayHistoryArgs> value2 = (EventHandler<PlayHistoryArgs>)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgs>>(ref this.bg, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+        }
+        /// <summary>
+        /// 播放历史结束异步事件
+        /// </summary>
+        public event EventHandler<PlayHistoryArgsResult> PlayHistoryCompleted
+        {
+            add
+            {
+                EventHandler<PlayHistoryArgsResult> eventHandler = this.bh;
+                EventHandler<PlayHistoryArgsResult> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<PlayHistoryArgsResult> value2 = (EventHandler<PlayHistoryArgsResult>)Delegate.Combine(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgsResult>>(ref this.bh, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+            remove
+            {
+                EventHandler<PlayHistoryArgsResult> eventHandler = this.bh;
+                EventHandler<PlayHistoryArgsResult> eventHandler2;
+                do
+                {
+                    eventHandler2 = eventHandler;
+                    EventHandler<PlayHistoryArgsResult> value2 = (EventHandler<PlayHistoryArgsResult>)Delegate.Remove(eventHandler2, value);
+                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgsResult>>(ref this.bh, value2, eventHandler2);
+                }
+                while (eventHandler != eventHandler2);
+            }
+        }
+        /// <summary>
+        /// 异步开始播放历史
+        /// </summary>
+        /// <param name="arg"></param>
+        public void PlayHistoryAsync(PlayHistoryArgs arg)
+        {
+            this.InvokeEventHandler<PlayHistoryArgs>(this.bg, arg);
+            BackgroundWorker bw = new BackgroundWorker();
+            bw.DoWork += new DoWorkEventHandler(this.PlayHistoryWorkProc);
+            bw.RunWorkerAsync(arg);
+        }
+        /// <summary>
+        /// 播放历史代理工作器
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private void PlayHistoryWorkProc(object sender, DoWorkEventArgs e)
+        {
+            PlayHistoryArgs args = e.Argument as PlayHistoryArgs;
+            if (args == null)
+            {
+                return;
+            }
+            if (!UserLoginSession.CheckIsUserLogin())
+            {
+                return;
+            }
+            CookieCollection cookies = UserLoginSession.GetUserLoginCookie();
+
+            Dictionary<string, object> dictionary = new Dictionary<string, object>();
+            dictionary.Add("vid", args.Vid);
+            string url = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/history/add", dictionary);
+   
+            PlayHistoryArgsResult result = new PlayHistoryArgsResult();
+            ResultState state = new ResultState();
+            state.Success = false;
+            try
+            {
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(url);
+                httpwebRequest.CookieContainer = new CookieContainer();
+                httpwebRequest.CookieContainer.Add(new Uri(url), cookies);
+                httpwebRequest.UserAgent = UserLoginSession.userAgent;
+                httpwebRequest.Method = "POST";
+                httpwebRequest.BeginGetResponse(delegate(IAsyncResult ar)
+                {
+                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebResponse httpWebResponse = null;
+                    try
+                    {
+                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse.Close();
+                    }
+                    catch
+                    {
+                        return;
+                    }
+
+                    this.InvokeEventHandler<PlayHistoryArgsResult>(this.bh, result);
+                }, httpwebRequest);
+            }
+            catch
+            {
+            }
+
+        }
+        public void VvPushInterface(PlayHistoryArgs arg)//vv 推送接口
+        {
+            BackgroundWorker wo = new BackgroundWorker();
+            wo.DoWork += new DoWorkEventHandler(this.wo_VvPush);
+            wo.RunWorkerAsync(arg);
+        }
+    }
+}
