@@ -5,7 +5,6 @@ using Galnetix.Models;
 using Galnetix.Pattern.Command;
 using Galnetix.Online.EventArguments;
 using Galnetix.Online;
-using Galnetix.Services.Tools;
 
 namespace Galnetix.ViewModels
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.IO.IsolatedStorage;
+using System.Net;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows;

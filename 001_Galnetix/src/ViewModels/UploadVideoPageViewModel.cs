@@ -17,8 +17,6 @@ using Galnetix.Online.EventArguments;
 using Galnetix.Pattern;
 using Galnetix.Pattern.Command;
 using Galnetix.Services;
-using Galnetix.Ui;
-using Galnetix.Ui.PageModel;
 
 namespace Galnetix.ViewModels
 {

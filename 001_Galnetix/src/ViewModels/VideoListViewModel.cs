@@ -8,10 +8,7 @@ using System.Windows.Input;
 using Galnetix.Services;
 using Galnetix.Online;
 using Galnetix.Online.EventArguments;
-using Galnetix.Services.Tools;
 using Galnetix.Models;
-using Galnetix.Online.CustomObjects;
-using Galnetix.Services.Mediaplayer;
 using Galnetix.Pattern.Command;
 
 namespace Galnetix.ViewModels

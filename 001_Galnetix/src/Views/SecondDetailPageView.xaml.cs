@@ -75,7 +75,7 @@ namespace Galnetix.Views
         {
             if (ThisViewMode != null)
             {
-                ThisViewMode.EvaluateVideoCommand.Execute(EvaluateOptions.Support);
+                ThisViewMode.EvaluateVideoCommand.Execute(EvaluateOptions.Up);
             }
         }
 
@@ -86,7 +86,7 @@ namespace Galnetix.Views
         {
             if (ThisViewMode != null)
             {
-                ThisViewMode.EvaluateVideoCommand.Execute(EvaluateOptions.Opposition);
+                ThisViewMode.EvaluateVideoCommand.Execute(EvaluateOptions.Down);
             }
         }
 

@@ -13,9 +13,7 @@ using Galnetix.ViewModels;
 using Galnetix.Services;
 using Galnetix.Models;
 using Galnetix.Views.Controls;
-using Galnetix.Online.Records;
 using Galnetix.Online;
-using Galnetix.Resources.Session;
 
 namespace Galnetix.Views
 {

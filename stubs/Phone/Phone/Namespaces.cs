@@ -1,12 +1,5 @@
 // Stand-in for namespaces of the phone platform that the code imports without using a type of
 // them; a marker keeps each namespace in the assembly until its types arrive.
-namespace System.Windows.Controls
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
 namespace System.Windows.Ink
 {
     internal static class NamespaceMarker
@@ -15,13 +8,6 @@ namespace System.Windows.Ink
 }
 
 namespace System.Windows.Media.Animation
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace Microsoft.Phone.Controls
 {
     internal static class NamespaceMarker
     {
