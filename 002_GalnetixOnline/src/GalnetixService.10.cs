@@ -23,10 +23,11 @@ namespace Galnetix.Online
             add { cu += value; }
             remove { cu -= value; }
         }
+        private EventHandler<VideoItemResultArgs<FilterItemResult>> cu;
 
         public void GetFilterValuesAsync(FilterArgs e)
         {
-            this.InvokeEventHandler(ct, e);
+            this.InvokeEventHandler(GetFilterValuesBegin, e);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(GetFilterValues);
             bw.RunWorkerAsync(e);

@@ -42,7 +42,7 @@ namespace Galnetix.Online
             {
                 state.Code = -4;
                 state.Description = "用户尚未登录";
-                InvokeEventHandler(am, result);
+                InvokeEventHandler(GetFavoriteVideoCompleted, result);
                 return;
             }
 
@@ -171,7 +171,7 @@ namespace Galnetix.Online
                     }
                     // The completed handlers are raised once per request, after whichever branch
                     // above ran.
-                    InvokeEventHandler(am, result);
+                    InvokeEventHandler(GetFavoriteVideoCompleted, result);
                 }, request);
             }
             catch (Exception ex)
@@ -179,7 +179,7 @@ namespace Galnetix.Online
                 // -1 means the request could not be created or started.
                 state.Code = -1;
                 state.Description = ex.ToString();
-                InvokeEventHandler(am, result);
+                InvokeEventHandler(GetFavoriteVideoCompleted, result);
                 return;
             }
         }
@@ -195,11 +195,13 @@ namespace Galnetix.Online
             add { an += value; }
             remove { an -= value; }
         }
+        private EventHandler<AddOrRemoveVideoArgs> an;
         public event EventHandler<VideoItemResultArgs<object>> AddFavoriteVideoCompleted
         {
             add { ao += value; }
             remove { ao -= value; }
         }
+        private EventHandler<VideoItemResultArgs<object>> ao;
         /// <summary>
         /// 收藏视频
         /// </summary>
@@ -354,11 +356,13 @@ namespace Galnetix.Online
             add { ap += value; }
             remove { ap -= value; }
         }
+        private EventHandler<AddOrRemoveVideoArgs> ap;
         public event EventHandler<VideoItemResultArgs<object>> RemoveFavoriteVideoCompleted
         {
             add { aq += value; }
             remove { aq -= value; }
         }
+        private EventHandler<VideoItemResultArgs<object>> aq;
         /// <summary>
         /// 取消收藏视频
         /// </summary>
@@ -496,11 +500,13 @@ namespace Galnetix.Online
             add { at += value; }
             remove { at -= value; }
         }
+        private EventHandler<UploadVideoArgs> at;
         public event EventHandler<VideoItemResultArgs> GetUploadVideoCompleted
         {
             add { au += value; }
             remove { au -= value; }
         }
+        private EventHandler<VideoItemResultArgs> au;
         /// <summary>
         /// 获取用户已经上传的视频
         /// </summary>

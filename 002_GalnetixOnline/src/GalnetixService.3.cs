@@ -19,18 +19,21 @@ namespace Galnetix.Online
             add { az += value; }
             remove { az -= value; }
         }
+        private EventHandler<VideoUploadArgs> az;
 
         public event EventHandler<UploadVideoProgressChangedArgs> UploadVideoProgressChanged
         {
             add { ba += value; }
             remove { ba -= value; }
         }
+        private EventHandler<UploadVideoProgressChangedArgs> ba;
 
         public event EventHandler<VideoUploadResult> UploadVideoCompleted
         {
             add { bb += value; }
             remove { bb -= value; }
         }
+        private EventHandler<VideoUploadResult> bb;
 
         public void UploadVideoAsync(VideoUploadArgs arg)
         {
@@ -192,12 +195,14 @@ namespace Galnetix.Online
             add { av += value; }
             remove { av -= value; }
         }
+        private EventHandler<AddOrRemoveVideoArgs> av;
 
         public event EventHandler<VideoItemResultArgs<object>> DeleteUploadVideoCompleted
         {
             add { aw += value; }
             remove { aw -= value; }
         }
+        private EventHandler<VideoItemResultArgs<object>> aw;
 
         public void DeleteUploadVideoAsync(AddOrRemoveVideoArgs e)
         {
@@ -347,12 +352,14 @@ namespace Galnetix.Online
             add { ax += value; }
             remove { ax -= value; }
         }
+        private EventHandler<FeedbackArgs> ax;
 
         public event EventHandler<VideoItemResultArgs<object>> SendFeedbackCompleted
         {
             add { ay += value; }
             remove { ay -= value; }
         }
+        private EventHandler<VideoItemResultArgs<object>> ay;
 
         public void SendFeedbackAsync(FeedbackArgs e)
         {

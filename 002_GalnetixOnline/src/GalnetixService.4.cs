@@ -326,6 +326,7 @@ namespace Galnetix.Online
                 while (eventHandler != eventHandler2);
             }
         }
+        private EventHandler<UserLoginArgs> bc;
         /// <summary>
         /// 用户登陆结束异步事件
         /// </summary>
@@ -356,6 +357,7 @@ namespace Galnetix.Online
                 while (eventHandler != eventHandler2);
             }
         }
+        private EventHandler<UserLoginResult> bd;
         /// <summary>
         /// 异步开始用户登陆
         /// </summary>
@@ -533,6 +535,7 @@ namespace Galnetix.Online
                 while (eventHandler != eventHandler2);
             }
         }
+        private EventHandler<UserRegArgs> be;
         /// <summary>
         /// 用户注册结束异步事件
         /// </summary>
@@ -563,6 +566,7 @@ namespace Galnetix.Online
                 while (eventHandler != eventHandler2);
             }
         }
+        private EventHandler<UserRegResult> bf;
         /// <summary>
         /// 异步开始用户注册
         /// </summary>
@@ -714,6 +718,7 @@ namespace Galnetix.Online
                 while (eventHandler != eventHandler2);
             }
         }
+        private EventHandler<PlayHistoryArgs> bg;
         /// <summary>
         /// 播放历史结束异步事件
         /// </summary>
@@ -744,6 +749,7 @@ namespace Galnetix.Online
                 while (eventHandler != eventHandler2);
             }
         }
+        private EventHandler<PlayHistoryArgsResult> bh;
         /// <summary>
         /// 异步开始播放历史
         /// </summary>

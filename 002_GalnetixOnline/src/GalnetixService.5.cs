@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net;
 using System.Windows;
 using System.Xml.Linq;
-using System.Ext;
 using System.ComponentModel;
 using System.IO;
 using System.IO.IsolatedStorage;

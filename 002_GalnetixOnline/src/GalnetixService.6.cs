@@ -72,7 +72,7 @@ namespace Galnetix.Online
                 state.Description = ex.ToString();
             }
 
-            InvokeEventHandler(bp, result);
+            InvokeEventHandler(GetCommentsCompleted, result);
         }
 
         public event EventHandler<EvaluateVideoArgs> EvaluateVideoBegin
@@ -80,12 +80,14 @@ namespace Galnetix.Online
             add { bq += value; }
             remove { bq -= value; }
         }
+        private EventHandler<EvaluateVideoArgs> bq;
 
         public event EventHandler<VideoItemResultArgs<object>> EvaluateVideoCompleted
         {
             add { br += value; }
             remove { br -= value; }
         }
+        private EventHandler<VideoItemResultArgs<object>> br;
 
         public void EvaluateVideoAsync(EvaluateVideoArgs e)
         {
@@ -178,12 +180,14 @@ namespace Galnetix.Online
             add { bs += value; }
             remove { bs -= value; }
         }
+        private EventHandler<NewCommentArgs> bs;
 
         public event EventHandler<NewCommentResultArgs> NewCommentCompleted
         {
             add { bt += value; }
             remove { bt -= value; }
         }
+        private EventHandler<NewCommentResultArgs> bt;
 
         public void NewCommentAsync(NewCommentArgs e)
         {
@@ -351,12 +355,14 @@ namespace Galnetix.Online
             add { bu += value; }
             remove { bu -= value; }
         }
+        private EventHandler<RelatedVideoArgs> bu;
 
         public event EventHandler<VideoItemResultArgs> GetRelatedVideosCompleted
         {
             add { bv += value; }
             remove { bv -= value; }
         }
+        private EventHandler<VideoItemResultArgs> bv;
 
         public void GetRelatedVideosAsync(RelatedVideoArgs e)
         {
@@ -456,12 +462,14 @@ namespace Galnetix.Online
             add { bw += value; }
             remove { bw -= value; }
         }
+        private EventHandler<VideoPlayUrlArgs> bw;
 
         public event EventHandler<VideoItemResultArgs<VideoPlayUrlResult>> GetVideoPlayUrlsCompleted
         {
             add { bx += value; }
             remove { bx -= value; }
         }
+        private EventHandler<VideoItemResultArgs<VideoPlayUrlResult>> bx;
 
         public void GetVideoPlayUrlsAsync(VideoPlayUrlArgs e)
         {
