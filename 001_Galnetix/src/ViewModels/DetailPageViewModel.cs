@@ -816,7 +816,7 @@ namespace Galnetix.ViewModels
         /// <summary>
         /// Each tab loads on first view only. Indexes other than 0 to 2 do nothing.
         /// </summary>
-        private void PivotPanelChanged() {
+        protected virtual void PivotPanelChanged() {
             switch (this.PivotIndex)
             {
                 case 0:

@@ -134,7 +134,7 @@ namespace Galnetix.ViewModels
             CanLoadVideo = false;
         }
 
-        private void LoadVideoCommandMethodCompletedHelper(object sender, VideoItemResultArgs e)
+        protected void LoadVideoCommandMethodCompletedHelper(object sender, VideoItemResultArgs e)
         {
             RequestFreeSignal();
             // Loading is allowed again on every outcome, including errors, so the retry command
