@@ -37,6 +37,11 @@ namespace System.Windows.Controls
     {
     }
 
+    /// <summary>A row of a Grid (no layout: it only exists to be declared).</summary>
+    public class RowDefinition : DependencyObject
+    {
+    }
+
     public class StackPanel : Panel
     {
     }
@@ -83,7 +88,7 @@ namespace System.Windows.Controls
 
                 text = value;
                 selectionStart = Math.Min(selectionStart, text.Length);
-                OnTextChanged(new TextChangedEventArgs { OriginalSource = this });
+                OnTextChanged(new TextChangedEventArgs());
             }
         }
 

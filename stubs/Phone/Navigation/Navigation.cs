@@ -43,8 +43,6 @@ namespace System.Windows.Navigation
         public Uri Uri { get; private set; }
 
         public Exception Exception { get; private set; }
-
-        public bool Handled { get; set; }
     }
 
     /// <summary>The query string of the URI a page was navigated to, percent-decoded.</summary>

@@ -85,11 +85,6 @@ namespace System.Windows
                 base[key] = value;
             }
         }
-
-        public bool Contains(object key)
-        {
-            return ContainsKey(key);
-        }
     }
 }
 

@@ -13,8 +13,6 @@ namespace System.Windows
         None = 0,
         OK = 1,
         Cancel = 2,
-        Yes = 6,
-        No = 7,
     }
 
     /// <summary>A message box being shown; the one who answers sets Result.</summary>

@@ -11,6 +11,5 @@ namespace System.Windows
 
     public class RoutedEventArgs : EventArgs
     {
-        public object OriginalSource { get; set; }
     }
 }

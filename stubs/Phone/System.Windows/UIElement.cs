@@ -1,5 +1,5 @@
 // Stand-in for Silverlight's System.Windows.UIElement and FrameworkElement: visibility, focus
-// events, the data context, resources and the name scope that XAML loading fills. No layout:
+// events, the data context and the name scope that XAML loading fills. No layout:
 // sizes stay 0.
 namespace System.Windows
 {
@@ -36,17 +36,10 @@ namespace System.Windows
 
     public class FrameworkElement : UIElement
     {
-        private readonly ResourceDictionary resources = new ResourceDictionary();
-
         /// <summary>Names registered in this element's name scope (XAML loading fills it on the root).</summary>
         internal readonly Dictionary<string, object> NameScope = new Dictionary<string, object>();
 
         public object DataContext { get; set; }
-
-        public ResourceDictionary Resources
-        {
-            get { return resources; }
-        }
 
         /// <summary>The element registered under the name in this element's name scope, or null.</summary>
         public object FindName(string name)
