@@ -1,14 +1,19 @@
 // Stand-in for Silverlight's System.Windows.Controls.Page and Frame: a frame shows one page at a
 // time, keeps the pages it left on a back stack, and tells each page when it is navigated to and
-// from. "/Views/X.xaml?k=v" names the page class <application namespace>.Views.X.
+// from. "/Views/X.xaml?k=v" names the page class whose XAML has that path: the x:Class of the XAML
+// embedded under it in the application's assembly. A page is loaded (Loaded) after it is shown.
 namespace System.Windows.Controls
 {
     using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows.Markup;
     using System.Windows.Navigation;
 
     public class Page : UserControl
     {
         public NavigationContext NavigationContext { get; internal set; }
+
+        public NavigationService NavigationService { get; internal set; }
 
         protected virtual void OnNavigatedTo(NavigationEventArgs e)
         {
@@ -31,13 +36,25 @@ namespace System.Windows.Controls
 
     public class Frame : ContentControl
     {
-        private readonly Stack<KeyValuePair<Uri, Page>> backStack = new Stack<KeyValuePair<Uri, Page>>();
+        /// <summary>Where the phone sends a page when the application is deactivated.</summary>
+        private static readonly Uri External = new Uri("app://external/");
+
+        private static readonly Dictionary<string, Type> PageTypes = new Dictionary<string, Type>();
+
+        /// <summary>The pages left, newest last; a page is null when only its URI is kept (after tombstoning).</summary>
+        private readonly List<KeyValuePair<Uri, Page>> backStack = new List<KeyValuePair<Uri, Page>>();
 
         public Uri Source { get; private set; }
 
         public bool CanGoBack
         {
             get { return backStack.Count > 0; }
+        }
+
+        /// <summary>The URIs of the pages on the back stack, oldest first.</summary>
+        internal IList<Uri> BackStack
+        {
+            get { return backStack.Select(entry => entry.Key).ToList(); }
         }
 
         public event NavigatedEventHandler Navigated;
@@ -47,32 +64,7 @@ namespace System.Windows.Controls
         /// <summary>Starts a navigation to the page of the URI; it completes later, on the UI thread.</summary>
         public bool Navigate(Uri source)
         {
-            Dispatcher.BeginInvoke(() =>
-            {
-                Page page;
-                try
-                {
-                    page = CreatePage(source);
-                }
-                catch (Exception e)
-                {
-                    var failed = NavigationFailed;
-                    if (failed != null)
-                    {
-                        failed(this, new NavigationFailedEventArgs(source, e));
-                    }
-
-                    return;
-                }
-
-                var left = Content as Page;
-                if (left != null)
-                {
-                    backStack.Push(new KeyValuePair<Uri, Page>(Source, left));
-                }
-
-                Show(source, page, NavigationMode.New);
-            });
+            Dispatcher.BeginInvoke(() => Go(source, null, NavigationMode.New));
             return true;
         }
 
@@ -84,23 +76,93 @@ namespace System.Windows.Controls
                 throw new InvalidOperationException("No entry in the back stack.");
             }
 
-            var entry = backStack.Pop();
-            Dispatcher.BeginInvoke(() => Show(entry.Key, entry.Value, NavigationMode.Back));
+            var entry = backStack[backStack.Count - 1];
+            backStack.RemoveAt(backStack.Count - 1);
+            Dispatcher.BeginInvoke(() => Go(entry.Key, entry.Value, NavigationMode.Back));
         }
 
-        private void Show(Uri source, Page page, NavigationMode mode)
+        /// <summary>After tombstoning: keeps the URIs of the back stack and goes back to the page that was shown.</summary>
+        internal void Restore(IEnumerable<Uri> pagesLeft, Uri shown)
         {
+            backStack.Clear();
+            backStack.AddRange(pagesLeft.Select(uri => new KeyValuePair<Uri, Page>(uri, null)));
+            Dispatcher.BeginInvoke(() => Go(shown, null, NavigationMode.Back));
+        }
+
+        /// <summary>The application is deactivated: the page is navigated from, to outside the application.</summary>
+        internal void Deactivate()
+        {
+            var page = Content as Page;
+            if (page != null)
+            {
+                page.NavigatedFrom(new NavigationEventArgs(null, External, NavigationMode.New));
+            }
+        }
+
+        /// <summary>The application is activated again with its instance kept: the page is navigated to, back.</summary>
+        internal void Reactivate()
+        {
+            var page = Content as Page;
+            if (page != null)
+            {
+                var e = new NavigationEventArgs(page, Source, NavigationMode.Back);
+                page.NavigatedTo(e);
+                RaiseNavigated(e);
+            }
+        }
+
+        private void Go(Uri source, Page page, NavigationMode mode)
+        {
+            try
+            {
+                page = page ?? CreatePage(source);
+            }
+            catch (Exception exception)
+            {
+                var e = new NavigationFailedEventArgs(source, exception);
+                var failed = NavigationFailed;
+                if (failed != null)
+                {
+                    failed(this, e);
+                }
+
+                if (!e.Handled)
+                {
+                    throw;
+                }
+
+                return;
+            }
+
             var left = Content as Page;
-            var e = new NavigationEventArgs(page, source, mode);
+            if (mode == NavigationMode.New && left != null)
+            {
+                backStack.Add(new KeyValuePair<Uri, Page>(Source, left));
+            }
+
+            var args = new NavigationEventArgs(page, source, mode);
             if (left != null)
             {
-                left.NavigatedFrom(e);
+                left.NavigatedFrom(args);
             }
 
             Source = source;
-            Content = page;
             page.NavigationContext = new NavigationContext(source);
-            page.NavigatedTo(e);
+            page.NavigationService = new NavigationService(this);
+            Content = page;
+            page.NavigatedTo(args);
+            RaiseNavigated(args);
+            Dispatcher.BeginInvoke(() =>
+            {
+                if (Content == page)
+                {
+                    page.RaiseLoaded();
+                }
+            });
+        }
+
+        private void RaiseNavigated(NavigationEventArgs e)
+        {
             var navigated = Navigated;
             if (navigated != null)
             {
@@ -108,20 +170,24 @@ namespace System.Windows.Controls
             }
         }
 
+        /// <summary>Creates the page whose XAML the URI names (its x:Class).</summary>
         private static Page CreatePage(Uri source)
         {
-            var path = source.OriginalString.Split('?')[0].Trim('/');
-            if (!path.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
+            var path = source.OriginalString.Split('?')[0];
+            var assembly = Application.Current.GetType().Assembly;
+            Type type;
+            lock (PageTypes)
             {
-                throw new ArgumentException("Not a page: " + source);
+                if (!PageTypes.TryGetValue(path, out type))
+                {
+                    type = XamlLoader.ClassOf(XamlLoader.Read(new Uri(path, UriKind.Relative), assembly), assembly);
+                    PageTypes[path] = type;
+                }
             }
 
-            var app = Application.Current.GetType();
-            var name = app.Namespace + "." + path.Substring(0, path.Length - 5).Replace('/', '.');
-            var type = app.Assembly.GetType(name);
             if (type == null || !typeof(Page).IsAssignableFrom(type))
             {
-                throw new InvalidOperationException("No page " + name + " for " + source);
+                throw new InvalidOperationException("No page class for " + source);
             }
 
             return (Page)Activator.CreateInstance(type);

@@ -1,5 +1,5 @@
 // Stand-in for Silverlight's System.Windows.Navigation: the arguments of a navigation, its mode,
-// its failure, and the query string a page is navigated to with.
+// its failure, the query string a page is navigated to with, and the page's way to its frame.
 namespace System.Windows.Navigation
 {
     using System.Collections.Generic;
@@ -43,6 +43,39 @@ namespace System.Windows.Navigation
         public Uri Uri { get; private set; }
 
         public Exception Exception { get; private set; }
+
+        public bool Handled { get; set; }
+    }
+
+    /// <summary>A page's way to the frame that shows it.</summary>
+    public sealed class NavigationService
+    {
+        private readonly System.Windows.Controls.Frame frame;
+
+        internal NavigationService(System.Windows.Controls.Frame frame)
+        {
+            this.frame = frame;
+        }
+
+        public bool CanGoBack
+        {
+            get { return frame.CanGoBack; }
+        }
+
+        public Uri Source
+        {
+            get { return frame.Source; }
+        }
+
+        public bool Navigate(Uri source)
+        {
+            return frame.Navigate(source);
+        }
+
+        public void GoBack()
+        {
+            frame.GoBack();
+        }
     }
 
     /// <summary>The query string of the URI a page was navigated to, percent-decoded.</summary>

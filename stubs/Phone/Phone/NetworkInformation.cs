@@ -1,5 +1,6 @@
-// Stand-in for Microsoft.Phone.Net.NetworkInformation: network facts that the host sets
-// (--offline turns the network off), and host-name resolution that answers through a callback.
+// Stand-in for Microsoft.Phone.Net.NetworkInformation and Silverlight's System.Net.NetworkInformation
+// .NetworkInterface: network facts that the host sets (--offline turns the network off), and
+// host-name resolution that answers through a callback.
 namespace Microsoft.Phone.Net.NetworkInformation
 {
     using System.Net;
@@ -42,6 +43,24 @@ namespace Microsoft.Phone.Net.NetworkInformation
         public static void ResolveHostNameAsync(DnsEndPoint endPoint, NameResolutionCallback callback, object context)
         {
             ThreadPool.QueueUserWorkItem(_ => callback(new NameResolutionResult(IsNetworkAvailable ? new NetworkInterfaceInfo() : null, context)));
+        }
+    }
+}
+
+namespace System.Net.NetworkInformation
+{
+    using Microsoft.Phone.Net.NetworkInformation;
+
+    /// <summary>
+    /// Stand-in for Silverlight's System.Net.NetworkInformation.NetworkInterface (the phone's System.Net):
+    /// whether any network is available, as the host sets it. Phone.targets makes the app compile
+    /// against this one rather than .NET's type of the same name.
+    /// </summary>
+    public class NetworkInterface
+    {
+        public static bool GetIsNetworkAvailable()
+        {
+            return DeviceNetworkInformation.IsNetworkAvailable;
         }
     }
 }

@@ -1,11 +1,13 @@
-// Stand-in for Microsoft.Phone.Shell: the application's lifetime service and its events, the
-// application bar, and the start-screen tiles the app pins (kept in a list, as the start screen
-// keeps them).
+// Stand-in for Microsoft.Phone.Shell: the application's lifetime service and its events (the host
+// raises them as the phone does, and carries State over to a new instance after tombstoning), the
+// application bar with its buttons and menu items, and the start-screen tiles the app pins (kept
+// in a list, as the start screen keeps them).
 namespace Microsoft.Phone.Shell
 {
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Windows.Markup;
 
     public enum IdleDetectionMode
     {
@@ -66,28 +68,106 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<DeactivatedEventArgs> Deactivated;
 
         public event EventHandler<ClosingEventArgs> Closing;
+
+        /// <summary>Takes over the State of the instance the phone tombstoned.</summary>
+        internal void Restore(IDictionary<string, object> kept)
+        {
+            state.Clear();
+            foreach (var pair in kept)
+            {
+                state[pair.Key] = pair.Value;
+            }
+        }
+
+        internal void OnLaunching()
+        {
+            var handler = Launching;
+            if (handler != null)
+            {
+                handler(this, new LaunchingEventArgs());
+            }
+        }
+
+        internal void OnActivated(bool isApplicationInstancePreserved)
+        {
+            var handler = Activated;
+            if (handler != null)
+            {
+                handler(this, new ActivatedEventArgs(isApplicationInstancePreserved));
+            }
+        }
+
+        internal void OnDeactivated()
+        {
+            var handler = Deactivated;
+            if (handler != null)
+            {
+                handler(this, new DeactivatedEventArgs());
+            }
+        }
+
+        internal void OnClosing()
+        {
+            var handler = Closing;
+            if (handler != null)
+            {
+                handler(this, new ClosingEventArgs());
+            }
+        }
     }
 
     public interface IApplicationBar
     {
         IList Buttons { get; }
+
+        IList MenuItems { get; }
+
+        bool IsVisible { get; set; }
     }
 
+    [ContentProperty("Buttons")]
     public class ApplicationBar : IApplicationBar
     {
         private readonly ArrayList buttons = new ArrayList();
+
+        private readonly ArrayList menuItems = new ArrayList();
+
+        public ApplicationBar()
+        {
+            IsVisible = true;
+            IsMenuEnabled = true;
+        }
 
         public IList Buttons
         {
             get { return buttons; }
         }
+
+        public IList MenuItems
+        {
+            get { return menuItems; }
+        }
+
+        public bool IsVisible { get; set; }
+
+        public bool IsMenuEnabled { get; set; }
     }
 
-    public class ApplicationBarIconButton
+    /// <summary>An entry of the application bar's menu.</summary>
+    public class ApplicationBarMenuItem
     {
+        public ApplicationBarMenuItem()
+        {
+            IsEnabled = true;
+        }
+
+        public string Text { get; set; }
+
+        public bool IsEnabled { get; set; }
+
         public event EventHandler Click;
 
-        /// <summary>Raises Click, as a tap on the button does.</summary>
+        /// <summary>Raises Click, as a tap on the item does.</summary>
         internal void OnClick()
         {
             var handler = Click;
@@ -96,6 +176,11 @@ namespace Microsoft.Phone.Shell
                 handler(this, EventArgs.Empty);
             }
         }
+    }
+
+    public class ApplicationBarIconButton : ApplicationBarMenuItem
+    {
+        public Uri IconUri { get; set; }
     }
 
     public abstract class ShellTileData

@@ -1,10 +1,14 @@
-// Stand-in for Silverlight's System.Windows.Application: the running application, its resources,
-// its root visual, its lifetime objects and its unhandled-exception event.
+// Stand-in for Silverlight's System.Windows.Application: the running application, its resources
+// (App.xaml's, over the phone theme's values that code and XAML read), its root visual, its lifetime
+// objects, loading a component's XAML, and its unhandled-exception event, which gets every
+// exception that escapes work on the UI thread.
 namespace System.Windows
 {
     using System.Collections;
     using System.Collections.Generic;
     using System.Windows.Interop;
+    using System.Windows.Markup;
+    using System.Windows.Media;
 
     public class Application
     {
@@ -19,6 +23,10 @@ namespace System.Windows
         public Application()
         {
             current = this;
+            foreach (var pair in Theme())
+            {
+                resources[pair.Key] = pair.Value;
+            }
         }
 
         public static Application Current
@@ -46,12 +54,54 @@ namespace System.Windows
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
 
-        /// <summary>
-        /// Loads the XAML at the URI into the component. For now it does nothing and must not throw:
-        /// the XAML loader that builds the element tree comes in a later step.
-        /// </summary>
+        /// <summary>Builds the XAML at the URI ("/Assembly;component/Path.xaml", embedded in that assembly) on the component.</summary>
         public static void LoadComponent(object component, Uri resourceLocator)
         {
+            XamlLoader.LoadComponent(component, resourceLocator);
+        }
+
+        /// <summary>
+        /// Gives an exception that escaped work on the UI thread to UnhandledException; true when a
+        /// handler marked it handled. Unhandled, it ends the application on the phone.
+        /// </summary>
+        internal static bool OnUnhandledException(Exception exception)
+        {
+            var application = current;
+            var handler = application != null ? application.UnhandledException : null;
+            if (handler == null)
+            {
+                return false;
+            }
+
+            var e = new ApplicationUnhandledExceptionEventArgs(exception, false);
+            handler(application, e);
+            return e.Handled;
+        }
+
+        /// <summary>The phone theme's resources (dark theme) that code and XAML read, as plain values.</summary>
+        private static Dictionary<string, object> Theme()
+        {
+            var foreground = new SolidColorBrush(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF));
+            return new Dictionary<string, object>
+            {
+                { "PhoneDarkThemeVisibility", Visibility.Visible },
+                { "PhoneLightThemeVisibility", Visibility.Collapsed },
+                { "PhoneForegroundBrush", foreground },
+                { "PhoneBackgroundBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0, 0, 0)) },
+                { "PhoneAccentBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2)) },
+                { "PhoneSubtleBrush", new SolidColorBrush(Color.FromArgb(0x99, 0xFF, 0xFF, 0xFF)) },
+                { "PhoneDisabledBrush", new SolidColorBrush(Color.FromArgb(0x66, 0xFF, 0xFF, 0xFF)) },
+                { "PhoneChromeBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0x1F, 0x1F, 0x1F)) },
+                { "PhoneFontFamilyNormal", "Segoe WP" },
+                { "PhoneFontFamilySemiBold", "Segoe WP Semibold" },
+                { "PhoneFontFamilySemiLight", "Segoe WP SemiLight" },
+                { "PhoneFontSizeSmall", 18.667 },
+                { "PhoneFontSizeNormal", 20.0 },
+                { "PhoneFontSizeMedium", 22.667 },
+                { "PhoneFontSizeMediumLarge", 25.333 },
+                { "PhoneFontSizeLarge", 32.0 },
+                { "PhoneFontSizeExtraLarge", 42.667 },
+            };
         }
     }
 

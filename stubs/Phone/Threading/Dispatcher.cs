@@ -1,7 +1,9 @@
 // Stand-in for Silverlight's System.Windows.Threading.Dispatcher: one UI thread that runs queued
 // work first in, first out. Work may be queued from any thread; it always runs later, never inline.
 // The UI thread carries a SynchronizationContext that posts to the same queue, so completions of
-// BackgroundWorker and async code come back to it.
+// BackgroundWorker and async code come back to it. An exception that escapes queued work goes to the
+// application's UnhandledException; unhandled there, it ends the application (the host is told).
+// DispatcherTimer ticks on the same queue.
 namespace System.Windows.Threading
 {
     using System.Collections.Concurrent;
@@ -33,7 +35,7 @@ namespace System.Windows.Threading
             get { return ui; }
         }
 
-        /// <summary>Where an exception that escapes queued work goes (the host routes it to the application).</summary>
+        /// <summary>Told of an exception that escaped queued work and that the application left unhandled, which ends the application on the phone (the host stops it).</summary>
         public static Action<Exception> UnhandledException { get; set; }
 
         public bool CheckAccess()
@@ -113,20 +115,37 @@ namespace System.Windows.Threading
                 }
                 catch (Exception e)
                 {
-                    var handler = UnhandledException;
-                    if (handler != null)
-                    {
-                        handler(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e);
-                    }
-                    else
-                    {
-                        Console.Error.WriteLine(e);
-                    }
+                    Fail(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e);
                 }
                 finally
                 {
                     Interlocked.Decrement(ref busy);
                 }
+            }
+        }
+
+        private static void Fail(Exception e)
+        {
+            try
+            {
+                if (Application.OnUnhandledException(e))
+                {
+                    return;
+                }
+            }
+            catch (Exception inHandler)
+            {
+                e = inHandler;
+            }
+
+            var handler = UnhandledException;
+            if (handler != null)
+            {
+                handler(e);
+            }
+            else
+            {
+                Console.Error.WriteLine(e);
             }
         }
 
@@ -152,6 +171,46 @@ namespace System.Windows.Threading
             public override SynchronizationContext CreateCopy()
             {
                 return this;
+            }
+        }
+    }
+
+    /// <summary>Raises Tick on the UI thread every Interval while started.</summary>
+    public class DispatcherTimer
+    {
+        private Timer timer;
+
+        public TimeSpan Interval { get; set; }
+
+        public bool IsEnabled
+        {
+            get { return timer != null; }
+        }
+
+        public event EventHandler Tick;
+
+        public void Start()
+        {
+            Stop();
+            var interval = Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1);
+            Timer started = null;
+            started = new Timer(_ => Dispatcher.UI.BeginInvoke(() =>
+            {
+                var handler = Tick;
+                if (timer == started && handler != null)
+                {
+                    handler(this, EventArgs.Empty);
+                }
+            }), null, interval, interval);
+            timer = started;
+        }
+
+        public void Stop()
+        {
+            if (timer != null)
+            {
+                timer.Dispose();
+                timer = null;
             }
         }
     }
