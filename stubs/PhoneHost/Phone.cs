@@ -1,0 +1,737 @@
+// Stand-in for the phone itself: it starts the app as the phone does (a new App on the UI thread,
+// then Launching), plays the user's part (taps, typing, selections, the application bar, scrolling,
+// the Back key, answering message boxes) and the system's part (deactivation, tombstoning,
+// activation, closing, keeping the app's storage), and tells what the screen holds. PhoneHost's
+// Program drives it from standard input; the tests drive it directly.
+namespace PhoneHost
+{
+    using System;
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.ComponentModel;
+    using System.Diagnostics;
+    using System.Globalization;
+    using System.IO.IsolatedStorage;
+    using System.Linq;
+    using System.Net;
+    using System.Text;
+    using System.Threading;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
+    using System.Windows.Threading;
+    using Microsoft.Phone.Controls;
+    using Microsoft.Phone.Net.NetworkInformation;
+    using Microsoft.Phone.Shell;
+    using Microsoft.Phone.Tasks;
+
+    public sealed class Phone : IDisposable
+    {
+        /// <summary>How long the app must stay quiet (no UI work, no request) to count as settled.</summary>
+        private static readonly TimeSpan Quiet = TimeSpan.FromMilliseconds(300);
+
+        private static readonly TimeSpan Patience = TimeSpan.FromSeconds(30);
+
+        private static int requestsInFlight;
+
+        private static IDisposable httpListening;
+
+        private readonly List<string> tasks = new List<string>();
+
+        private readonly SemaphoreSlim answered = new SemaphoreSlim(0);
+
+        private MessageBoxEventArgs box;
+
+        private UIElement focused;
+
+        private bool deactivated;
+
+        private Dictionary<string, object> tombstone;
+
+        private IList<Uri> tombstoneBackStack;
+
+        private Uri tombstonePage;
+
+        /// <summary>Starts the app. server: the URL of the replacement server (null: GALNETIX_SERVER); offline: no network.</summary>
+        public Phone(string server, bool offline)
+        {
+            // .NET's IsolatedStorageFile keeps the app's files under $XDG_DATA_HOME/IsolatedStorage:
+            // pointing it at the phone's storage folder keeps files and settings together.
+            Environment.SetEnvironmentVariable("XDG_DATA_HOME", IsolatedStorageSettings.StorageRoot);
+            if (!string.IsNullOrEmpty(server ?? Environment.GetEnvironmentVariable("GALNETIX_SERVER")))
+            {
+                WebRequest.DefaultWebProxy = new WebProxy(new Uri(server ?? Environment.GetEnvironmentVariable("GALNETIX_SERVER")));
+            }
+
+            DeviceNetworkInformation.IsNetworkAvailable = !offline;
+            ListenToRequests();
+            MessageBox.Showing += OnMessageBox;
+            TaskHost.Shown += OnTask;
+            Dispatcher.UnhandledException = OnUnhandled;
+            Dispatcher.UI.Invoke(() => App = new Galnetix.App());
+            Post(() => PhoneApplicationService.Current.OnLaunching());
+            Settle();
+        }
+
+        /// <summary>The running application.</summary>
+        public Galnetix.App App { get; private set; }
+
+        /// <summary>Why the app is no longer running (closed, or an exception it left unhandled), or null.</summary>
+        public string Ended { get; private set; }
+
+        /// <summary>The page on the screen.</summary>
+        public PhoneApplicationPage Page
+        {
+            get { return App != null ? App.RootFrame.Content as PhoneApplicationPage : null; }
+        }
+
+        /// <summary>The message box on the screen, or null.</summary>
+        public MessageBoxEventArgs Box
+        {
+            get { return box; }
+        }
+
+        /// <summary>Waits until the app settles: no UI work (or only a message box waiting) and no request in flight, for a short while.</summary>
+        public void Settle()
+        {
+            var watch = Stopwatch.StartNew();
+            var quietSince = TimeSpan.MinValue;
+            while (watch.Elapsed < Patience && Ended == null)
+            {
+                var quiet = (box != null || Dispatcher.UI.IsIdle) && Volatile.Read(ref requestsInFlight) == 0;
+                if (!quiet)
+                {
+                    quietSince = TimeSpan.MinValue;
+                }
+                else if (quietSince == TimeSpan.MinValue)
+                {
+                    quietSince = watch.Elapsed;
+                }
+                else if (watch.Elapsed - quietSince >= Quiet)
+                {
+                    return;
+                }
+
+                Thread.Sleep(10);
+            }
+        }
+
+        /// <summary>Runs one typed command and returns what to print: any complaint, then the screen.</summary>
+        public string Run(string line)
+        {
+            var words = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0)
+            {
+                return Screen();
+            }
+
+            string complaint = null;
+            try
+            {
+                complaint = Command(words[0].ToLowerInvariant(), words.Skip(1).ToArray());
+            }
+            catch (Exception e)
+            {
+                complaint = e.Message;
+            }
+
+            return (complaint != null ? "! " + complaint + Environment.NewLine : string.Empty) + Screen();
+        }
+
+        private string Command(string verb, string[] args)
+        {
+            int index;
+            if (Ended != null && verb != "show")
+            {
+                return "the app is not running";
+            }
+
+            if (box != null && verb != "ok" && verb != "cancel" && verb != "show")
+            {
+                return "a message box is open: ok or cancel";
+            }
+
+            if (deactivated && verb != "activate" && verb != "tombstone" && verb != "show")
+            {
+                return "the app is deactivated: activate (or tombstone first)";
+            }
+
+            switch (verb)
+            {
+                case "show":
+                    return null;
+                case "tap":
+                    return Need(args, 1) ?? Tap(args[0]);
+                case "type":
+                    return Need(args, 1) ?? Type(args[0], args.Length > 1 ? args[1] : string.Empty);
+                case "select":
+                    return Need(args, 2) ?? (int.TryParse(args[1], out index) ? Select(args[0], index) : "select NAME INDEX");
+                case "item":
+                    var rest = args.Length > 1 ? args[1].Split(' ') : new string[0];
+                    return Need(args, 2) ?? (int.TryParse(rest[0], out index) ? Item(args[0], index, rest.Length > 1 ? rest[1] : null) : "item NAME INDEX [CHILD]");
+                case "appbar":
+                    return Need(args, 1) ?? (int.TryParse(args[0], out index) ? AppBar(index, false) : "appbar INDEX");
+                case "menu":
+                    return Need(args, 1) ?? (int.TryParse(args[0], out index) ? AppBar(index, true) : "menu INDEX");
+                case "scroll":
+                    return Need(args, 1) ?? Scroll(args[0]);
+                case "back":
+                    return Back();
+                case "deactivate":
+                    return Deactivate();
+                case "activate":
+                    return Activate();
+                case "tombstone":
+                    return Tombstone();
+                case "close":
+                    return Close();
+                case "ok":
+                    return Answer(MessageBoxResult.OK);
+                case "cancel":
+                    return Answer(MessageBoxResult.Cancel);
+                default:
+                    return "commands: show, tap NAME, type NAME TEXT, select NAME INDEX, item NAME INDEX [CHILD], appbar INDEX, menu INDEX, scroll NAME, back, deactivate, activate, tombstone, close, ok, cancel, quit";
+            }
+        }
+
+        private static string Need(string[] args, int count)
+        {
+            return args.Length >= count ? null : "missing arguments";
+        }
+
+        /// <summary>Taps the named element: it gets the focus if it takes it, Tap bubbles up, a button clicks.</summary>
+        public string Tap(string name)
+        {
+            return Act(name, element =>
+            {
+                MoveFocus(element);
+                element.PerformTap();
+            });
+        }
+
+        /// <summary>Types text into the named text or password box (it gets the focus and keeps it).</summary>
+        public string Type(string name, string text)
+        {
+            return Act(name, element =>
+            {
+                MoveFocus(element);
+                var textBox = element as TextBox;
+                var passwordBox = element as PasswordBox;
+                if (textBox != null)
+                {
+                    textBox.Text = text;
+                    textBox.SelectionStart = textBox.Text.Length;
+                }
+                else if (passwordBox != null)
+                {
+                    passwordBox.Password = text;
+                }
+                else
+                {
+                    throw new InvalidOperationException(name + " takes no text");
+                }
+            });
+        }
+
+        /// <summary>Selects the item at the index of the named pivot or list.</summary>
+        public string Select(string name, int index)
+        {
+            return Act(name, element =>
+            {
+                var property = element.GetType().GetProperty("SelectedIndex");
+                if (property == null)
+                {
+                    throw new InvalidOperationException(name + " has no selection");
+                }
+
+                property.SetValue(element, index);
+            });
+        }
+
+        /// <summary>Taps inside the item at the index of the named list: on the named child of its template, or on the item.</summary>
+        public string Item(string name, int index, string child)
+        {
+            return Act(name, element =>
+            {
+                var item = ItemAt(element, index);
+                if (item == null)
+                {
+                    throw new InvalidOperationException(name + " has no item " + index);
+                }
+
+                var target = item;
+                if (child != null)
+                {
+                    target = Descendants(item).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == child);
+                    if (target == null)
+                    {
+                        throw new InvalidOperationException("item " + index + " of " + name + " has no " + child);
+                    }
+                }
+
+                MoveFocus(target);
+                target.PerformTap();
+            });
+        }
+
+        /// <summary>Taps the application bar's button (or menu item) at the index.</summary>
+        public string AppBar(int index, bool menu)
+        {
+            var bar = Page != null ? Page.ApplicationBar : null;
+            var items = bar == null || !bar.IsVisible ? null : menu ? bar.MenuItems : bar.Buttons;
+            if (items == null || index < 0 || index >= items.Count)
+            {
+                return "no application bar " + (menu ? "menu item " : "button ") + index;
+            }
+
+            var item = (ApplicationBarMenuItem)items[index];
+            if (!item.IsEnabled)
+            {
+                return "'" + item.Text + "' is disabled";
+            }
+
+            Post(item.OnClick);
+            Settle();
+            return null;
+        }
+
+        /// <summary>Drags the named list (or scroll viewer) to its end: ManipulationCompleted from its scroll viewer.</summary>
+        public string Scroll(string name)
+        {
+            return Act(name, element =>
+            {
+                var viewer = new[] { element }.Concat(Descendants(element)).FirstOrDefault(e => e.GetType().Name == "ScrollViewer");
+                (viewer ?? element).PerformManipulation();
+            });
+        }
+
+        /// <summary>Presses the Back key: the page may cancel it; else the frame goes back, or the app closes on its first page.</summary>
+        public string Back()
+        {
+            bool close = false;
+            Post(() =>
+            {
+                MoveFocus(null);
+                var page = Page;
+                if (page == null || page.PressBack())
+                {
+                    if (App.RootFrame.CanGoBack)
+                    {
+                        App.RootFrame.GoBack();
+                    }
+                    else
+                    {
+                        close = true;
+                    }
+                }
+            });
+            Settle();
+            return close ? Close() : null;
+        }
+
+        /// <summary>The user leaves the app (Start key): its page is navigated from, Deactivated, its settings saved.</summary>
+        public string Deactivate()
+        {
+            if (deactivated)
+            {
+                return "already deactivated";
+            }
+
+            MoveFocus(null);
+            deactivated = true;
+            Post(() =>
+            {
+                App.RootFrame.Deactivate();
+                PhoneApplicationService.Current.OnDeactivated();
+                IsolatedStorageSettings.ApplicationSettings.Save();
+            });
+            Settle();
+            return null;
+        }
+
+        /// <summary>The phone drops the deactivated app's instance, keeping its State, settings and page stack (deactivates it first if needed).</summary>
+        public string Tombstone()
+        {
+            if (!deactivated)
+            {
+                Deactivate();
+            }
+
+            if (tombstone == null)
+            {
+                tombstone = new Dictionary<string, object>(PhoneApplicationService.Current.State);
+                tombstoneBackStack = App.RootFrame.BackStack;
+                tombstonePage = App.RootFrame.Source;
+                App = null;
+            }
+
+            return null;
+        }
+
+        /// <summary>The user comes back: the kept instance resumes, or after tombstoning a new instance restores the page stack.</summary>
+        public string Activate()
+        {
+            if (!deactivated)
+            {
+                return "the app is running";
+            }
+
+            deactivated = false;
+            if (tombstone == null)
+            {
+                Post(() =>
+                {
+                    PhoneApplicationService.Current.OnActivated(true);
+                    App.RootFrame.Reactivate();
+                });
+            }
+            else
+            {
+                var state = tombstone;
+                tombstone = null;
+                Dispatcher.UI.Invoke(() => App = new Galnetix.App());
+                Post(() =>
+                {
+                    PhoneApplicationService.Current.Restore(state);
+                    PhoneApplicationService.Current.OnActivated(false);
+                    if (tombstonePage != null)
+                    {
+                        App.RootFrame.Restore(tombstoneBackStack, tombstonePage);
+                    }
+                });
+            }
+
+            Settle();
+            return null;
+        }
+
+        /// <summary>The app closes: Closing, its settings saved.</summary>
+        public string Close()
+        {
+            Post(() =>
+            {
+                PhoneApplicationService.Current.OnClosing();
+                IsolatedStorageSettings.ApplicationSettings.Save();
+            });
+            Settle();
+            Ended = Ended ?? "closed";
+            return null;
+        }
+
+        /// <summary>Answers the message box on the screen.</summary>
+        public string Answer(MessageBoxResult result)
+        {
+            if (box == null)
+            {
+                return "no message box";
+            }
+
+            box.Result = result == MessageBoxResult.Cancel && box.Button == MessageBoxButton.OK ? MessageBoxResult.None : result;
+            box = null;
+            answered.Release();
+            Settle();
+            return null;
+        }
+
+        public void Dispose()
+        {
+            MessageBox.Showing -= OnMessageBox;
+            TaskHost.Shown -= OnTask;
+            Dispatcher.UnhandledException = null;
+            if (box != null)
+            {
+                Answer(MessageBoxResult.Cancel);
+            }
+        }
+
+        /// <summary>What the screen holds: the page, its named elements, open popups, the application bar, a message box, tasks launched.</summary>
+        public string Screen()
+        {
+            var text = new StringBuilder();
+            if (Ended != null)
+            {
+                text.AppendLine("the app has ended: " + Ended);
+            }
+            else if (deactivated)
+            {
+                text.AppendLine(tombstone != null ? "(the app is deactivated and tombstoned)" : "(the app is deactivated)");
+            }
+            else if (box != null)
+            {
+                // The UI thread waits in the message box, so the page behind it can be read from here.
+                Describe(text);
+            }
+            else
+            {
+                Dispatcher.UI.Invoke(() => Describe(text));
+            }
+
+            var message = box;
+            if (message != null)
+            {
+                text.AppendLine("message box: " + (string.IsNullOrEmpty(message.Caption) ? string.Empty : message.Caption + ": ") + message.Text
+                    + (message.Button == MessageBoxButton.OK ? "   [ok]" : "   [ok] [cancel]"));
+            }
+
+            lock (tasks)
+            {
+                foreach (var task in tasks)
+                {
+                    text.AppendLine("task launched: " + task);
+                }
+
+                tasks.Clear();
+            }
+
+            return text.ToString();
+        }
+
+        private void Describe(StringBuilder text)
+        {
+            var page = Page;
+            if (page == null)
+            {
+                text.AppendLine("page: (none)");
+                return;
+            }
+
+            text.AppendLine("page: " + page.GetType().Name + "   " + App.RootFrame.Source + (App.RootFrame.CanGoBack ? "   (back: " + App.RootFrame.BackStack.Count + ")" : string.Empty));
+            foreach (var pair in page.NameScope)
+            {
+                var line = DescribeElement(pair.Value);
+                if (line != null)
+                {
+                    text.AppendLine("  " + pair.Key + " " + line);
+                }
+            }
+
+            foreach (var popup in Popup.Open)
+            {
+                text.AppendLine("  popup: " + Quote(TextOf(popup)));
+            }
+
+            var bar = page.ApplicationBar;
+            if (bar != null && bar.IsVisible)
+            {
+                text.AppendLine("  app bar: " + string.Join("  ", bar.Buttons.Cast<ApplicationBarMenuItem>().Select((b, i) => "[" + i + "] " + b.Text + (b.IsEnabled ? string.Empty : " (disabled)")))
+                    + (bar.MenuItems.Count > 0 ? "   menu: " + string.Join("  ", bar.MenuItems.Cast<ApplicationBarMenuItem>().Select((b, i) => "[" + i + "] " + b.Text + (b.IsEnabled ? string.Empty : " (disabled)"))) : string.Empty));
+            }
+        }
+
+        /// <summary>One element's line: its type, whether it is shown, its text, content, check, selection and items.</summary>
+        private static string DescribeElement(object value)
+        {
+            var element = value as UIElement;
+            if (element == null)
+            {
+                return null;
+            }
+
+            var parts = new List<string> { "(" + element.GetType().Name + ")" };
+            if (!element.IsShown)
+            {
+                parts.Add("hidden");
+            }
+
+            var type = element.GetType();
+            foreach (var name in new[] { "Text", "Content", "Header", "IsChecked", "IsOpen", "SelectedIndex" })
+            {
+                var property = type.GetProperty(name);
+                var shown = property != null ? property.GetValue(element) : null;
+                if (shown is string || shown is bool || shown is int)
+                {
+                    parts.Add(name + "=" + (shown is string ? Quote((string)shown) : Convert.ToString(shown, CultureInfo.InvariantCulture)));
+                }
+            }
+
+            if (element is PasswordBox)
+            {
+                parts.Add("Password=" + new string('*', ((PasswordBox)element).Password.Length));
+            }
+
+            var items = ItemsOf(element);
+            if (items != null)
+            {
+                parts.Add(items.Count + " items" + (items.Count > 0 ? ": " + string.Join(", ", items.Take(3).Select(i => Quote(TextOf(i)))) + (items.Count > 3 ? ", ..." : string.Empty) : string.Empty));
+            }
+
+            return parts.Count > 1 || element is Control ? string.Join(" ", parts) : null;
+        }
+
+        private static string Quote(string text)
+        {
+            text = text.Replace("\n", " ").Replace("\r", string.Empty);
+            return "\"" + (text.Length > 60 ? text.Substring(0, 57) + "..." : text) + "\"";
+        }
+
+        /// <summary>The texts an element shows, joined.</summary>
+        private static string TextOf(object item)
+        {
+            var element = item as UIElement;
+            if (element == null)
+            {
+                return Convert.ToString(item, CultureInfo.CurrentCulture);
+            }
+
+            var texts = new[] { element }.Concat(Descendants(element))
+                .Where(e => e.IsShown)
+                .Select(e => e is TextBlock ? ((TextBlock)e).Text : e is TextBox ? ((TextBox)e).Text : e is ContentControl && ((ContentControl)e).Content is string ? (string)((ContentControl)e).Content : null)
+                .Where(t => !string.IsNullOrEmpty(t));
+            return string.Join(" | ", texts);
+        }
+
+        /// <summary>The shown items of an items control (its item elements), or null when the element holds no items.</summary>
+        private static IList<UIElement> ItemsOf(UIElement element)
+        {
+            var property = element.GetType().GetProperty("ItemContainers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            return property != null ? ((IEnumerable)property.GetValue(element)).Cast<UIElement>().ToList() : null;
+        }
+
+        private static UIElement ItemAt(UIElement element, int index)
+        {
+            var items = ItemsOf(element);
+            return items != null && index >= 0 && index < items.Count ? items[index] : null;
+        }
+
+        private static IEnumerable<UIElement> Descendants(UIElement element)
+        {
+            foreach (var child in element.VisualChildren)
+            {
+                yield return child;
+                foreach (var grandChild in Descendants(child))
+                {
+                    yield return grandChild;
+                }
+            }
+        }
+
+        /// <summary>Runs an action on the named element on the UI thread (where the user's input arrives) and waits for the app to settle.</summary>
+        private string Act(string name, Action<UIElement> action)
+        {
+            var element = Dispatcher.UI.Invoke(() => Page != null ? Find(Page, name) : null);
+            if (element == null)
+            {
+                return "no element " + name + " on the page";
+            }
+
+            Post(() => action(element));
+            Settle();
+            return null;
+        }
+
+        /// <summary>The named element: in the page's name scope, else in its open popups or item templates.</summary>
+        private static UIElement Find(FrameworkElement page, string name)
+        {
+            var found = page.FindName(name) as UIElement;
+            if (found != null)
+            {
+                return found;
+            }
+
+            return Descendants(page).Concat(Popup.Open.SelectMany(p => new UIElement[] { p }.Concat(Descendants(p))))
+                .OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
+        }
+
+        /// <summary>Focus moves to the element if it is a control; the element that had it loses it.</summary>
+        private void MoveFocus(UIElement element)
+        {
+            if (element == focused)
+            {
+                return;
+            }
+
+            var left = focused;
+            focused = element is Control ? element : null;
+            if (left != null)
+            {
+                left.OnLostFocus(new RoutedEventArgs());
+            }
+
+            if (focused != null)
+            {
+                focused.OnGotFocus(new RoutedEventArgs());
+            }
+        }
+
+        private static void Post(Action action)
+        {
+            Dispatcher.UI.BeginInvoke(action);
+        }
+
+        /// <summary>A message box is shown (on the thread that shows it): it waits for ok or cancel.</summary>
+        private void OnMessageBox(object sender, MessageBoxEventArgs e)
+        {
+            box = e;
+            answered.Wait();
+        }
+
+        private void OnTask(object task, EventArgs e)
+        {
+            var properties = task.GetType().GetProperties().Select(p => p.Name + "=" + p.GetValue(task)).ToArray();
+            lock (tasks)
+            {
+                tasks.Add(task.GetType().Name + (properties.Length > 0 ? " " + string.Join(" ", properties) : string.Empty));
+            }
+        }
+
+        /// <summary>An exception the app left unhandled ends it, as on the phone.</summary>
+        private void OnUnhandled(Exception e)
+        {
+            Ended = e.GetType().Name + (e.GetType().Name == "QuitException" ? " (the app quit)" : ": " + e.Message);
+            if (e.GetType().Name != "QuitException")
+            {
+                Console.Error.WriteLine(e);
+            }
+        }
+
+        /// <summary>Counts the HTTP requests in flight, from the diagnostics of .NET's HTTP handler.</summary>
+        private static void ListenToRequests()
+        {
+            if (httpListening != null)
+            {
+                return;
+            }
+
+            httpListening = DiagnosticListener.AllListeners.Subscribe(new Observer<DiagnosticListener>(listener =>
+            {
+                if (listener.Name == "HttpHandlerDiagnosticListener")
+                {
+                    listener.Subscribe(new Observer<KeyValuePair<string, object>>(e =>
+                    {
+                        if (e.Key == "System.Net.Http.HttpRequestOut.Start")
+                        {
+                            Interlocked.Increment(ref requestsInFlight);
+                        }
+                        else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
+                        {
+                            Interlocked.Decrement(ref requestsInFlight);
+                        }
+                    }), (name, a, b) => true);
+                }
+            }));
+        }
+
+        private sealed class Observer<T> : IObserver<T>
+        {
+            private readonly Action<T> next;
+
+            public Observer(Action<T> next)
+            {
+                this.next = next;
+            }
+
+            public void OnNext(T value)
+            {
+                next(value);
+            }
+
+            public void OnError(Exception error)
+            {
+            }
+
+            public void OnCompleted()
+            {
+            }
+        }
+    }
+}
