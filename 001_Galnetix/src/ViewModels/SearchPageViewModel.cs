@@ -104,13 +104,20 @@ namespace Galnetix.ViewModels
 
         /// <summary>
         /// Runs after the list has taken the page. A short page is the last one; a failure leaves
-        /// load-more as it was, the error display offering the retry.
+        /// load-more as it was, the error display offering the retry. A word that finds nothing
+        /// is no failure: it gets the channel lists' notice instead of the ranking list's retry.
         /// </summary>
         private void SearchVideoCompletedHelper(object sender, VideoItemResultArgs e)
         {
             if (e != null && e.State != null && e.State.Success)
             {
                 LoadVideoCommandVisible = e.Results != null && e.Results.Length >= ViewModelLocator.MaxLoadNumber;
+                if (VideoList.Count == 0)
+                {
+                    ErrorHandler.Reset();
+                    ErrorHandler.HasError = true;
+                    ErrorHandler.ErrorTitle = "暂无相关结果";
+                }
             }
         }
 
