@@ -57,13 +57,14 @@ namespace Galnetix.Online
             Close();
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
             var socketEventArg = new SocketAsyncEventArgs { RemoteEndPoint = hostEntry1 };
-            socketEventArg.Completed += (s, e) =>
+            EventHandler<SocketAsyncEventArgs> completed;
+            socketEventArg.Completed += completed = (s, e) =>
             {
                 response = e.SocketError.ToString();
                 _clientDone.Set();
             };
             _clientDone.Reset();
-            _socket.ConnectAsync(socketEventArg);
+            if (!_socket.ConnectAsync(socketEventArg)) completed(_socket, socketEventArg);
             _clientDone.WaitOne(TIMEOUT_MILLISECONDS);
             return response;
         }
@@ -282,7 +283,8 @@ namespace Galnetix.Online
             if (_socket != null)
             {
                 var socketEventArg = new SocketAsyncEventArgs { RemoteEndPoint = _socket.RemoteEndPoint, UserToken = null };
-                socketEventArg.Completed += (s, e) =>
+                EventHandler<SocketAsyncEventArgs> completed;
+                socketEventArg.Completed += completed = (s, e) =>
                 {
                     response = e.SocketError.ToString();
                     _clientDone.Set();
@@ -292,7 +294,7 @@ namespace Galnetix.Online
                 socketEventArg.SetBuffer(buffer, 0, buffer.Length);
 
                 _clientDone.Reset();
-                _socket.SendAsync(socketEventArg);
+                if (!_socket.SendAsync(socketEventArg)) completed(_socket, socketEventArg);
                 _clientDone.WaitOne(SEND_LARGE_DATA_TIMEOUT_MILLISECONDS);
             }
             else
@@ -308,7 +310,8 @@ namespace Galnetix.Online
             if (_socket != null)
             {
                 var socketEventArg = new SocketAsyncEventArgs { RemoteEndPoint = _socket.RemoteEndPoint, UserToken = null };
-                socketEventArg.Completed += (s, e) =>
+                EventHandler<SocketAsyncEventArgs> completed;
+                socketEventArg.Completed += completed = (s, e) =>
                 {
                     response = e.SocketError.ToString();
                     _clientDone.Set();
@@ -317,7 +320,7 @@ namespace Galnetix.Online
                 socketEventArg.SetBuffer(data, 0, bytesLength);
 
                 _clientDone.Reset();
-                _socket.SendAsync(socketEventArg);
+                if (!_socket.SendAsync(socketEventArg)) completed(_socket, socketEventArg);
                 _clientDone.WaitOne(SEND_LARGE_DATA_TIMEOUT_MILLISECONDS);
             }
             else
@@ -339,8 +342,8 @@ namespace Galnetix.Online
             {
                 var socketEventArg = new SocketAsyncEventArgs { RemoteEndPoint = _socket.RemoteEndPoint };
                 socketEventArg.SetBuffer(new byte[MAX_RECEIVE_BUFFER_SIZE], 0, MAX_RECEIVE_BUFFER_SIZE);
-
-                socketEventArg.Completed += (s, e) =>
+                EventHandler<SocketAsyncEventArgs> completed;
+                socketEventArg.Completed += completed = (s, e) =>
                 {
                     if (e.SocketError == SocketError.Success)
                     {
@@ -354,7 +357,7 @@ namespace Galnetix.Online
                     _clientDone.Set();
                 };
                 _clientDone.Reset();
-                _socket.ReceiveAsync(socketEventArg);
+                if (!_socket.ReceiveAsync(socketEventArg)) completed(_socket, socketEventArg);
                 _clientDone.WaitOne(TIMEOUT_MILLISECONDS);
                 // The result is ignored. If exit was requested, the socket is now closed, and the
                 // next call reports "Socket is not initialized".
