@@ -13,7 +13,6 @@ namespace PhoneHost
     using System.Globalization;
     using System.IO.IsolatedStorage;
     using System.Linq;
-    using System.Net;
     using System.Text;
     using System.Threading;
     using System.Windows;
@@ -58,10 +57,7 @@ namespace PhoneHost
             // .NET's IsolatedStorageFile keeps the app's files under $XDG_DATA_HOME/IsolatedStorage:
             // pointing it at the phone's storage folder keeps files and settings together.
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", IsolatedStorageSettings.StorageRoot);
-            if (!string.IsNullOrEmpty(server ?? Environment.GetEnvironmentVariable("GALNETIX_SERVER")))
-            {
-                WebRequest.DefaultWebProxy = new WebProxy(new Uri(server ?? Environment.GetEnvironmentVariable("GALNETIX_SERVER")));
-            }
+            PhoneNetwork.UseServer(server);
 
             DeviceNetworkInformation.IsNetworkAvailable = !offline;
             ListenToRequests();
