@@ -4,18 +4,33 @@
 namespace System.Windows.Controls
 {
     using System.Collections.ObjectModel;
+    using System.Windows.Markup;
+    using System.Windows.Media;
 
     public class Control : FrameworkElement
     {
+        private bool isEnabled = true;
+
+        /// <summary>A disabled control takes no input (a disabled button does not click).</summary>
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set { isEnabled = value; }
+        }
+
+        public Brush Background { get; set; }
     }
 
+    [ContentProperty("Content")]
     public class ContentControl : Control
     {
         public object Content { get; set; }
     }
 
+    [ContentProperty("Content")]
     public class UserControl : Control
     {
+        public UIElement Content { get; set; }
     }
 
     /// <summary>The children of a panel, in order.</summary>
@@ -23,6 +38,7 @@ namespace System.Windows.Controls
     {
     }
 
+    [ContentProperty("Children")]
     public class Panel : FrameworkElement
     {
         private readonly UIElementCollection children = new UIElementCollection();
@@ -48,6 +64,13 @@ namespace System.Windows.Controls
 
     public class TextBlock : FrameworkElement
     {
+        private string text = string.Empty;
+
+        public string Text
+        {
+            get { return text; }
+            set { text = value ?? string.Empty; }
+        }
     }
 
     public class Image : FrameworkElement
@@ -66,6 +89,8 @@ namespace System.Windows.Controls
 
     public class TextBox : Control
     {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register("Text", typeof(string), typeof(TextBox), null);
+
         private string text = string.Empty;
 
         private int selectionStart;
@@ -128,7 +153,10 @@ namespace System.Windows.Controls
 
 namespace System.Windows.Controls.Primitives
 {
+    using System.Windows.Markup;
+
     /// <summary>Stand-in for Popup: content shown above the page while IsOpen.</summary>
+    [ContentProperty("Child")]
     public class Popup : FrameworkElement
     {
         public UIElement Child { get; set; }

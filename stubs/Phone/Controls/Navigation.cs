@@ -10,6 +10,9 @@ namespace System.Windows.Controls
     {
         public NavigationContext NavigationContext { get; internal set; }
 
+        /// <summary>The frame showing the page.</summary>
+        public NavigationService NavigationService { get; internal set; }
+
         protected virtual void OnNavigatedTo(NavigationEventArgs e)
         {
         }
@@ -100,6 +103,7 @@ namespace System.Windows.Controls
             Source = source;
             Content = page;
             page.NavigationContext = new NavigationContext(source);
+            page.NavigationService = new NavigationService(this);
             page.NavigatedTo(e);
             var navigated = Navigated;
             if (navigated != null)

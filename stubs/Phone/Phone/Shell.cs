@@ -6,6 +6,7 @@ namespace Microsoft.Phone.Shell
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Windows.Markup;
 
     public enum IdleDetectionMode
     {
@@ -73,23 +74,49 @@ namespace Microsoft.Phone.Shell
         IList Buttons { get; }
     }
 
+    [ContentProperty("Buttons")]
     public class ApplicationBar : IApplicationBar
     {
         private readonly ArrayList buttons = new ArrayList();
+
+        private readonly ArrayList menuItems = new ArrayList();
 
         public IList Buttons
         {
             get { return buttons; }
         }
+
+        public IList MenuItems
+        {
+            get { return menuItems; }
+        }
     }
 
     public class ApplicationBarIconButton
     {
+        private bool isEnabled = true;
+
+        public Uri IconUri { get; set; }
+
+        public string Text { get; set; }
+
+        /// <summary>A disabled button does not click.</summary>
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set { isEnabled = value; }
+        }
+
         public event EventHandler Click;
 
         /// <summary>Raises Click, as a tap on the button does.</summary>
         internal void OnClick()
         {
+            if (!isEnabled)
+            {
+                return;
+            }
+
             var handler = Click;
             if (handler != null)
             {

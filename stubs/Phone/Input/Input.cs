@@ -1,0 +1,26 @@
+// Stand-in for Silverlight's System.Windows.Input: the end of a touch manipulation (a drag or
+// flick) and key presses. ICommand is .NET's own.
+namespace System.Windows.Input
+{
+    public class ManipulationCompletedEventArgs : RoutedEventArgs
+    {
+    }
+
+    public enum Key
+    {
+        None = 0,
+        Enter = 3,
+    }
+
+    public delegate void KeyEventHandler(object sender, KeyEventArgs e);
+
+    public class KeyEventArgs : RoutedEventArgs
+    {
+        public KeyEventArgs(Key key)
+        {
+            Key = key;
+        }
+
+        public Key Key { get; private set; }
+    }
+}
