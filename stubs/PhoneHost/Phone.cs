@@ -18,6 +18,7 @@ namespace PhoneHost
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
+    using System.Windows.Input;
     using System.Windows.Threading;
     using Microsoft.Phone.Controls;
     using Microsoft.Phone.Net.NetworkInformation;
@@ -157,18 +158,20 @@ namespace PhoneHost
                 case "show":
                     return null;
                 case "tap":
-                    return Need(args, 1) ?? Tap(args[0]);
+                    return Need(args, 1) ?? Tap(string.Join(" ", args));
                 case "type":
                     return Need(args, 1) ?? Type(args[0], args.Length > 1 ? args[1] : string.Empty);
                 case "select":
                     return Need(args, 2) ?? (int.TryParse(args[1], out index) ? Select(args[0], index) : "select NAME INDEX");
                 case "item":
                     var rest = args.Length > 1 ? args[1].Split(' ') : new string[0];
-                    return Need(args, 2) ?? (int.TryParse(rest[0], out index) ? Item(args[0], index, rest.Length > 1 ? rest[1] : null) : "item NAME INDEX [CHILD]");
+                    return Need(args, 2) ?? (int.TryParse(rest[0], out index) ? Item(args[0], index, rest.Length > 1 ? string.Join(" ", rest.Skip(1)) : null) : "item NAME INDEX [CHILD]");
                 case "appbar":
                     return Need(args, 1) ?? (int.TryParse(args[0], out index) ? AppBar(index, false) : "appbar INDEX");
                 case "menu":
                     return Need(args, 1) ?? (int.TryParse(args[0], out index) ? AppBar(index, true) : "menu INDEX");
+                case "enter":
+                    return Need(args, 1) ?? Enter(string.Join(" ", args));
                 case "scroll":
                     return Need(args, 1) ?? Scroll(args[0]);
                 case "back":
@@ -186,7 +189,7 @@ namespace PhoneHost
                 case "cancel":
                     return Answer(MessageBoxResult.Cancel);
                 default:
-                    return "commands: show, tap NAME, type NAME TEXT, select NAME INDEX, item NAME INDEX [CHILD], appbar INDEX, menu INDEX, scroll NAME, back, deactivate, activate, tombstone, close, ok, cancel, quit";
+                    return "commands: show, tap NAME, type NAME TEXT, select NAME INDEX, item NAME INDEX [CHILD], enter NAME, appbar INDEX, menu INDEX, scroll NAME, back, deactivate, activate, tombstone, close, ok, cancel, quit";
             }
         }
 
@@ -234,13 +237,20 @@ namespace PhoneHost
         {
             return Act(name, element =>
             {
-                var property = element.GetType().GetProperty("SelectedIndex");
-                if (property == null)
+                var pivot = element as Pivot;
+                var selector = element as Selector;
+                if (pivot != null)
+                {
+                    pivot.SelectedIndex = index;
+                }
+                else if (selector != null)
+                {
+                    selector.SelectedIndex = index;
+                }
+                else
                 {
                     throw new InvalidOperationException(name + " has no selection");
                 }
-
-                property.SetValue(element, index);
             });
         }
 
@@ -249,20 +259,18 @@ namespace PhoneHost
         {
             return Act(name, element =>
             {
-                var item = ItemAt(element, index);
-                if (item == null)
+                var items = element as ItemsControl;
+                if (items == null || index < 0 || index >= items.ItemContainers.Count)
                 {
                     throw new InvalidOperationException(name + " has no item " + index);
                 }
 
-                var target = item;
-                if (child != null)
+                var item = items.ItemContainers[index];
+                var target = child != null ? Find(item, child)
+                    : Descendants(item).FirstOrDefault(e => e is ButtonBase && e.IsShown) ?? item;
+                if (target == null)
                 {
-                    target = Descendants(item).OfType<FrameworkElement>().FirstOrDefault(e => e.Name == child);
-                    if (target == null)
-                    {
-                        throw new InvalidOperationException("item " + index + " of " + name + " has no " + child);
-                    }
+                    throw new InvalidOperationException("item " + index + " of " + name + " has no " + child);
                 }
 
                 MoveFocus(target);
@@ -270,25 +278,39 @@ namespace PhoneHost
             });
         }
 
+        /// <summary>Presses Enter in the named element (a text box sends a search, for one).</summary>
+        public string Enter(string name)
+        {
+            return Act(name, element => element.OnKeyDown(new KeyEventArgs(Key.Enter)));
+        }
+
         /// <summary>Taps the application bar's button (or menu item) at the index.</summary>
         public string AppBar(int index, bool menu)
         {
-            var bar = Page != null ? Page.ApplicationBar : null;
-            var items = bar == null || !bar.IsVisible ? null : menu ? bar.MenuItems : bar.Buttons;
+            var bar = Page != null ? Page.ApplicationBar as ApplicationBar : null;
+            var items = bar == null ? null : menu ? bar.MenuItems : bar.Buttons;
             if (items == null || index < 0 || index >= items.Count)
             {
                 return "no application bar " + (menu ? "menu item " : "button ") + index;
             }
 
-            var item = (ApplicationBarMenuItem)items[index];
-            if (!item.IsEnabled)
+            var button = items[index] as ApplicationBarIconButton;
+            var item = items[index] as ApplicationBarMenuItem;
+            if (button != null && !button.IsEnabled)
             {
-                return "'" + item.Text + "' is disabled";
+                return "'" + button.Text + "' is disabled";
             }
 
-            Post(item.OnClick);
+            Post(button != null ? (Action)button.OnClick : item.OnClick);
             Settle();
             return null;
+        }
+
+        private static string Label(object entry, int index)
+        {
+            var button = entry as ApplicationBarIconButton;
+            var item = entry as ApplicationBarMenuItem;
+            return "[" + index + "] " + (button != null ? button.Text + (button.IsEnabled ? string.Empty : " (disabled)") : item != null ? item.Text : string.Empty);
         }
 
         /// <summary>Drags the named list (or scroll viewer) to its end: ManipulationCompleted from its scroll viewer.</summary>
@@ -296,7 +318,7 @@ namespace PhoneHost
         {
             return Act(name, element =>
             {
-                var viewer = new[] { element }.Concat(Descendants(element)).FirstOrDefault(e => e.GetType().Name == "ScrollViewer");
+                var viewer = new[] { element }.Concat(Descendants(element)).OfType<ScrollViewer>().FirstOrDefault();
                 (viewer ?? element).PerformManipulation();
             });
         }
@@ -492,12 +514,12 @@ namespace PhoneHost
             }
 
             text.AppendLine("page: " + page.GetType().Name + "   " + App.RootFrame.Source + (App.RootFrame.CanGoBack ? "   (back: " + App.RootFrame.BackStack.Count + ")" : string.Empty));
-            foreach (var pair in page.NameScope)
+            foreach (var entry in Walk(page))
             {
-                var line = DescribeElement(pair.Value);
+                var line = entry.OnScreen ? DescribeElement(entry) : entry.Hidden && entry.Named ? entry.Label + " (" + entry.Element.GetType().Name + ") hidden" : null;
                 if (line != null)
                 {
-                    text.AppendLine("  " + pair.Key + " " + line);
+                    text.AppendLine("  " + line);
                 }
             }
 
@@ -506,52 +528,59 @@ namespace PhoneHost
                 text.AppendLine("  popup: " + Quote(TextOf(popup)));
             }
 
-            var bar = page.ApplicationBar;
-            if (bar != null && bar.IsVisible)
+            var bar = page.ApplicationBar as ApplicationBar;
+            if (bar != null)
             {
-                text.AppendLine("  app bar: " + string.Join("  ", bar.Buttons.Cast<ApplicationBarMenuItem>().Select((b, i) => "[" + i + "] " + b.Text + (b.IsEnabled ? string.Empty : " (disabled)")))
-                    + (bar.MenuItems.Count > 0 ? "   menu: " + string.Join("  ", bar.MenuItems.Cast<ApplicationBarMenuItem>().Select((b, i) => "[" + i + "] " + b.Text + (b.IsEnabled ? string.Empty : " (disabled)"))) : string.Empty));
+                text.AppendLine("  app bar: " + string.Join("  ", bar.Buttons.Cast<object>().Select(Label))
+                    + (bar.MenuItems.Count > 0 ? "   menu: " + string.Join("  ", bar.MenuItems.Cast<object>().Select(Label)) : string.Empty));
             }
         }
 
-        /// <summary>One element's line: its type, whether it is shown, its text, content, check, selection and items.</summary>
-        private static string DescribeElement(object value)
+        /// <summary>An element's line on the screen, or null when it shows nothing of its own.</summary>
+        private static string DescribeElement(Entry entry)
         {
-            var element = value as UIElement;
-            if (element == null)
+            var element = entry.Element;
+            var kind = entry.Label + " (" + element.GetType().Name + ")";
+            var pivot = element as Pivot;
+            var items = element as ItemsControl;
+            var button = element as ButtonBase;
+            var toggle = element as ToggleButton;
+            var textBlock = element as TextBlock;
+            if (pivot != null)
             {
-                return null;
+                return kind + (pivot.Title is string ? " " + Quote((string)pivot.Title) : string.Empty) + " SelectedIndex=" + pivot.SelectedIndex + ": "
+                    + string.Join("  ", pivot.ItemContainers.Select((item, i) => "[" + i + "] " + Quote(Convert.ToString((item as PivotItem)?.Header, CultureInfo.CurrentCulture) ?? string.Empty)));
             }
 
-            var parts = new List<string> { "(" + element.GetType().Name + ")" };
-            if (!element.IsShown)
+            if (items != null)
             {
-                parts.Add("hidden");
+                var shown = items.ItemContainers;
+                var selector = items as Selector;
+                return kind + (selector != null && selector.SelectedIndex >= 0 ? " SelectedIndex=" + selector.SelectedIndex : string.Empty) + " " + shown.Count + " items"
+                    + (shown.Count > 0 ? ": " + string.Join(", ", shown.Take(3).Select(i => Quote(TextOf(i)))) + (shown.Count > 3 ? ", ..." : string.Empty) : string.Empty);
             }
 
-            var type = element.GetType();
-            foreach (var name in new[] { "Text", "Content", "Header", "IsChecked", "IsOpen", "SelectedIndex" })
+            if (button != null)
             {
-                var property = type.GetProperty(name);
-                var shown = property != null ? property.GetValue(element) : null;
-                if (shown is string || shown is bool || shown is int)
-                {
-                    parts.Add(name + "=" + (shown is string ? Quote((string)shown) : Convert.ToString(shown, CultureInfo.InvariantCulture)));
-                }
+                return kind + " " + Quote(TextOf(button)) + (toggle != null ? " IsChecked=" + toggle.IsChecked : string.Empty) + (button.IsEnabled ? string.Empty : " (disabled)");
+            }
+
+            if (element is TextBox)
+            {
+                return kind + " Text=" + Quote(((TextBox)element).Text);
             }
 
             if (element is PasswordBox)
             {
-                parts.Add("Password=" + new string('*', ((PasswordBox)element).Password.Length));
+                return kind + " Password=" + new string('*', ((PasswordBox)element).Password.Length);
             }
 
-            var items = ItemsOf(element);
-            if (items != null)
+            if (textBlock != null)
             {
-                parts.Add(items.Count + " items" + (items.Count > 0 ? ": " + string.Join(", ", items.Take(3).Select(i => Quote(TextOf(i)))) + (items.Count > 3 ? ", ..." : string.Empty) : string.Empty));
+                return textBlock.Text.Length == 0 ? (entry.Named ? kind + " \"\"" : null) : (entry.Named ? kind + " " : string.Empty) + Quote(textBlock.Text);
             }
 
-            return parts.Count > 1 || element is Control ? string.Join(" ", parts) : null;
+            return null;
         }
 
         private static string Quote(string text)
@@ -576,19 +605,6 @@ namespace PhoneHost
             return string.Join(" | ", texts);
         }
 
-        /// <summary>The shown items of an items control (its item elements), or null when the element holds no items.</summary>
-        private static IList<UIElement> ItemsOf(UIElement element)
-        {
-            var property = element.GetType().GetProperty("ItemContainers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            return property != null ? ((IEnumerable)property.GetValue(element)).Cast<UIElement>().ToList() : null;
-        }
-
-        private static UIElement ItemAt(UIElement element, int index)
-        {
-            var items = ItemsOf(element);
-            return items != null && index >= 0 && index < items.Count ? items[index] : null;
-        }
-
         private static IEnumerable<UIElement> Descendants(UIElement element)
         {
             foreach (var child in element.VisualChildren)
@@ -601,13 +617,52 @@ namespace PhoneHost
             }
         }
 
+        /// <summary>
+        /// The elements under the root in document order, each with the name the commands take: its
+        /// x:Name, else its type and number among the elements of that type ("Button#3"). The walk
+        /// stays out of the items of item controls (the item command reaches them), except a pivot's
+        /// tabs, of which only the selected one is on the screen.
+        /// </summary>
+        private static List<Entry> Walk(UIElement root)
+        {
+            var entries = new List<Entry>();
+            var counts = new Dictionary<string, int>();
+            Walk(root, true, entries, counts);
+            return entries;
+        }
+
+        private static void Walk(UIElement parent, bool onScreen, List<Entry> entries, Dictionary<string, int> counts)
+        {
+            var pivot = parent as Pivot;
+            var children = parent is ItemsControl ? (pivot != null ? pivot.ItemContainers : new List<UIElement>()) : parent.VisualChildren;
+            int index = 0;
+            foreach (var child in children)
+            {
+                var shown = onScreen && child.Visibility == Visibility.Visible && (pivot == null || index++ == pivot.SelectedIndex);
+                var type = child.GetType().Name;
+                int count;
+                counts.TryGetValue(type, out count);
+                counts[type] = ++count;
+                var name = (child as FrameworkElement)?.Name;
+                entries.Add(new Entry
+                {
+                    Element = child,
+                    Label = string.IsNullOrEmpty(name) ? type + "#" + count : name,
+                    Named = !string.IsNullOrEmpty(name),
+                    OnScreen = shown,
+                    Hidden = onScreen && child.Visibility != Visibility.Visible,
+                });
+                Walk(child, shown, entries, counts);
+            }
+        }
+
         /// <summary>Runs an action on the named element on the UI thread (where the user's input arrives) and waits for the app to settle.</summary>
         private string Act(string name, Action<UIElement> action)
         {
-            var element = Dispatcher.UI.Invoke(() => Page != null ? Find(Page, name) : null);
+            var element = Dispatcher.UI.Invoke(() => Page == null ? null : Find(Page, name) ?? Popup.Open.Select(p => Find(p, name)).FirstOrDefault(e => e != null));
             if (element == null)
             {
-                return "no element " + name + " on the page";
+                return "nothing named " + name + " on the screen";
             }
 
             Post(() => action(element));
@@ -615,17 +670,29 @@ namespace PhoneHost
             return null;
         }
 
-        /// <summary>The named element: in the page's name scope, else in its open popups or item templates.</summary>
-        private static UIElement Find(FrameworkElement page, string name)
+        /// <summary>
+        /// The element on the screen that a command names: by x:Name or "Type#n" label (see Walk),
+        /// else the button whose content is the text.
+        /// </summary>
+        private static UIElement Find(UIElement root, string name)
         {
-            var found = page.FindName(name) as UIElement;
-            if (found != null)
-            {
-                return found;
-            }
+            var entries = Walk(root).Where(e => e.OnScreen).ToList();
+            var found = entries.FirstOrDefault(e => e.Label == name)
+                ?? entries.FirstOrDefault(e => e.Element is ButtonBase && TextOf(e.Element) == name);
+            return found != null ? found.Element : null;
+        }
 
-            return Descendants(page).Concat(Popup.Open.SelectMany(p => new UIElement[] { p }.Concat(Descendants(p))))
-                .OfType<FrameworkElement>().FirstOrDefault(e => e.Name == name);
+        private sealed class Entry
+        {
+            public UIElement Element;
+
+            public string Label;
+
+            public bool Named;
+
+            public bool OnScreen;
+
+            public bool Hidden;
         }
 
         /// <summary>Focus moves to the element if it is a control; the element that had it loses it.</summary>

@@ -22,18 +22,6 @@ namespace System.Windows.Markup
     using System.Xml;
     using System.Xml.Linq;
 
-    /// <summary>Names the property that an element's XAML children go to.</summary>
-    [AttributeUsage(AttributeTargets.Class, Inherited = true)]
-    public sealed class ContentPropertyAttribute : Attribute
-    {
-        public ContentPropertyAttribute(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-    }
-
     /// <summary>XAML that cannot be built.</summary>
     public class XamlParseException : Exception
     {

@@ -119,10 +119,6 @@ namespace Microsoft.Phone.Shell
     public interface IApplicationBar
     {
         IList Buttons { get; }
-
-        IList MenuItems { get; }
-
-        bool IsVisible { get; set; }
     }
 
     [ContentProperty("Buttons")]
@@ -131,12 +127,6 @@ namespace Microsoft.Phone.Shell
         private readonly ArrayList buttons = new ArrayList();
 
         private readonly ArrayList menuItems = new ArrayList();
-
-        public ApplicationBar()
-        {
-            IsVisible = true;
-            IsMenuEnabled = true;
-        }
 
         public IList Buttons
         {
@@ -147,40 +137,39 @@ namespace Microsoft.Phone.Shell
         {
             get { return menuItems; }
         }
-
-        public bool IsVisible { get; set; }
-
-        public bool IsMenuEnabled { get; set; }
     }
 
-    /// <summary>An entry of the application bar's menu.</summary>
-    public class ApplicationBarMenuItem
+    public class ApplicationBarIconButton
     {
-        public ApplicationBarMenuItem()
-        {
-            IsEnabled = true;
-        }
+        private bool isEnabled = true;
+
+        public Uri IconUri { get; set; }
 
         public string Text { get; set; }
 
-        public bool IsEnabled { get; set; }
+        /// <summary>A disabled button does not click.</summary>
+        public bool IsEnabled
+        {
+            get { return isEnabled; }
+            set { isEnabled = value; }
+        }
 
         public event EventHandler Click;
 
-        /// <summary>Raises Click, as a tap on the item does.</summary>
+        /// <summary>Raises Click, as a tap on the button does.</summary>
         internal void OnClick()
         {
+            if (!isEnabled)
+            {
+                return;
+            }
+
             var handler = Click;
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);
             }
         }
-    }
-
-    public class ApplicationBarIconButton : ApplicationBarMenuItem
-    {
-        public Uri IconUri { get; set; }
     }
 
     public abstract class ShellTileData

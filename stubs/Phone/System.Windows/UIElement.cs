@@ -1,5 +1,5 @@
 // Stand-in for Silverlight's System.Windows.UIElement and FrameworkElement: visibility, focus,
-// tap and manipulation events (routed: they bubble to the parents), the element tree (parent,
+// key, tap and manipulation events (routed: they bubble to the parents), the element tree (parent,
 // visual children, Loaded/Unloaded), the data context that children inherit, resources, the
 // name scope that XAML loading fills, and the bindings set on an element. No layout: sizes stay 0.
 namespace System.Windows
@@ -39,6 +39,8 @@ namespace System.Windows
 
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
 
+        public event KeyEventHandler KeyDown;
+
         /// <summary>The elements this one shows directly (what VisualTreeHelper walks).</summary>
         internal virtual IEnumerable<UIElement> VisualChildren
         {
@@ -59,6 +61,16 @@ namespace System.Windows
         internal void OnLostFocus(RoutedEventArgs e)
         {
             var handler = LostFocus;
+            if (handler != null)
+            {
+                handler(this, e);
+            }
+        }
+
+        /// <summary>Raises KeyDown (the host calls it for a key the user presses in the element).</summary>
+        internal void OnKeyDown(KeyEventArgs e)
+        {
+            var handler = KeyDown;
             if (handler != null)
             {
                 handler(this, e);
@@ -192,6 +204,9 @@ namespace System.Windows
         public event RoutedEventHandler Loaded;
 
         public event RoutedEventHandler Unloaded;
+
+        /// <summary>Without layout, sizes never change and this is not raised.</summary>
+        public event SizeChangedEventHandler SizeChanged;
 
         internal bool IsLoaded
         {
@@ -347,20 +362,5 @@ namespace System.Windows
                 }
             }
         }
-    }
-}
-
-namespace System.Windows.Input
-{
-    /// <summary>The arguments of a tap.</summary>
-    public class GestureEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
-
-    /// <summary>The arguments of the end of a drag; no layout, so no offsets.</summary>
-    public class ManipulationCompletedEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
     }
 }

@@ -3,7 +3,6 @@
 // The UI thread carries a SynchronizationContext that posts to the same queue, so completions of
 // BackgroundWorker and async code come back to it. An exception that escapes queued work goes to the
 // application's UnhandledException; unhandled there, it ends the application (the host is told).
-// DispatcherTimer ticks on the same queue.
 namespace System.Windows.Threading
 {
     using System.Collections.Concurrent;
@@ -171,46 +170,6 @@ namespace System.Windows.Threading
             public override SynchronizationContext CreateCopy()
             {
                 return this;
-            }
-        }
-    }
-
-    /// <summary>Raises Tick on the UI thread every Interval while started.</summary>
-    public class DispatcherTimer
-    {
-        private Timer timer;
-
-        public TimeSpan Interval { get; set; }
-
-        public bool IsEnabled
-        {
-            get { return timer != null; }
-        }
-
-        public event EventHandler Tick;
-
-        public void Start()
-        {
-            Stop();
-            var interval = Interval > TimeSpan.Zero ? Interval : TimeSpan.FromMilliseconds(1);
-            Timer started = null;
-            started = new Timer(_ => Dispatcher.UI.BeginInvoke(() =>
-            {
-                var handler = Tick;
-                if (timer == started && handler != null)
-                {
-                    handler(this, EventArgs.Empty);
-                }
-            }), null, interval, interval);
-            timer = started;
-        }
-
-        public void Stop()
-        {
-            if (timer != null)
-            {
-                timer.Dispose();
-                timer = null;
             }
         }
     }
