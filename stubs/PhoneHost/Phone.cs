@@ -326,7 +326,6 @@ namespace PhoneHost
         /// <summary>Presses the Back key: the page may cancel it; else the frame goes back, or the app closes on its first page.</summary>
         public string Back()
         {
-            bool close = false;
             Post(() =>
             {
                 MoveFocus(null);
@@ -339,12 +338,12 @@ namespace PhoneHost
                     }
                     else
                     {
-                        close = true;
+                        Closing();
                     }
                 }
             });
             Settle();
-            return close ? Close() : null;
+            return null;
         }
 
         /// <summary>The user leaves the app (Start key): its page is navigated from, Deactivated, its settings saved.</summary>
@@ -426,14 +425,16 @@ namespace PhoneHost
         /// <summary>The app closes: Closing, its settings saved.</summary>
         public string Close()
         {
-            Post(() =>
-            {
-                PhoneApplicationService.Current.OnClosing();
-                IsolatedStorageSettings.ApplicationSettings.Save();
-            });
+            Post(Closing);
             Settle();
-            Ended = Ended ?? "closed";
             return null;
+        }
+
+        private void Closing()
+        {
+            PhoneApplicationService.Current.OnClosing();
+            IsolatedStorageSettings.ApplicationSettings.Save();
+            Ended = Ended ?? "closed";
         }
 
         /// <summary>Answers the message box on the screen.</summary>
@@ -523,7 +524,7 @@ namespace PhoneHost
                 }
             }
 
-            foreach (var popup in Popup.Open)
+            foreach (var popup in Popup.Open.Where(p => p.Parent == null))
             {
                 text.AppendLine("  popup: " + Quote(TextOf(popup)));
             }
@@ -531,8 +532,18 @@ namespace PhoneHost
             var bar = page.ApplicationBar as ApplicationBar;
             if (bar != null)
             {
-                text.AppendLine("  app bar: " + string.Join("  ", bar.Buttons.Cast<object>().Select(Label))
-                    + (bar.MenuItems.Count > 0 ? "   menu: " + string.Join("  ", bar.MenuItems.Cast<object>().Select(Label)) : string.Empty));
+                var parts = new List<string>();
+                if (bar.Buttons.Count > 0)
+                {
+                    parts.Add(string.Join("  ", bar.Buttons.Cast<object>().Select(Label)));
+                }
+
+                if (bar.MenuItems.Count > 0)
+                {
+                    parts.Add("menu: " + string.Join("  ", bar.MenuItems.Cast<object>().Select(Label)));
+                }
+
+                text.AppendLine("  app bar: " + string.Join("   ", parts));
             }
         }
 
@@ -634,6 +645,8 @@ namespace PhoneHost
         private static void Walk(UIElement parent, bool onScreen, List<Entry> entries, Dictionary<string, int> counts)
         {
             var pivot = parent as Pivot;
+            var popup = parent as Popup;
+            onScreen = onScreen && (popup == null || popup.IsOpen);
             var children = parent is ItemsControl ? (pivot != null ? pivot.ItemContainers : new List<UIElement>()) : parent.VisualChildren;
             int index = 0;
             foreach (var child in children)

@@ -1,6 +1,6 @@
 // Stand-in for Silverlight's System.Windows.Data.Binding, BindingMode and BindingExpression, and
-// System.Windows.PropertyPath: a binding reads a dotted path from its source (Source, ElementName
-// or the target's data context), follows INotifyPropertyChanged and element changes along the
+// System.Windows.PropertyPath: a binding reads a dotted path from its source (Source or the
+// target's data context), follows INotifyPropertyChanged and element changes along the
 // path, converts with its converter and sets the target property; TwoWay bindings write the
 // target's value back (text boxes when they lose focus, other properties when they change, and
 // on UpdateSource()).
@@ -20,9 +20,7 @@ namespace System.Windows
 
 namespace System.Windows.Data
 {
-    using System.Collections;
     using System.Collections.Generic;
-    using System.Collections.Specialized;
     using System.ComponentModel;
     using System.Globalization;
     using System.Linq;
@@ -56,17 +54,9 @@ namespace System.Windows.Data
 
         public object Source { get; set; }
 
-        public string ElementName { get; set; }
-
         public IValueConverter Converter { get; set; }
 
         public object ConverterParameter { get; set; }
-
-        public string StringFormat { get; set; }
-
-        public object FallbackValue { get; set; }
-
-        public object TargetNullValue { get; set; }
     }
 
     /// <summary>A binding at work on one property of one target.</summary>
@@ -78,8 +68,6 @@ namespace System.Windows.Data
 
         private readonly Binding binding;
 
-        private readonly IDictionary<string, object> names;
-
         private readonly List<Action> listening = new List<Action>();
 
         private readonly PropertyInfo property;
@@ -90,11 +78,10 @@ namespace System.Windows.Data
 
         private bool settingTarget;
 
-        internal BindingExpression(DependencyObject target, string propertyName, Binding binding, IDictionary<string, object> names)
+        internal BindingExpression(DependencyObject target, string propertyName, Binding binding)
         {
             this.target = target;
             this.binding = binding;
-            this.names = names;
             PropertyName = propertyName;
             property = target.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
             if (binding.Mode == BindingMode.TwoWay)
@@ -126,7 +113,7 @@ namespace System.Windows.Data
         }
 
         /// <summary>Sets the binding on the target and reads it the first time.</summary>
-        internal static BindingExpression Set(DependencyObject target, string propertyName, Binding binding, IDictionary<string, object> names)
+        internal static BindingExpression Set(DependencyObject target, string propertyName, Binding binding)
         {
             var old = target.BindingOf(propertyName);
             if (old != null)
@@ -135,7 +122,7 @@ namespace System.Windows.Data
                 target.Bindings.Remove(old);
             }
 
-            var expression = new BindingExpression(target, propertyName, binding, names);
+            var expression = new BindingExpression(target, propertyName, binding);
             target.Bindings.Add(expression);
             expression.Refresh();
             return expression;
@@ -171,34 +158,17 @@ namespace System.Windows.Data
             var value = Read();
             if (value == Unset)
             {
-                value = binding.FallbackValue;
+                value = null;
             }
-            else
+            else if (binding.Converter != null)
             {
-                if (value == null && binding.TargetNullValue != null)
-                {
-                    value = binding.TargetNullValue;
-                }
-
-                if (binding.Converter != null)
-                {
-                    value = binding.Converter.Convert(value, property != null ? property.PropertyType : typeof(object), binding.ConverterParameter, CultureInfo.CurrentCulture);
-                }
-
-                if (binding.StringFormat != null)
-                {
-                    value = string.Format(CultureInfo.CurrentCulture, binding.StringFormat.Contains("{") ? binding.StringFormat : "{0:" + binding.StringFormat + "}", value);
-                }
+                value = binding.Converter.Convert(value, property != null ? property.PropertyType : typeof(object), binding.ConverterParameter, CultureInfo.CurrentCulture);
             }
 
             settingTarget = true;
             try
             {
-                if (property == null)
-                {
-                    target.AttachedValues[PropertyName] = value;
-                }
-                else if (property.CanWrite)
+                if (property != null && property.CanWrite)
                 {
                     property.SetValue(target, XamlValues.ConvertTo(value, property.PropertyType), null);
                 }
@@ -245,78 +215,38 @@ namespace System.Windows.Data
                 }
 
                 var step = steps[i].Trim();
-                string index = null;
-                var bracket = step.IndexOf('[');
-                if (bracket >= 0)
+                Listen(current, step);
+                if (i == steps.Length - 1)
                 {
-                    index = step.Substring(bracket + 1).TrimEnd(']');
-                    step = step.Substring(0, bracket);
+                    leaf = current;
+                    leafMember = step;
                 }
 
-                if (step.Length > 0)
+                var member = current.GetType().GetProperty(step, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+                if (member == null)
                 {
-                    Listen(current, step);
-                    if (i == steps.Length - 1 && index == null)
-                    {
-                        leaf = current;
-                        leafMember = step;
-                    }
-
-                    var member = current.GetType().GetProperty(step, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
-                    if (member == null)
-                    {
-                        return Unset;
-                    }
-
-                    try
-                    {
-                        current = member.GetValue(member.GetGetMethod().IsStatic ? null : current, null);
-                    }
-                    catch (TargetInvocationException)
-                    {
-                        return Unset;
-                    }
+                    return Unset;
                 }
 
-                if (index != null && current != null)
+                try
                 {
-                    Listen(current, "Item[]");
-                    var list = current as IList;
-                    int position;
-                    if (list != null && int.TryParse(index, out position))
-                    {
-                        current = position >= 0 && position < list.Count ? list[position] : null;
-                    }
-                    else
-                    {
-                        var indexer = current.GetType().GetProperty("Item", new[] { typeof(string) });
-                        current = indexer != null ? indexer.GetValue(current, new object[] { index }) : null;
-                    }
+                    current = member.GetValue(member.GetGetMethod().IsStatic ? null : current, null);
+                }
+                catch (TargetInvocationException)
+                {
+                    return Unset;
                 }
             }
 
             return current;
         }
 
-        /// <summary>Where the path starts: Source, the named element, or the data context.</summary>
+        /// <summary>Where the path starts: Source, or the data context (a bound DataContext reads the parent's).</summary>
         private object Source()
         {
             if (binding.Source != null)
             {
                 return binding.Source;
-            }
-
-            if (!string.IsNullOrEmpty(binding.ElementName))
-            {
-                object element;
-                if (names != null && names.TryGetValue(binding.ElementName, out element))
-                {
-                    return element;
-                }
-
-                var self = target as FrameworkElement ?? target.Mentor;
-                element = self != null ? self.FindName(binding.ElementName) : null;
-                return element ?? Unset;
             }
 
             var context = target as FrameworkElement;
@@ -352,14 +282,6 @@ namespace System.Windows.Data
                 };
                 notifying.PropertyChanged += handler;
                 listening.Add(() => notifying.PropertyChanged -= handler);
-            }
-
-            var collection = source as INotifyCollectionChanged;
-            if (collection != null && member == "Item[]")
-            {
-                NotifyCollectionChangedEventHandler handler = (s, e) => Refresh();
-                collection.CollectionChanged += handler;
-                listening.Add(() => collection.CollectionChanged -= handler);
             }
 
             var element = source as DependencyObject;

@@ -3,8 +3,8 @@
 // xmlns (the presentation namespace stands for the System.Windows namespaces; clr-namespace:X;assembly=Y
 // for X in any loaded assembly); attributes and property elements are set by reflection with plain
 // string conversion; children go to the content property; x:Name goes into the root's name scope;
-// events are hooked to the root's methods by name; x:Key resources, {StaticResource}, {Binding},
-// {x:Null}; Interaction.Triggers; DataTemplate content is kept as XAML and built per use. Attached
+// events are hooked to the root's methods by name; x:Key resources, {StaticResource}, {Binding};
+// Interaction.Triggers; DataTemplate content is kept as XAML and built per use. Attached
 // properties that no owner type takes, and properties the stand-in's types lack (layout and
 // styling), are kept plainly on the element or skipped.
 namespace System.Windows.Markup
@@ -18,7 +18,6 @@ namespace System.Windows.Markup
     using System.Windows.Data;
     using System.Windows.Interactivity;
     using System.Windows.Media;
-    using System.Windows.Media.Imaging;
     using System.Xml;
     using System.Xml.Linq;
 
@@ -90,11 +89,6 @@ namespace System.Windows.Markup
                 return Enum.Parse(type, text.Replace('|', ','), true);
             }
 
-            if (type == typeof(double) || type == typeof(float))
-            {
-                return text == "Auto" ? double.NaN : Convert.ChangeType(double.Parse(text, CultureInfo.InvariantCulture), type);
-            }
-
             if (type == typeof(bool))
             {
                 return bool.Parse(text);
@@ -110,24 +104,9 @@ namespace System.Windows.Markup
                 return new Uri(text, UriKind.RelativeOrAbsolute);
             }
 
-            if (type == typeof(TimeSpan))
-            {
-                return TimeSpan.Parse(text, CultureInfo.InvariantCulture);
-            }
-
-            if (type == typeof(Color))
-            {
-                return ParseColor(text);
-            }
-
             if (type.IsAssignableFrom(typeof(SolidColorBrush)))
             {
                 return new SolidColorBrush(ParseColor(text));
-            }
-
-            if (type.IsAssignableFrom(typeof(BitmapImage)))
-            {
-                return new BitmapImage(new Uri(text, UriKind.RelativeOrAbsolute));
             }
 
             var constructor = type.GetConstructor(new[] { typeof(string) });
@@ -176,8 +155,6 @@ namespace System.Windows.Markup
         };
 
         private static readonly Dictionary<string, Type> TypeCache = new Dictionary<string, Type>();
-
-        private static readonly object NotSet = new object();
 
         private readonly object eventTarget;
 
@@ -525,11 +502,7 @@ namespace System.Windows.Markup
                 return;
             }
 
-            var value = Evaluate(attribute.Value, property.PropertyType, attribute);
-            if (value != NotSet)
-            {
-                Assign(instance, property, value, attribute);
-            }
+            Assign(instance, property, Evaluate(attribute.Value, property.PropertyType, attribute), attribute);
         }
 
         private void Hook(object instance, EventInfo evt, string handler, XObject at)
@@ -687,7 +660,7 @@ namespace System.Windows.Markup
                     throw Error(at, "A binding needs a DependencyObject: " + instance.GetType().Name + "." + property.Name);
                 }
 
-                BindingExpression.Set(target, property.Name, binding, names);
+                BindingExpression.Set(target, property.Name, binding);
                 return;
             }
 
@@ -760,8 +733,6 @@ namespace System.Windows.Markup
             {
                 case "StaticResource":
                     return Lookup(arguments[0], at);
-                case "Null":
-                    return null;
                 case "Binding":
                     var binding = new Binding();
                     foreach (var argument in arguments)
@@ -777,8 +748,6 @@ namespace System.Windows.Markup
                     }
 
                     return binding;
-                case "TemplateBinding":
-                    return NotSet;
                 default:
                     throw Error(at, "Unknown markup extension " + text);
             }

@@ -196,11 +196,6 @@ namespace System.Windows
             get { return 0; }
         }
 
-        public double ActualWidth
-        {
-            get { return 0; }
-        }
-
         public event RoutedEventHandler Loaded;
 
         public event RoutedEventHandler Unloaded;
