@@ -201,7 +201,7 @@ namespace PhoneHost
         /// <summary>Taps the named element: it gets the focus if it takes it, Tap bubbles up, a button clicks.</summary>
         public string Tap(string name)
         {
-            return Act(name, element =>
+            return Act(name, element => () =>
             {
                 MoveFocus(element);
                 element.PerformTap();
@@ -213,22 +213,26 @@ namespace PhoneHost
         {
             return Act(name, element =>
             {
-                MoveFocus(element);
                 var textBox = element as TextBox;
                 var passwordBox = element as PasswordBox;
-                if (textBox != null)
-                {
-                    textBox.Text = text;
-                    textBox.SelectionStart = textBox.Text.Length;
-                }
-                else if (passwordBox != null)
-                {
-                    passwordBox.Password = text;
-                }
-                else
+                if (textBox == null && passwordBox == null)
                 {
                     throw new InvalidOperationException(name + " takes no text");
                 }
+
+                return () =>
+                {
+                    MoveFocus(element);
+                    if (textBox != null)
+                    {
+                        textBox.Text = text;
+                        textBox.SelectionStart = textBox.Text.Length;
+                    }
+                    else
+                    {
+                        passwordBox.Password = text;
+                    }
+                };
             });
         }
 
@@ -239,18 +243,27 @@ namespace PhoneHost
             {
                 var pivot = element as Pivot;
                 var selector = element as Selector;
-                if (pivot != null)
-                {
-                    pivot.SelectedIndex = index;
-                }
-                else if (selector != null)
-                {
-                    selector.SelectedIndex = index;
-                }
-                else
+                if (pivot == null && selector == null)
                 {
                     throw new InvalidOperationException(name + " has no selection");
                 }
+
+                if (index < 0 || index >= ((ItemsControl)element).ItemContainers.Count)
+                {
+                    throw new InvalidOperationException(name + " has no item " + index);
+                }
+
+                return () =>
+                {
+                    if (pivot != null)
+                    {
+                        pivot.SelectedIndex = index;
+                    }
+                    else
+                    {
+                        selector.SelectedIndex = index;
+                    }
+                };
             });
         }
 
@@ -273,15 +286,18 @@ namespace PhoneHost
                     throw new InvalidOperationException("item " + index + " of " + name + " has no " + child);
                 }
 
-                MoveFocus(target);
-                target.PerformTap();
+                return () =>
+                {
+                    MoveFocus(target);
+                    target.PerformTap();
+                };
             });
         }
 
         /// <summary>Presses Enter in the named element (a text box sends a search, for one).</summary>
         public string Enter(string name)
         {
-            return Act(name, element => element.OnKeyDown(new KeyEventArgs(Key.Enter)));
+            return Act(name, element => () => element.OnKeyDown(new KeyEventArgs(Key.Enter)));
         }
 
         /// <summary>Taps the application bar's button (or menu item) at the index.</summary>
@@ -319,7 +335,7 @@ namespace PhoneHost
             return Act(name, element =>
             {
                 var viewer = new[] { element }.Concat(Descendants(element)).OfType<ScrollViewer>().FirstOrDefault();
-                (viewer ?? element).PerformManipulation();
+                return (viewer ?? element).PerformManipulation;
             });
         }
 
@@ -669,16 +685,39 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>Runs an action on the named element on the UI thread (where the user's input arrives) and waits for the app to settle.</summary>
-        private string Act(string name, Action<UIElement> action)
+        /// <summary>
+        /// Finds the named element and checks the command on the UI thread, then gives the user's
+        /// input to the app there (where input arrives, so what it throws goes to the app) and waits
+        /// for the app to settle.
+        /// </summary>
+        private string Act(string name, Func<UIElement, Action> input)
         {
-            var element = Dispatcher.UI.Invoke(() => Page == null ? null : Find(Page, name) ?? Popup.Open.Select(p => Find(p, name)).FirstOrDefault(e => e != null));
-            if (element == null)
+            Action action = null;
+            string complaint = null;
+            Dispatcher.UI.Invoke(() =>
             {
-                return "nothing named " + name + " on the screen";
+                var element = Page == null ? null : Find(Page, name) ?? Popup.Open.Select(p => Find(p, name)).FirstOrDefault(e => e != null);
+                if (element == null)
+                {
+                    complaint = "nothing named " + name + " on the screen";
+                    return;
+                }
+
+                try
+                {
+                    action = input(element);
+                }
+                catch (InvalidOperationException e)
+                {
+                    complaint = e.Message;
+                }
+            });
+            if (complaint != null)
+            {
+                return complaint;
             }
 
-            Post(() => action(element));
+            Post(action);
             Settle();
             return null;
         }
