@@ -28,9 +28,10 @@ namespace System.Windows.Controls.Primitives
         }
 
         /// <summary>A tap on the button clicks it.</summary>
-        internal override void OnTapped()
+        internal override bool OnTapped()
         {
             PerformClick();
+            return true;
         }
 
         protected virtual void OnClick()

@@ -136,8 +136,6 @@ namespace System.Windows.Controls
             get { return children; }
         }
 
-        public Brush Background { get; set; }
-
         internal override IEnumerable<UIElement> VisualChildren
         {
             get { return children; }
@@ -178,7 +176,6 @@ namespace System.Windows.Controls
 
     public class Image : FrameworkElement
     {
-        public ImageSource Source { get; set; }
     }
 
     public class ProgressBar : Control

@@ -73,13 +73,15 @@ namespace System.Windows.Controls
         }
 
         /// <summary>A tap on the item (not on a button in it) selects it in a selector.</summary>
-        internal override void OnTapped()
+        internal override bool OnTapped()
         {
             var selector = Owner as Selector;
             if (selector != null)
             {
                 selector.SelectedIndex = selector.ItemsHost.Children.IndexOf(this);
             }
+
+            return selector != null;
         }
     }
 

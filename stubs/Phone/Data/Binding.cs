@@ -107,11 +107,6 @@ namespace System.Windows.Data
         /// <summary>The name of the target property.</summary>
         internal string PropertyName { get; private set; }
 
-        public Binding ParentBinding
-        {
-            get { return binding; }
-        }
-
         /// <summary>Sets the binding on the target and reads it the first time.</summary>
         internal static BindingExpression Set(DependencyObject target, string propertyName, Binding binding)
         {

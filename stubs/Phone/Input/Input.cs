@@ -1,15 +1,8 @@
 // Stand-in for Silverlight's System.Windows.Input: the end of a touch manipulation (a drag or
-// flick), the tap gesture, and key presses. ICommand is .NET's own.
+// flick) and key presses. ICommand is .NET's own.
 namespace System.Windows.Input
 {
     public class ManipulationCompletedEventArgs : RoutedEventArgs
-    {
-        /// <summary>Set by a handler to stop the event bubbling further up.</summary>
-        public bool Handled { get; set; }
-    }
-
-    /// <summary>The arguments of a tap.</summary>
-    public class GestureEventArgs : RoutedEventArgs
     {
         /// <summary>Set by a handler to stop the event bubbling further up.</summary>
         public bool Handled { get; set; }

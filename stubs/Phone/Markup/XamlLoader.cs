@@ -17,7 +17,6 @@ namespace System.Windows.Markup
     using System.Reflection;
     using System.Windows.Data;
     using System.Windows.Interactivity;
-    using System.Windows.Media;
     using System.Xml;
     using System.Xml.Linq;
 
@@ -86,12 +85,7 @@ namespace System.Windows.Markup
             text = text.Trim();
             if (type.IsEnum)
             {
-                return Enum.Parse(type, text.Replace('|', ','), true);
-            }
-
-            if (type == typeof(bool))
-            {
-                return bool.Parse(text);
+                return Enum.Parse(type, text, true);
             }
 
             if (type.IsPrimitive || type == typeof(decimal))
@@ -104,11 +98,6 @@ namespace System.Windows.Markup
                 return new Uri(text, UriKind.RelativeOrAbsolute);
             }
 
-            if (type.IsAssignableFrom(typeof(SolidColorBrush)))
-            {
-                return new SolidColorBrush(ParseColor(text));
-            }
-
             var constructor = type.GetConstructor(new[] { typeof(string) });
             if (constructor != null)
             {
@@ -116,19 +105,6 @@ namespace System.Windows.Markup
             }
 
             return System.ComponentModel.TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text);
-        }
-
-        private static Color ParseColor(string text)
-        {
-            if (text.StartsWith("#", StringComparison.Ordinal))
-            {
-                var hex = text.Substring(1);
-                var argb = uint.Parse(hex.Length == 6 ? "FF" + hex : hex, NumberStyles.HexNumber, CultureInfo.InvariantCulture);
-                return Color.FromArgb((byte)(argb >> 24), (byte)(argb >> 16), (byte)(argb >> 8), (byte)argb);
-            }
-
-            var known = System.Drawing.Color.FromName(text);
-            return Color.FromArgb(known.A, known.R, known.G, known.B);
         }
     }
 

@@ -81,26 +81,13 @@ namespace System.Windows
         /// <summary>The phone theme's resources (dark theme) that code and XAML read, as plain values.</summary>
         private static Dictionary<string, object> Theme()
         {
-            var foreground = new SolidColorBrush(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF));
             return new Dictionary<string, object>
             {
                 { "PhoneDarkThemeVisibility", Visibility.Visible },
-                { "PhoneLightThemeVisibility", Visibility.Collapsed },
-                { "PhoneForegroundBrush", foreground },
-                { "PhoneBackgroundBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0, 0, 0)) },
-                { "PhoneAccentBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0x1B, 0xA1, 0xE2)) },
-                { "PhoneSubtleBrush", new SolidColorBrush(Color.FromArgb(0x99, 0xFF, 0xFF, 0xFF)) },
+                { "PhoneForegroundBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF)) },
                 { "PhoneDisabledBrush", new SolidColorBrush(Color.FromArgb(0x66, 0xFF, 0xFF, 0xFF)) },
-                { "PhoneChromeBrush", new SolidColorBrush(Color.FromArgb(0xFF, 0x1F, 0x1F, 0x1F)) },
                 { "PhoneFontFamilyNormal", "Segoe WP" },
-                { "PhoneFontFamilySemiBold", "Segoe WP Semibold" },
-                { "PhoneFontFamilySemiLight", "Segoe WP SemiLight" },
-                { "PhoneFontSizeSmall", 18.667 },
                 { "PhoneFontSizeNormal", 20.0 },
-                { "PhoneFontSizeMedium", 22.667 },
-                { "PhoneFontSizeMediumLarge", 25.333 },
-                { "PhoneFontSizeLarge", 32.0 },
-                { "PhoneFontSizeExtraLarge", 42.667 },
             };
         }
     }

@@ -1,7 +1,7 @@
-// Stand-in for Silverlight's System.Windows.UIElement and FrameworkElement: visibility, focus,
-// key, tap and manipulation events (routed: they bubble to the parents), the element tree (parent,
-// visual children, Loaded/Unloaded), the data context that children inherit, resources, the
-// name scope that XAML loading fills, and the bindings set on an element. No layout: sizes stay 0.
+// Stand-in for Silverlight's System.Windows.UIElement and FrameworkElement: visibility, focus and
+// key events, taps and manipulations (they bubble to the parents), the element tree (parent, visual
+// children, Loaded), the data context that children inherit, resources, the name scope that XAML
+// loading fills, and the bindings set on an element. No layout: sizes stay 0.
 namespace System.Windows
 {
     using System.Collections.Generic;
@@ -33,9 +33,6 @@ namespace System.Windows
         public event RoutedEventHandler GotFocus;
 
         public event RoutedEventHandler LostFocus;
-
-        /// <summary>The phone toolkit's and Silverlight for Windows Phone's tap gesture.</summary>
-        public event EventHandler<GestureEventArgs> Tap;
 
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
 
@@ -77,25 +74,22 @@ namespace System.Windows
             }
         }
 
-        /// <summary>A tap on the element: Tap bubbles from it up to the root, then the element does what a tap does to it.</summary>
+        /// <summary>A tap on the element: it goes up from the element to the first one that acts on it.</summary>
         internal void PerformTap()
         {
-            var e = new GestureEventArgs();
-            for (var element = this; element != null && !e.Handled; element = element.VisualParent)
+            for (var element = this; element != null; element = element.VisualParent)
             {
-                var handler = element.Tap;
-                if (handler != null)
+                if (element.OnTapped())
                 {
-                    handler(element, e);
+                    return;
                 }
             }
-
-            OnTapped();
         }
 
-        /// <summary>What a tap does besides raising Tap (a button clicks, a list item is selected).</summary>
-        internal virtual void OnTapped()
+        /// <summary>What a tap does to the element (a button clicks, a list item is selected); true when it acted.</summary>
+        internal virtual bool OnTapped()
         {
+            return false;
         }
 
         /// <summary>The end of a drag on the element: ManipulationCompleted bubbles from it up to the root.</summary>
@@ -198,8 +192,6 @@ namespace System.Windows
 
         public event RoutedEventHandler Loaded;
 
-        public event RoutedEventHandler Unloaded;
-
         /// <summary>Without layout, sizes never change and this is not raised.</summary>
         public event SizeChangedEventHandler SizeChanged;
 
@@ -294,7 +286,7 @@ namespace System.Windows
             }
         }
 
-        /// <summary>Raises Unloaded on the element and the elements it shows.</summary>
+        /// <summary>The element leaves the shown tree: it will be loaded again when it comes back.</summary>
         internal void RaiseUnloaded()
         {
             if (!loaded)
@@ -303,12 +295,6 @@ namespace System.Windows
             }
 
             loaded = false;
-            var handler = Unloaded;
-            if (handler != null)
-            {
-                handler(this, new RoutedEventArgs());
-            }
-
             foreach (var child in VisualChildren.OfType<FrameworkElement>().ToList())
             {
                 child.RaiseUnloaded();
