@@ -23,14 +23,14 @@ namespace Galnetix.Tests
     /// </summary>
     public class PhoneTests : IClassFixture<ServerFixture>
     {
-        private static Phone Start(bool offline = false)
+        internal static Phone Start(bool offline = false)
         {
             Environment.SetEnvironmentVariable("GALNETIX_PHONE_STORAGE", Path.Combine(Path.GetTempPath(), "galnetix-phone-test-" + Guid.NewGuid().ToString("N")));
             IsolatedStorageSettings.Reset();
             return new Phone(null, offline);
         }
 
-        private static T Named<T>(FrameworkElement page, string name)
+        internal static T Named<T>(FrameworkElement page, string name)
         {
             return Assert.IsType<T>(page.FindName(name));
         }
