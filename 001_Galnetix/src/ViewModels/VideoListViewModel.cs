@@ -895,6 +895,7 @@ namespace Galnetix.ViewModels
                                 item.SecondItem.InfoType = InfoType.Text;
                                 item.SecondItem.InfoValue = System.TimeSpan.FromSeconds(e.Results[i + 1].ShowLength).ToString();
                             }
+                        }
 
                             // Uses the same duplicate rule as the music branch: first slot against
                             // first slots, second against second.
@@ -908,7 +909,6 @@ namespace Galnetix.ViewModels
 
                                 }
                             }
-                        }
                     }
 
                     if (channelId == "97" || channelId == "96" || channelId == "85" || channelId == "100")

@@ -1,0 +1,203 @@
+namespace Galnetix.Tests
+{
+    using System.Collections;
+    using System.Collections.Generic;
+    using System.Linq;
+    using System.Windows;
+    using System.Windows.Controls;
+    using Galnetix.Models;
+    using Galnetix.Online;
+    using Galnetix.Online.EventArguments;
+    using Galnetix.Services;
+    using Galnetix.ViewModels;
+    using Galnetix.Views;
+    using PhoneHost;
+    using Xunit;
+    using static PhoneTests;
+    using static ServerFixture;
+
+    /// <summary>
+    /// The browsing jobs as a user does them on the phone (channels and filters, rankings, search,
+    /// a video's detail with comments, rating and favourites, playback), checked against what the
+    /// servers' replacement then answers.
+    /// </summary>
+    public class BrowseJobTests : IClassFixture<ServerFixture>
+    {
+        private readonly GalnetixService service = new GalnetixService();
+
+        [Fact]
+        public void ChannelTabsAndAFilterValueListTheServersShows()
+        {
+            using (var phone = Start())
+            {
+                phone.Select("MainPivot", 1);
+                phone.Item("ItemsControl#2", 0, null);
+                var channel = Assert.IsType<ChannelPageView>(phone.Page);
+                var tabs = new[] { ("listBox", 2), ("listBox1", 3), ("listBox2", 1) };
+                for (int tab = 0; tab < tabs.Length; tab++)
+                {
+                    phone.Select("pivotControl", tab);
+                    Assert.Equal(Shows(tabs[tab].Item2, ":"), Titles(Named<ListBox>(channel, tabs[tab].Item1)));
+                }
+
+                phone.Select("pivotControl", 3);
+                Assert.Contains("ItemsControl#1 (ItemsControl) 4 items: \"古装\", \"武侠\"", phone.Screen());
+                phone.Item("ItemsControl#1", 1, null);
+                var filter = Assert.IsType<Filter>(phone.Page);
+                Assert.Contains("\"武侠\"", phone.Screen());
+                Assert.Equal(new[] { "江湖夜雨" }, Shows(100, "genre:武侠"));
+                Assert.Equal(new[] { "江湖夜雨" }, Titles(Named<ListBox>(filter, "listBox")));
+            }
+        }
+
+        [Fact]
+        public void RankingTabsTakeAPeriodAndLoadMore()
+        {
+            using (var phone = Start())
+            {
+                phone.Select("MainPivot", 2);
+                phone.Tap("评论榜");
+                Assert.IsType<RankingPageView>(phone.Page);
+                RankingPageViewModel ranking = ViewModelLocator.RankingPage;
+                Assert.Contains("SelectedIndex=1: [0] \"播放榜\"", phone.Screen());
+                Assert.Equal(Ranked(3, "today", 1), Ids(ranking.ContextMostComment.VideoList));
+
+                phone.Select("Pivot#1", 0);
+                phone.Tap("周榜");
+                phone.Tap("加载更多");
+                Assert.Equal(Ranked(2, "week", 1).Concat(Ranked(2, "week", 2)), Ids(ranking.ContextMostViewed.VideoList));
+
+                phone.Select("Pivot#1", 2);
+                phone.Tap("月榜");
+                Assert.Equal(Ranked(4, "month", 1), Ids(ranking.ContextCollected.VideoList));
+                Assert.Contains("ListBox#3 (ListBox) 20 items", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void SearchListsTheResultsAndPagesToTheEnd()
+        {
+            using (var phone = Start())
+            {
+                phone.Select("MainPivot", 3);
+                phone.Type("TextBoxSearch", "夜");
+                phone.Enter("TextBoxSearch");
+                var page = Assert.IsType<SearchPageView>(phone.Page);
+                SearchPageViewModel search = ViewModelLocator.SearchPage;
+                Assert.Equal(Found("夜", 1), Ids(search.VideoList));
+                Assert.True(search.LoadVideoCommandVisible);
+
+                // The second page is short: the list ends there and a further drag asks for nothing.
+                phone.Scroll("listBox");
+                List<string> all = Found("夜", 1).Concat(Found("夜", 2)).ToList();
+                Assert.Equal(34, all.Count);
+                Assert.Equal(all, Ids(search.VideoList));
+                Assert.False(search.LoadVideoCommandVisible);
+                phone.Scroll("listBox");
+                Assert.Equal(34, Named<ListBox>(page, "listBox").ItemContainers.Count);
+            }
+        }
+
+        [Fact]
+        public void DetailTakesACommentARatingAndAFavourite()
+        {
+            using (var phone = Start())
+            {
+                LogIn(phone);
+                phone.Select("MainPivot", 1);
+                phone.Item("ItemsControl#2", 5, null);
+                phone.Item("listBox", 0, null);
+                Assert.IsType<DetailPageView>(phone.Page);
+                DetailPageViewModel detail = ViewModelLocator.DetailPage;
+                string id = detail.VideoDetail.ID;
+                VideoDetailResult before = Detail(id);
+                Assert.Contains("pivotControl (Pivot) \"" + before.Title + "\"", phone.Screen());
+
+                phone.Select("pivotControl", 2);
+                CommentResult[] comments = Comments(id);
+                Assert.Equal(comments.Reverse().Select(c => c.Content), detail.CommentList.Select(c => c.Content));
+                phone.Type("textBoxNewComment", "画面很清楚");
+                phone.AppBar(0, false);
+                Assert.Contains("\"评论：" + (comments.Length + 1) + "\"", phone.Screen());
+                CommentResult mine = Comments(id)[0];
+                Assert.Equal(("demo", "画面很清楚\n一一来自于示例视频WP7客户端"), (mine.Name, mine.Content));
+
+                phone.Select("pivotControl", 0);
+                phone.AppBar(0, false);
+                Assert.Equal("顶成功", phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                phone.AppBar(2, false);
+                Assert.Equal("收藏成功", phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                Assert.Equal(before.TotalUp + 1, Detail(id).TotalUp);
+                Assert.Contains(Call<VideoItemResultArgs>(h => service.GetFavoriteVideoCompleted += h, () => service.GetFavoriteVideoAsync(new FavoriteVideoArgs { Offset = 1, PageSize = 12 })).Results, v => v.VideoId == id);
+            }
+        }
+
+        [Fact]
+        public void PlayLaunchesTheMediaPlayerAndIsRecorded()
+        {
+            using (var phone = Start())
+            {
+                LogIn(phone);
+                phone.Select("MainPivot", 1);
+                phone.Item("ItemsControl#2", 5, null);
+                phone.Item("listBox", 1, null);
+                string id = ViewModelLocator.DetailPage.VideoDetail.ID;
+                int plays = int.Parse(Detail(id).PlayCount);
+
+                phone.Tap("播放");
+                Assert.Contains("task launched: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + id + ".mp4 ", phone.Screen());
+                Assert.Equal(plays + 1, int.Parse(Detail(id).PlayCount));
+                Assert.Equal(id, Call<VideoItemResultArgs>(h => service.GetPlayListVideoCompleted += h, () => service.GetPlayListVideoAsync(new FavoriteVideoArgs { PageSize = 30 })).Results[0].VideoId);
+                Assert.Equal(id, StorageService.GetInstance().VideoList[0].VideoId);
+            }
+        }
+
+        private static void LogIn(Phone phone)
+        {
+            phone.Select("MainPivot", 4);
+            phone.Tap("登录/注册");
+            phone.Type("UserNameTextBox", "demo");
+            phone.Type("passwordBox", "galnetix");
+            phone.AppBar(0, false);
+            Assert.True(UserLoginSession.CheckIsUserLogin());
+        }
+
+        /// <summary>The show titles a list of two-show rows holds.</summary>
+        private static IEnumerable<string> Titles(ListBox list)
+        {
+            return list.ItemsSource.Cast<BaseVideoItem>().SelectMany(row => new[] { row.FirstItem.Title, row.SecondItem.Title }).Where(title => title != null);
+        }
+
+        private static IEnumerable<string> Ids(IEnumerable<VideoItem> videos)
+        {
+            return videos.Select(v => v.VideoId);
+        }
+
+        private IEnumerable<string> Shows(int orderBy, string filter)
+        {
+            return Call<VideoItemResultArgs<ShowItemResult>>(h => service.GetChannelShowsCompleted += h, () => service.GetChannelShowsAsync(new ChannelShowArgs { ChannelId = "97", PageIndex = 1, PageSize = 20, OrderBy = orderBy, Filter = filter })).Results.Select(s => s.ShowName);
+        }
+
+        private IEnumerable<string> Ranked(int orderBy, string period, int page)
+        {
+            return Call<VideoItemResultArgs>(h => service.GetRankingVideoCompleted += h, () => service.GetRankingVideoAsync(new RankingVideoArgs { Offset = page, PageSize = 20, OrderBy = orderBy, Period = period })).Results.Select(v => v.VideoId);
+        }
+
+        private IEnumerable<string> Found(string word, int page)
+        {
+            return Call<VideoItemResultArgs>(h => service.SearchVideoCompleted += h, () => service.SearchVideoAsnyc(new SearchArgs { SearchWord = word, PageOffset = page, PageSize = 20 })).Results.Select(v => v.VideoId);
+        }
+
+        private VideoDetailResult Detail(string id)
+        {
+            return Call<VideoItemResultArgs<VideoDetailResult>>(h => service.GetVideoDetailsCompleted += h, () => service.GetVideoDetailsAsync(new VideoDetailArgs { VideoId = id })).Results[0];
+        }
+
+        private CommentResult[] Comments(string id)
+        {
+            return Call<VideoItemResultArgs<CommentResult>>(h => service.GetCommentsCompleted += h, () => service.GetCommentsAsync(new CommentArgs { VideoId = id, Offset = 1, PageSize = 20 })).Results;
+        }
+    }
+}
