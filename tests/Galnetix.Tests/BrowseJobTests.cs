@@ -1,8 +1,8 @@
 namespace Galnetix.Tests
 {
-    using System.Collections;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Net;
     using System.Windows;
     using System.Windows.Controls;
     using Galnetix.Models;
@@ -151,6 +151,87 @@ namespace Galnetix.Tests
                 Assert.Equal(plays + 1, int.Parse(Detail(id).PlayCount));
                 Assert.Equal(id, Call<VideoItemResultArgs>(h => service.GetPlayListVideoCompleted += h, () => service.GetPlayListVideoAsync(new FavoriteVideoArgs { PageSize = 30 })).Results[0].VideoId);
                 Assert.Equal(id, StorageService.GetInstance().VideoList[0].VideoId);
+            }
+        }
+
+        [Fact]
+        public void ListsOfferARetryWithoutNetworkAndSaySoWhenNothingIsFound()
+        {
+            using (var phone = Start())
+            {
+                phone.Select("MainPivot", 1);
+                WithoutNetwork(() => phone.Item("ItemsControl#2", 5, null));
+                Assert.Contains("\"加载失败，请检查您的网络设置\"", phone.Screen());
+                phone.Tap("重试");
+                Assert.Contains("listBox (ListBox) 20 items", phone.Screen());
+                Assert.DoesNotContain("重试", phone.Screen());
+
+                phone.Back();
+                phone.Select("MainPivot", 2);
+                WithoutNetwork(() => phone.Tap("播放榜"));
+                Assert.Contains("\"加载失败，请检查您的网络设置\"", phone.Screen());
+                phone.Tap("重试");
+                Assert.Equal(20, ViewModelLocator.RankingPage.ContextMostViewed.VideoList.Count);
+
+                phone.Back();
+                phone.Select("MainPivot", 3);
+                phone.Type("TextBoxSearch", "没有这个词");
+                phone.Enter("TextBoxSearch");
+                Assert.Contains("\"暂无相关结果\"", phone.Screen());
+                Assert.DoesNotContain("重试", phone.Screen());
+            }
+        }
+
+        [Fact]
+        public void DetailRefusesWhatItCannotDoAndAFailedPlayCanBeRetried()
+        {
+            using (var phone = Start())
+            {
+                phone.Select("MainPivot", 1);
+                phone.Item("ItemsControl#2", 5, null);
+                phone.Item("listBox", 2, null);
+                string id = ViewModelLocator.DetailPage.VideoDetail.ID;
+                int ups = Detail(id).TotalUp;
+                var answers = new List<string>();
+                foreach (int button in new[] { 2, 0, 0 })
+                {
+                    phone.AppBar(button, false);
+                    answers.Add(phone.Box.Text);
+                    phone.Answer(MessageBoxResult.OK);
+                }
+
+                phone.Select("pivotControl", 2);
+                phone.Type("textBoxNewComment", "没登录");
+                phone.AppBar(0, false);
+                answers.Add(phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                Assert.Equal(new[] { "请先登录，再收藏视频", "顶成功", "您已经顶过", "请先登录，再发表评论" }, answers);
+                Assert.Equal(ups + 1, Detail(id).TotalUp);
+
+                phone.Select("pivotControl", 0);
+                WithoutNetwork(() =>
+                {
+                    phone.Tap("播放");
+                    Assert.Equal("当前网络不可用，该视频只能在WiFi网络下观看", phone.Box.Text);
+                    phone.Answer(MessageBoxResult.OK);
+                });
+                phone.Tap("播放");
+                Assert.Contains("task launched: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + id + ".mp4 ", phone.Screen());
+            }
+        }
+
+        /// <summary>Runs the user's steps with the phone's requests going nowhere.</summary>
+        private static void WithoutNetwork(System.Action steps)
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:9");
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
             }
         }
 
