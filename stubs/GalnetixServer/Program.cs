@@ -12,6 +12,7 @@ namespace GalnetixServer
     using Microsoft.AspNetCore.Builder;
     using Microsoft.AspNetCore.Http;
     using Microsoft.AspNetCore.Routing;
+    using Microsoft.Extensions.DependencyInjection;
     using Microsoft.Extensions.Logging;
 
     public static class Program
@@ -30,13 +31,14 @@ namespace GalnetixServer
             Build(args).Run();
         }
 
-        /// <summary>Builds the server with its catalogue loaded and its upload socket listening; args as on the command line (--urls, --upload-host: the loopback address whose port 80 takes the upload socket, by default the first free one).</summary>
+        /// <summary>Builds the server with its catalogue loaded (one of its services) and its upload socket listening; args as on the command line (--urls, --upload-host: the loopback address whose port 80 takes the upload socket, by default the first free one).</summary>
         public static WebApplication Build(string[] args)
         {
             WebApplicationBuilder builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
             builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
-            WebApplication app = builder.Build();
             var catalogue = new Catalogue(Path.Combine(AppContext.BaseDirectory, "catalogue.xml"));
+            builder.Services.AddSingleton(catalogue);
+            WebApplication app = builder.Build();
             var upload = new UploadSocket(catalogue, app.Configuration["upload-host"]);
             app.Lifetime.ApplicationStopping.Register(upload.Dispose);
             var api = new Api(catalogue, upload.Host);

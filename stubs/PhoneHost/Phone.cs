@@ -88,14 +88,14 @@ namespace PhoneHost
             get { return box; }
         }
 
-        /// <summary>Waits until the app settles: no UI work (or only a message box waiting) and no request in flight, for a short while.</summary>
+        /// <summary>Waits until the app settles: no UI work (or only a message box waiting), no work waiting for a thread and no request in flight, for a short while.</summary>
         public void Settle()
         {
             var watch = Stopwatch.StartNew();
             var quietSince = TimeSpan.MinValue;
             while (watch.Elapsed < Patience && Ended == null)
             {
-                var quiet = (box != null || Dispatcher.UI.IsIdle) && Volatile.Read(ref requestsInFlight) == 0;
+                var quiet = (box != null || Dispatcher.UI.IsIdle) && ThreadPool.PendingWorkItemCount == 0 && Volatile.Read(ref requestsInFlight) == 0;
                 if (!quiet)
                 {
                     quietSince = TimeSpan.MinValue;

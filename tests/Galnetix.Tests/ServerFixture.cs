@@ -3,7 +3,9 @@ namespace Galnetix.Tests
     using System;
     using System.Linq;
     using System.Threading.Tasks;
+    using GalnetixServer;
     using Microsoft.AspNetCore.Builder;
+    using Microsoft.Extensions.DependencyInjection;
     using Microsoft.Phone.Net.NetworkInformation;
     using Xunit;
 
@@ -17,6 +19,12 @@ namespace Galnetix.Tests
             server = GalnetixServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();
             PhoneNetwork.UseServer(server.Urls.First());
+        }
+
+        /// <summary>What the server holds (read it under its lock).</summary>
+        public Catalogue Catalogue
+        {
+            get { return server.Services.GetRequiredService<Catalogue>(); }
         }
 
         /// <summary>Starts a call and waits for the completion event that the client raises on the UI dispatcher.</summary>
