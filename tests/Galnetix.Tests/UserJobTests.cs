@@ -16,6 +16,7 @@ namespace Galnetix.Tests
     using Galnetix.ViewModels;
     using Galnetix.Views;
     using GalnetixServer;
+    using Microsoft.Phone.Net.NetworkInformation;
     using PhoneHost;
     using Xunit;
     using static ServerFixture;
@@ -254,6 +255,97 @@ namespace Galnetix.Tests
                 {
                     Assert.Contains(server.Feedback, f => WebUtility.UrlDecode(f).Contains("播放时偶尔卡顿"));
                 }
+            }
+        }
+
+        [Fact]
+        public void FormsRefuseWhatCannotBeSent()
+        {
+            using (var phone = PhoneTests.Start())
+            {
+                // Uploading needs an account.
+                phone.Select("MainPivot", 4);
+                phone.Tap("我的上传");
+                phone.AppBar(0, false);
+                Assert.Equal(AppResources.TiShiYu29, phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                Assert.IsType<UserProfileView>(phone.Page);
+                phone.Back();
+
+                // Registering: the confirmation must match the password; a taken name gets the server's word.
+                phone.Tap("登录/注册");
+                phone.AppBar(1, false);
+                phone.Type("EmailTextBox", "xin@galnetix.example");
+                phone.Type("nickNameTextBox", "demo");
+                phone.Type("PasswordBox#1", "secret12");
+                phone.Type("PasswordBox#2", "secret21");
+                phone.Tap("acceptConventionCheckBox");
+                phone.AppBar(0, false);
+                Assert.Equal(AppResources.TiShiYu38, phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                phone.Type("PasswordBox#2", "secret12");
+                phone.AppBar(0, false);
+                Assert.Equal("用户名存在", phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                Assert.IsType<UserRegisterView>(phone.Page);
+                lock (server)
+                {
+                    Assert.DoesNotContain(server.Users, u => u.Email == "xin@galnetix.example");
+                }
+
+                // An empty feedback is not sent.
+                phone.Back();
+                phone.Back();
+                int feedback = server.Feedback.Count;
+                phone.AppBar(0, true);
+                phone.AppBar(0, false);
+                Assert.Equal("请至少选填一项反馈信息", phone.Box.Text);
+                phone.Answer(MessageBoxResult.OK);
+                Assert.Equal(feedback, server.Feedback.Count);
+            }
+        }
+
+        [Fact]
+        public void OffWiFiADownloadWaitsForTheUsersYes()
+        {
+            DeviceNetworkInformation.IsWiFiEnabled = false;
+            try
+            {
+                using (var phone = PhoneTests.Start())
+                {
+                    phone.Select("MainPivot", 1);
+                    phone.Item("ItemsControl#2", 5, null);
+                    phone.Item("listBox", 1, null);
+                    string id = ViewModelLocator.DetailPage.VideoDetail.ID;
+                    phone.AppBar(0, true);
+                    Assert.Contains("2G或3G", phone.Box.Text);
+                    phone.Answer(MessageBoxResult.Cancel);
+                    Assert.Contains("task launched: ConnectionSettingsTask", phone.Screen());
+
+                    // Not downloaded: it waits on the local videos page until the user says yes there.
+                    phone.Back();
+                    phone.Back();
+                    phone.Select("MainPivot", 4);
+                    phone.Tap("本地视频");
+                    phone.Select("pivot", 1);
+                    lock (server)
+                    {
+                        Assert.Contains("ItemsControl#2 (ItemsControl) 1 items: \"" + server.Videos[id].Title + " | 等待缓存", phone.Screen());
+                    }
+
+                    phone.Item("ItemsControl#2", 0, "缓存");
+                    phone.Answer(MessageBoxResult.OK);
+                    Assert.Equal("成功将视频加入缓存列表当中", phone.Box.Text);
+                    phone.Answer(MessageBoxResult.OK);
+                    Assert.Contains("ItemsControl#2 (ItemsControl) 0 items", phone.Screen());
+                    phone.Select("pivot", 0);
+                    phone.Item("ItemsControl#1", 0, AppResources.ButtonText7);
+                    Assert.Empty(ViewModelLocator.LocalVideoPage.CompleteContext.VideoList);
+                }
+            }
+            finally
+            {
+                DeviceNetworkInformation.IsWiFiEnabled = true;
             }
         }
 
