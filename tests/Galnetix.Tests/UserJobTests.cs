@@ -96,7 +96,7 @@ namespace Galnetix.Tests
 
                 phone.Tap("观看记录");
                 var profile = Assert.IsType<UserProfileView>(phone.Page);
-                Assert.Equal(1, PhoneTests.Named<ListBox>(profile, "listBox").ItemContainers.Count);
+                Assert.Single(PhoneTests.Named<ListBox>(profile, "listBox").ItemContainers);
                 phone.Select("ThePivot", 1);
                 phone.Item("listBox1", 0, AppResources.ButtonText7);
                 phone.Answer(MessageBoxResult.OK);
