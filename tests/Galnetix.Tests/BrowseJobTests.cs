@@ -103,7 +103,7 @@ namespace Galnetix.Tests
         {
             using (var phone = Start())
             {
-                LogIn(phone);
+                LogIn(phone, "demo", "galnetix");
                 phone.Select("MainPivot", 1);
                 phone.Item("ItemsControl#2", 5, null);
                 phone.Item("listBox", 0, null);
@@ -139,7 +139,7 @@ namespace Galnetix.Tests
         {
             using (var phone = Start())
             {
-                LogIn(phone);
+                LogIn(phone, "demo", "galnetix");
                 phone.Select("MainPivot", 1);
                 phone.Item("ItemsControl#2", 5, null);
                 phone.Item("listBox", 1, null);
@@ -233,16 +233,6 @@ namespace Galnetix.Tests
             {
                 WebRequest.DefaultWebProxy = proxy;
             }
-        }
-
-        private static void LogIn(Phone phone)
-        {
-            phone.Select("MainPivot", 4);
-            phone.Tap("登录/注册");
-            phone.Type("UserNameTextBox", "demo");
-            phone.Type("passwordBox", "galnetix");
-            phone.AppBar(0, false);
-            Assert.True(UserLoginSession.CheckIsUserLogin());
         }
 
         /// <summary>The show titles a list of two-show rows holds.</summary>

@@ -35,6 +35,17 @@ namespace Galnetix.Tests
             return Assert.IsType<T>(page.FindName(name));
         }
 
+        /// <summary>Logs in on the login page opened from the start page's user tab.</summary>
+        internal static void LogIn(Phone phone, string name, string password)
+        {
+            phone.Select("MainPivot", 4);
+            phone.Tap("登录/注册");
+            phone.Type("UserNameTextBox", name);
+            phone.Type("passwordBox", password);
+            phone.AppBar(0, false);
+            Assert.True(UserLoginSession.CheckIsUserLogin());
+        }
+
         [Fact]
         public void StartPageHoldsTheServersDataAndAChannelOpensAndGoesBack()
         {

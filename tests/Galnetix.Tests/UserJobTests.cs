@@ -79,7 +79,7 @@ namespace Galnetix.Tests
         {
             using (var phone = PhoneTests.Start())
             {
-                LogIn(phone, "demo", "galnetix");
+                PhoneTests.LogIn(phone, "demo", "galnetix");
                 Assert.Contains(Counted("我的上传", 3), phone.Screen());
 
                 // A show's detail: favourite it, play its first episode.
@@ -129,7 +129,7 @@ namespace Galnetix.Tests
             Dispatcher.UI.Invoke(() => ViewModelLocator.MainPage.ChannelList.Clear());
             using (var phone = PhoneTests.Start())
             {
-                LogIn(phone, "lu@galnetix.example", "secret12");
+                PhoneTests.LogIn(phone, "lu@galnetix.example", "secret12");
                 phone.Tap("我的上传");
                 phone.AppBar(0, false);
                 Assert.IsType<UploadVideoView>(phone.Page);
@@ -353,16 +353,6 @@ namespace Galnetix.Tests
         private static string Counted(string entry, int count)
         {
             return "\"" + entry + "\"" + Environment.NewLine + "  \"" + count + "\"";
-        }
-
-        private static void LogIn(Phone phone, string name, string password)
-        {
-            phone.Select("MainPivot", 4);
-            phone.Tap("登录/注册");
-            phone.Type("UserNameTextBox", name);
-            phone.Type("passwordBox", password);
-            phone.AppBar(0, false);
-            Assert.True(UserLoginSession.CheckIsUserLogin());
         }
 
         private static void LogOut(Phone phone)
