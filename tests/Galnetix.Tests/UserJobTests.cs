@@ -13,6 +13,7 @@ namespace Galnetix.Tests
     using System.Windows.Threading;
     using Galnetix.Online;
     using Galnetix.Online.EventArguments;
+    using Galnetix.Services;
     using Galnetix.ViewModels;
     using Galnetix.Views;
     using GalnetixServer;
@@ -77,6 +78,8 @@ namespace Galnetix.Tests
         [Fact]
         public void ProfileListsFavouritesHistoryAndUploadsWithTheirCountsAndDeletes()
         {
+            // The viewing history another test left in the storage singleton, emptied as in a fresh process.
+            Dispatcher.UI.Invoke(() => StorageService.GetInstance().Clear());
             using (var phone = PhoneTests.Start())
             {
                 PhoneTests.LogIn(phone, "demo", "galnetix");
