@@ -241,29 +241,18 @@ namespace PhoneHost
         {
             return Act(name, element =>
             {
-                var pivot = element as Pivot;
                 var selector = element as Selector;
-                if (pivot == null && selector == null)
+                if (selector == null)
                 {
                     throw new InvalidOperationException(name + " has no selection");
                 }
 
-                if (index < 0 || index >= ((ItemsControl)element).ItemContainers.Count)
+                if (index < 0 || index >= selector.ItemContainers.Count)
                 {
                     throw new InvalidOperationException(name + " has no item " + index);
                 }
 
-                return () =>
-                {
-                    if (pivot != null)
-                    {
-                        pivot.SelectedIndex = index;
-                    }
-                    else
-                    {
-                        selector.SelectedIndex = index;
-                    }
-                };
+                return () => selector.SelectedIndex = index;
             });
         }
 

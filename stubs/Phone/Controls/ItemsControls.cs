@@ -315,9 +315,7 @@ namespace System.Windows.Controls.Primitives
                 selectedIndex = value;
                 OnChanged("SelectedIndex");
                 OnChanged("SelectedItem");
-                OnSelectionChanged(new SelectionChangedEventArgs(
-                    removed == null ? new object[0] : new[] { removed },
-                    SelectedItem == null ? new object[0] : new[] { SelectedItem }));
+                RaiseSelectionChanged(removed);
             }
         }
 
@@ -337,6 +335,15 @@ namespace System.Windows.Controls.Primitives
         }
 
         public event SelectionChangedEventHandler SelectionChanged;
+
+        /// <summary>Raises SelectionChanged for the selected item in place of the removed one.</summary>
+        protected void RaiseSelectionChanged(object removed)
+        {
+            object added = SelectedItem;
+            OnSelectionChanged(new SelectionChangedEventArgs(
+                removed == null ? new object[0] : new[] { removed },
+                added == null ? new object[0] : new[] { added }));
+        }
 
         protected virtual void OnSelectionChanged(SelectionChangedEventArgs e)
         {

@@ -6,20 +6,20 @@ namespace Microsoft.Phone.Controls
 {
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Controls.Primitives;
 
     public class PivotItem : ContentControl
     {
         public object Header { get; set; }
     }
 
-    public class Pivot : ItemsControl
+    public class Pivot : Selector
     {
-        private int selectedIndex;
-
         private bool loaded;
 
         public Pivot()
         {
+            SelectedIndex = 0;
             Loaded += (sender, e) =>
             {
                 if (!loaded)
@@ -32,56 +32,11 @@ namespace Microsoft.Phone.Controls
 
         public object Title { get; set; }
 
-        public int SelectedIndex
+        protected override void OnSelectionChanged(SelectionChangedEventArgs e)
         {
-            get
+            if (loaded)
             {
-                return selectedIndex;
-            }
-
-            set
-            {
-                if (value == selectedIndex)
-                {
-                    return;
-                }
-
-                object removed = SelectedItem;
-                selectedIndex = value;
-                OnChanged("SelectedIndex");
-                OnChanged("SelectedItem");
-                if (loaded)
-                {
-                    RaiseSelectionChanged(removed);
-                }
-            }
-        }
-
-        public object SelectedItem
-        {
-            get
-            {
-                var shown = ShownItems;
-                return selectedIndex >= 0 && selectedIndex < shown.Count ? shown[selectedIndex] : null;
-            }
-
-            set
-            {
-                SelectedIndex = ShownItems.IndexOf(value);
-            }
-        }
-
-        public event SelectionChangedEventHandler SelectionChanged;
-
-        private void RaiseSelectionChanged(object removed)
-        {
-            var handler = SelectionChanged;
-            if (handler != null)
-            {
-                object added = SelectedItem;
-                handler(this, new SelectionChangedEventArgs(
-                    removed == null ? new object[0] : new[] { removed },
-                    added == null ? new object[0] : new[] { added }));
+                base.OnSelectionChanged(e);
             }
         }
     }
