@@ -1,8 +1,9 @@
 // Stand-in for the phone itself: it starts the app as the phone does (a new App on the UI thread,
 // then Launching), plays the user's part (taps, typing, selections, the application bar, scrolling,
-// the Back key, answering message boxes) and the system's part (deactivation, tombstoning,
-// activation, closing, keeping the app's storage), and tells what the screen holds. PhoneHost's
-// Program drives it from standard input; the tests drive it directly.
+// the Back key, answering message boxes) and the system's part (deactivation, also when a task or
+// a new tile takes the screen, tombstoning, which ends the app's process, activation, closing,
+// keeping the app's storage), and tells what the screen holds. PhoneHost's Program drives it from
+// standard input; the tests drive it directly.
 namespace PhoneHost
 {
     using System;
@@ -11,6 +12,7 @@ namespace PhoneHost
     using System.ComponentModel;
     using System.Diagnostics;
     using System.Globalization;
+    using System.IO;
     using System.IO.IsolatedStorage;
     using System.Linq;
     using System.Text;
@@ -20,6 +22,7 @@ namespace PhoneHost
     using System.Windows.Controls.Primitives;
     using System.Windows.Input;
     using System.Windows.Threading;
+    using System.Xml.Linq;
     using Microsoft.Phone.Controls;
     using Microsoft.Phone.Net.NetworkInformation;
     using Microsoft.Phone.Shell;
@@ -36,8 +39,6 @@ namespace PhoneHost
 
         private static IDisposable httpListening;
 
-        private readonly List<string> tasks = new List<string>();
-
         private readonly SemaphoreSlim answered = new SemaphoreSlim(0);
 
         private MessageBoxEventArgs box;
@@ -46,14 +47,14 @@ namespace PhoneHost
 
         private bool deactivated;
 
-        private Dictionary<string, object> tombstone;
+        /// <summary>What holds the screen while the app is deactivated: the task it showed, or the tile it created (the start screen).</summary>
+        private object away;
 
-        private IList<Uri> tombstoneBackStack;
-
-        private Uri tombstonePage;
-
-        /// <summary>Starts the app. server: the URL of the replacement server (null: GALNETIX_SERVER); offline: no network.</summary>
-        public Phone(string server, bool offline)
+        /// <summary>
+        /// Starts the app. server: the URL of the replacement server (null: GALNETIX_SERVER); offline:
+        /// no network; resume: the app comes back from tombstoning, if it was tombstoned, else it is launched.
+        /// </summary>
+        public Phone(string server, bool offline, bool resume = false)
         {
             // .NET's IsolatedStorageFile keeps the app's files under $XDG_DATA_HOME/IsolatedStorage:
             // pointing it at the phone's storage folder keeps files and settings together.
@@ -66,8 +67,33 @@ namespace PhoneHost
             TaskHost.Shown += OnTask;
             Dispatcher.UnhandledException = OnUnhandled;
             Dispatcher.UI.Invoke(() => App = new Galnetix.App());
-            Post(() => PhoneApplicationService.Current.OnLaunching());
+            var kept = resume && File.Exists(TombstoneFile) ? XDocument.Load(TombstoneFile).Root : null;
+            if (kept == null)
+            {
+                Post(() => PhoneApplicationService.Current.OnLaunching());
+            }
+            else
+            {
+                // A new process: the kept State, Activated, and the frame back on the page left with the page stack behind it.
+                File.Delete(TombstoneFile);
+                Post(() =>
+                {
+                    IsolatedStorageSettings.Read(kept.Element("State"), PhoneApplicationService.Current.State);
+                    PhoneApplicationService.Current.OnActivated(false);
+                    if (kept.Attribute("Page") != null)
+                    {
+                        App.RootFrame.Restore(kept.Elements("Back").Select(b => new Uri((string)b, UriKind.Relative)), new Uri((string)kept.Attribute("Page"), UriKind.Relative));
+                    }
+                });
+            }
+
             Settle();
+        }
+
+        /// <summary>Where the phone keeps a tombstoned app's State and page stack, beside its storage.</summary>
+        private static string TombstoneFile
+        {
+            get { return Path.Combine(IsolatedStorageSettings.StorageRoot, "__Tombstone.xml"); }
         }
 
         /// <summary>The running application.</summary>
@@ -148,9 +174,9 @@ namespace PhoneHost
                 return "a message box is open: ok or cancel";
             }
 
-            if (deactivated && verb != "activate" && verb != "tombstone" && verb != "show")
+            if (deactivated && verb != "activate" && verb != "back" && verb != "tombstone" && verb != "show")
             {
-                return "the app is deactivated: activate (or tombstone first)";
+                return "the app is deactivated: activate or back (or tombstone)";
             }
 
             switch (verb)
@@ -328,9 +354,14 @@ namespace PhoneHost
             });
         }
 
-        /// <summary>Presses the Back key: the page may cancel it; else the frame goes back, or the app closes on its first page.</summary>
+        /// <summary>Presses the Back key: the page may cancel it; else the frame goes back, or the app closes on its first page. Away from the app, it comes back.</summary>
         public string Back()
         {
+            if (deactivated)
+            {
+                return Activate();
+            }
+
             Post(() =>
             {
                 MoveFocus(null);
@@ -359,6 +390,13 @@ namespace PhoneHost
                 return "already deactivated";
             }
 
+            Leave();
+            Settle();
+            return null;
+        }
+
+        private void Leave()
+        {
             MoveFocus(null);
             deactivated = true;
             Post(() =>
@@ -367,11 +405,13 @@ namespace PhoneHost
                 PhoneApplicationService.Current.OnDeactivated();
                 IsolatedStorageSettings.ApplicationSettings.Save();
             });
-            Settle();
-            return null;
         }
 
-        /// <summary>The phone drops the deactivated app's instance, keeping its State, settings and page stack (deactivates it first if needed).</summary>
+        /// <summary>
+        /// The phone ends the deactivated app's process (deactivating it first if needed), keeping its
+        /// State and page stack beside its storage, as its settings and files are: PhoneHost ends, and
+        /// started with --resume it brings the app back in a new process.
+        /// </summary>
         public string Tombstone()
         {
             if (!deactivated)
@@ -379,18 +419,21 @@ namespace PhoneHost
                 Deactivate();
             }
 
-            if (tombstone == null)
+            Dispatcher.UI.Invoke(() =>
             {
-                tombstone = new Dictionary<string, object>(PhoneApplicationService.Current.State);
-                tombstoneBackStack = App.RootFrame.BackStack;
-                tombstonePage = App.RootFrame.Source;
-                App = null;
-            }
+                var kept = new XElement("Tombstone", IsolatedStorageSettings.Write("State", PhoneApplicationService.Current.State), App.RootFrame.BackStack.Select(uri => new XElement("Back", uri.OriginalString)));
+                if (App.RootFrame.Source != null)
+                {
+                    kept.Add(new XAttribute("Page", App.RootFrame.Source.OriginalString));
+                }
 
+                kept.Save(TombstoneFile);
+            });
+            Ended = "tombstoned (PhoneHost --resume brings it back)";
             return null;
         }
 
-        /// <summary>The user comes back: the kept instance resumes, or after tombstoning a new instance restores the page stack.</summary>
+        /// <summary>The user comes back to the app kept in memory: its page is navigated to again.</summary>
         public string Activate()
         {
             if (!deactivated)
@@ -399,30 +442,12 @@ namespace PhoneHost
             }
 
             deactivated = false;
-            if (tombstone == null)
+            away = null;
+            Post(() =>
             {
-                Post(() =>
-                {
-                    PhoneApplicationService.Current.OnActivated(true);
-                    App.RootFrame.Reactivate();
-                });
-            }
-            else
-            {
-                var state = tombstone;
-                tombstone = null;
-                Dispatcher.UI.Invoke(() => App = new Galnetix.App());
-                Post(() =>
-                {
-                    PhoneApplicationService.Current.Restore(state);
-                    PhoneApplicationService.Current.OnActivated(false);
-                    if (tombstonePage != null)
-                    {
-                        App.RootFrame.Restore(tombstoneBackStack, tombstonePage);
-                    }
-                });
-            }
-
+                PhoneApplicationService.Current.OnActivated(true);
+                App.RootFrame.Reactivate();
+            });
             Settle();
             return null;
         }
@@ -468,7 +493,7 @@ namespace PhoneHost
             }
         }
 
-        /// <summary>What the screen holds: the page, its named elements, open popups, the application bar, a message box, tasks launched.</summary>
+        /// <summary>What the screen holds: the page, its named elements, open popups, the application bar, a message box; or the task or start screen that took it.</summary>
         public string Screen()
         {
             var text = new StringBuilder();
@@ -478,7 +503,17 @@ namespace PhoneHost
             }
             else if (deactivated)
             {
-                text.AppendLine(tombstone != null ? "(the app is deactivated and tombstoned)" : "(the app is deactivated)");
+                text.AppendLine("(the app is deactivated)");
+                var tile = away as ShellTile;
+                if (tile != null)
+                {
+                    text.AppendLine("start screen: " + string.Join("  ", ShellTile.ActiveTiles.Select((t, i) => "[" + i + "] " + Quote(t.Data.Title ?? string.Empty) + " " + t.NavigationUri)));
+                }
+                else if (away != null)
+                {
+                    var properties = away.GetType().GetProperties().Select(p => p.Name + "=" + p.GetValue(away)).ToArray();
+                    text.AppendLine("task open: " + away.GetType().Name + (properties.Length > 0 ? " " + string.Join(" ", properties) : string.Empty));
+                }
             }
             else if (box != null)
             {
@@ -495,16 +530,6 @@ namespace PhoneHost
             {
                 text.AppendLine("message box: " + (string.IsNullOrEmpty(message.Caption) ? string.Empty : message.Caption + ": ") + message.Text
                     + (message.Button == MessageBoxButton.OK ? "   [ok]" : "   [ok] [cancel]"));
-            }
-
-            lock (tasks)
-            {
-                foreach (var task in tasks)
-                {
-                    text.AppendLine("task launched: " + task);
-                }
-
-                tasks.Clear();
             }
 
             return text.ToString();
@@ -769,12 +794,13 @@ namespace PhoneHost
             answered.Wait();
         }
 
+        /// <summary>A task (or a new tile: the start screen) takes the screen, on the UI thread that shows it: the app is deactivated.</summary>
         private void OnTask(object task, EventArgs e)
         {
-            var properties = task.GetType().GetProperties().Select(p => p.Name + "=" + p.GetValue(task)).ToArray();
-            lock (tasks)
+            away = task;
+            if (!deactivated)
             {
-                tasks.Add(task.GetType().Name + (properties.Length > 0 ? " " + string.Join(" ", properties) : string.Empty));
+                Leave();
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for the phone itself: the program that starts the app (the README's start command).
-//   dotnet run --project stubs/PhoneHost -- --server http://127.0.0.1:5080 [--offline]
-// It reads commands from standard input, one a line, and prints the screen after each.
+//   dotnet run --project stubs/PhoneHost -- --server http://127.0.0.1:5080 [--offline] [--resume]
+// It reads commands from standard input, one a line, and prints the screen after each. --resume
+// brings back the app that the last run tombstoned (it ends on tombstone).
 namespace PhoneHost
 {
     using System;
@@ -11,6 +12,7 @@ namespace PhoneHost
         {
             string server = null;
             bool offline = false;
+            bool resume = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--server" && i + 1 < args.Length)
@@ -21,15 +23,19 @@ namespace PhoneHost
                 {
                     offline = true;
                 }
+                else if (args[i] == "--resume")
+                {
+                    resume = true;
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: PhoneHost --server URL [--offline]");
+                    Console.Error.WriteLine("usage: PhoneHost --server URL [--offline] [--resume]");
                     return 2;
                 }
             }
 
             Console.OutputEncoding = System.Text.Encoding.UTF8;
-            using (var phone = new Phone(server, offline))
+            using (var phone = new Phone(server, offline, resume))
             {
                 Console.Write(phone.Screen());
                 string line;

@@ -30,7 +30,15 @@ namespace Galnetix.Tests
         {
             using (var phone = Start())
             {
+                // Pinning a channel shows the start screen with its tile; a second pin of it only updates the tile.
                 phone.Select("MainPivot", 1);
+                phone.Item("ItemsControl#2", 0, "固定到开始屏幕");
+                Assert.Contains("start screen: [0] \"电视剧\" /Views/ChannelPageView.xaml?ChannelId=97&ChannelName=电视剧", phone.Screen());
+                phone.Back();
+                phone.Item("ItemsControl#2", 0, "固定到开始屏幕");
+                Assert.IsType<MainPageView>(phone.Page);
+                Assert.Single(Microsoft.Phone.Shell.ShellTile.ActiveTiles);
+
                 phone.Item("ItemsControl#2", 0, null);
                 var channel = Assert.IsType<ChannelPageView>(phone.Page);
                 var tabs = new[] { ("listBox", 2), ("listBox1", 3), ("listBox2", 1) };
@@ -131,6 +139,12 @@ namespace Galnetix.Tests
                 phone.Answer(MessageBoxResult.OK);
                 Assert.Equal(before.TotalUp + 1, Detail(id).TotalUp);
                 Assert.Contains(Call<VideoItemResultArgs>(h => service.GetFavoriteVideoCompleted += h, () => service.GetFavoriteVideoAsync(new FavoriteVideoArgs { Offset = 1, PageSize = 12 })).Results, v => v.VideoId == id);
+
+                // Sharing opens the browser; Back returns to the detail page.
+                phone.AppBar(3, false);
+                Assert.Contains("task open: WebBrowserTask Uri=http://v.t.sina.com.cn/share/share.php?appkey=YOUR_SINA_APP_KEY&url=http://v.video.example/v_show/id_" + id + ".html", phone.Screen());
+                phone.Back();
+                Assert.Contains("pivotControl (Pivot) \"" + before.Title + "\"", phone.Screen());
             }
         }
 
@@ -147,7 +161,7 @@ namespace Galnetix.Tests
                 int plays = int.Parse(Detail(id).PlayCount);
 
                 phone.Tap("播放");
-                Assert.Contains("task launched: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + id + ".mp4 ", phone.Screen());
+                Assert.Contains("(the app is deactivated)" + System.Environment.NewLine + "task open: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + id + ".mp4 ", phone.Screen());
                 Assert.Equal(plays + 1, int.Parse(Detail(id).PlayCount));
                 Assert.Equal(id, Call<VideoItemResultArgs>(h => service.GetPlayListVideoCompleted += h, () => service.GetPlayListVideoAsync(new FavoriteVideoArgs { PageSize = 30 })).Results[0].VideoId);
                 Assert.Equal(id, StorageService.GetInstance().VideoList[0].VideoId);
@@ -216,7 +230,7 @@ namespace Galnetix.Tests
                     phone.Answer(MessageBoxResult.OK);
                 });
                 phone.Tap("播放");
-                Assert.Contains("task launched: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + id + ".mp4 ", phone.Screen());
+                Assert.Contains("task open: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + id + ".mp4 ", phone.Screen());
             }
         }
 

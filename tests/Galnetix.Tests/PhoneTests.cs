@@ -3,9 +3,12 @@
 namespace Galnetix.Tests
 {
     using System;
+    using System.Diagnostics;
     using System.IO;
     using System.IO.IsolatedStorage;
     using System.Linq;
+    using System.Text;
+    using System.Text.RegularExpressions;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Threading;
@@ -23,6 +26,13 @@ namespace Galnetix.Tests
     /// </summary>
     public class PhoneTests : IClassFixture<ServerFixture>
     {
+        private readonly ServerFixture server;
+
+        public PhoneTests(ServerFixture server)
+        {
+            this.server = server;
+        }
+
         internal static Phone Start(bool offline = false)
         {
             Environment.SetEnvironmentVariable("GALNETIX_PHONE_STORAGE", Path.Combine(Path.GetTempPath(), "galnetix-phone-test-" + Guid.NewGuid().ToString("N")));
@@ -109,25 +119,47 @@ namespace Galnetix.Tests
                 phone.Select("MainPivot", 1);
                 phone.Item("ItemsControl#2", 1, null);
                 phone.Select("pivotControl", 1);
-                var app = phone.App;
                 var page = Assert.IsType<ChannelPageView>(phone.Page);
 
                 phone.Deactivate();
                 phone.Activate();
                 Assert.Same(page, phone.Page);
                 Assert.Equal(1, Named<Pivot>(page, "pivotControl").SelectedIndex);
+            }
 
-                phone.Deactivate();
-                phone.Tombstone();
-                phone.Activate();
-                Assert.NotSame(app, phone.App);
-                var restored = Assert.IsType<ChannelPageView>(phone.Page);
-                Assert.NotSame(page, restored);
-                Assert.Equal(1, Named<Pivot>(restored, "pivotControl").SelectedIndex);
-                Assert.NotEmpty(Named<ListBox>(restored, "listBox1").ItemContainers);
+            // Tombstoned, the app's process ends; PhoneHost --resume brings it back in a new process
+            // on the page it left, showing what it showed, and Back reaches the start page.
+            var storage = Path.Combine(Path.GetTempPath(), "galnetix-phone-test-" + Guid.NewGuid().ToString("N"));
+            var left = RunPhoneHost(storage, string.Empty, "select MainPivot 1", "item ItemsControl#2 0", "select pivotControl 2", "tombstone");
+            Assert.StartsWith("page: ChannelPageView", left[3]);
+            Assert.StartsWith("the app has ended: tombstoned", left[4]);
+            var resumed = RunPhoneHost(storage, "--resume", "back", "select MainPivot 3", "type TextBoxSearch 长安", "enter TextBoxSearch", "tombstone");
+            Assert.Equal(left[3], resumed[0]);
+            Assert.StartsWith("page: MainPageView", resumed[1]);
+            Assert.StartsWith("page: SearchPageView", resumed[4]);
+            var again = RunPhoneHost(storage, "--resume", "back");
+            Assert.Equal(resumed[4], again[0]);
+            Assert.StartsWith("page: MainPageView", again[1]);
+        }
 
-                phone.Back();
-                Assert.IsType<MainPageView>(phone.Page);
+        /// <summary>PhoneHost run as the user runs it, in a process of its own on the storage folder: the screens it printed, at its start and after each command.</summary>
+        private string[] RunPhoneHost(string storage, string options, params string[] commands)
+        {
+            var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "PhoneHost.dll") + "\" --server " + server.Url + " " + options)
+            {
+                RedirectStandardInput = true,
+                RedirectStandardOutput = true,
+                StandardInputEncoding = new UTF8Encoding(false),
+                StandardOutputEncoding = Encoding.UTF8,
+            };
+            start.Environment["GALNETIX_PHONE_STORAGE"] = storage;
+            using (var process = Process.Start(start))
+            {
+                process.StandardInput.Write(string.Join("\n", commands) + "\n");
+                process.StandardInput.Close();
+                var output = process.StandardOutput.ReadToEnd();
+                Assert.True(process.WaitForExit(60000));
+                return Regex.Split(output, "^> .*\n", RegexOptions.Multiline);
             }
         }
 

@@ -18,7 +18,13 @@ namespace Galnetix.Tests
         {
             server = GalnetixServer.Program.Build(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();
-            PhoneNetwork.UseServer(server.Urls.First());
+            PhoneNetwork.UseServer(Url);
+        }
+
+        /// <summary>Where the server listens.</summary>
+        public string Url
+        {
+            get { return server.Urls.First(); }
         }
 
         /// <summary>What the server holds (read it under its lock).</summary>

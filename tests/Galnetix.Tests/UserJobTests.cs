@@ -85,13 +85,14 @@ namespace Galnetix.Tests
                 PhoneTests.LogIn(phone, "demo", "galnetix");
                 Assert.Contains(Counted("我的上传", 3), phone.Screen());
 
-                // A show's detail: favourite it, play its first episode.
+                // A show's detail: favourite it, play its first episode (Back from the player, then to the start page).
                 phone.Select("MainPivot", 0);
                 phone.Item("ItemsControl#1", 0, null);
                 phone.AppBar(2, false);
                 phone.Answer(MessageBoxResult.OK);
                 phone.Select("pivotControl", 1);
                 phone.Item("ItemsControl#2", 0, "播放");
+                phone.Back();
                 phone.Back();
                 phone.Select("MainPivot", 4);
                 Assert.Contains(Counted("观看记录", 1), phone.Screen());
@@ -229,7 +230,12 @@ namespace Galnetix.Tests
                 phone.Answer(MessageBoxResult.OK);
                 Assert.IsType<LocalVideoPageView>(phone.Page);
                 phone.Item("ItemsControl#1", 0, "播放");
-                Assert.Contains("task launched: MediaPlayerLauncher Media=" + id + ".mp4 Location=Data", phone.Screen());
+                Assert.Contains("task open: MediaPlayerLauncher Media=" + id + ".mp4 Location=Data", phone.Screen());
+
+                // Back from the player a second later: the page tells how long the video played.
+                Thread.Sleep(TimeSpan.FromSeconds(1));
+                phone.Back();
+                Assert.Matches("ItemsControl#1 \\(ItemsControl\\) 1 items: \".* \\| 00:00:0[1-9] \\| 播放", phone.Screen());
 
                 // Deleted, it is gone from the list and from the phone's storage.
                 phone.Item("ItemsControl#1", 0, AppResources.ButtonText7);
@@ -323,7 +329,9 @@ namespace Galnetix.Tests
                     phone.AppBar(0, true);
                     Assert.Contains("2G或3G", phone.Box.Text);
                     phone.Answer(MessageBoxResult.Cancel);
-                    Assert.Contains("task launched: ConnectionSettingsTask", phone.Screen());
+                    Assert.Contains("task open: ConnectionSettingsTask", phone.Screen());
+                    phone.Back();
+                    Assert.IsType<DetailPageView>(phone.Page);
 
                     // Not downloaded: it waits on the local videos page until the user says yes there.
                     phone.Back();

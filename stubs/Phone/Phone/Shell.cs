@@ -1,7 +1,7 @@
 // Stand-in for Microsoft.Phone.Shell: the application's lifetime service and its events (the host
-// raises them as the phone does, and carries State over to a new instance after tombstoning), the
+// raises them as the phone does, and keeps State for a new instance after tombstoning), the
 // application bar with its buttons and menu items, and the start-screen tiles the app pins (kept
-// in a list, as the start screen keeps them).
+// in a list, as the start screen keeps them; creating one shows the start screen, through TaskHost).
 namespace Microsoft.Phone.Shell
 {
     using System;
@@ -68,16 +68,6 @@ namespace Microsoft.Phone.Shell
         public event EventHandler<DeactivatedEventArgs> Deactivated;
 
         public event EventHandler<ClosingEventArgs> Closing;
-
-        /// <summary>Takes over the State of the instance the phone tombstoned.</summary>
-        internal void Restore(IDictionary<string, object> kept)
-        {
-            state.Clear();
-            foreach (var pair in kept)
-            {
-                state[pair.Key] = pair.Value;
-            }
-        }
 
         internal void OnLaunching()
         {
@@ -207,6 +197,7 @@ namespace Microsoft.Phone.Shell
 
         public static void Create(Uri navigationUri, ShellTileData initialData)
         {
+            var tile = new ShellTile(navigationUri, initialData);
             lock (tiles)
             {
                 if (tiles.Exists(t => t.NavigationUri.OriginalString == navigationUri.OriginalString))
@@ -214,8 +205,11 @@ namespace Microsoft.Phone.Shell
                     throw new InvalidOperationException("Tiles can only be created once for each navigation URI.");
                 }
 
-                tiles.Add(new ShellTile(navigationUri, initialData));
+                tiles.Add(tile);
             }
+
+            // A new tile takes the user to the start screen.
+            Microsoft.Phone.Tasks.TaskHost.Show(tile);
         }
 
         public void Update(ShellTileData data)

@@ -1,6 +1,6 @@
 // Stand-in for Microsoft.Phone.Tasks: the launchers the app starts (media player, browser,
 // connection settings). Each Show() reports the task to the host through TaskHost.Shown, which
-// stands in for the phone leaving the app to run it.
+// stands in for the phone leaving the app to run it (a new start-screen tile is reported so too).
 namespace Microsoft.Phone.Tasks
 {
     using System;
@@ -8,7 +8,7 @@ namespace Microsoft.Phone.Tasks
     /// <summary>Where launched tasks are reported (stand-in only; the host prints them).</summary>
     public static class TaskHost
     {
-        /// <summary>Raised with the task as sender each time a task is shown.</summary>
+        /// <summary>Raised with the task (or the new ShellTile) as sender each time a task is shown.</summary>
         public static event EventHandler Shown;
 
         internal static void Show(object task)

@@ -150,48 +150,61 @@ namespace System.IO.IsolatedStorage
         /// <summary>Writes every setting that can be serialised to the storage folder.</summary>
         public void Save()
         {
-            var root = new XElement("Settings");
+            XElement root;
             lock (locker)
             {
-                foreach (var pair in values)
-                {
-                    if (pair.Value == null)
-                    {
-                        continue;
-                    }
-
-                    try
-                    {
-                        var type = pair.Value.GetType();
-                        var serializer = new DataContractSerializer(type);
-                        var holder = new XDocument();
-                        using (var writer = holder.CreateWriter())
-                        {
-                            serializer.WriteObject(writer, pair.Value);
-                        }
-
-                        root.Add(new XElement("Setting", new XAttribute("Key", pair.Key), new XAttribute("Type", type.AssemblyQualifiedName), holder.Root));
-                    }
-                    catch (Exception)
-                    {
-                        // A value that cannot be serialised lives only as long as the process, as on the phone.
-                    }
-                }
+                root = Write("Settings", values);
             }
 
             Directory.CreateDirectory(StorageRoot);
             root.Save(SettingsFile);
         }
 
-        private void Load()
+        /// <summary>The values that can be serialised, one Setting each, under an element of the name (the phone keeps a tombstoned app's State so too).</summary>
+        internal static XElement Write(string name, IEnumerable<KeyValuePair<string, object>> pairs)
         {
-            if (!File.Exists(SettingsFile))
+            var root = new XElement(name);
+            foreach (var pair in pairs)
             {
-                return;
+                if (pair.Value == null)
+                {
+                    // A null is kept too: the key stays, as on the phone.
+                    root.Add(new XElement("Setting", new XAttribute("Key", pair.Key)));
+                    continue;
+                }
+
+                try
+                {
+                    var type = pair.Value.GetType();
+                    var serializer = new DataContractSerializer(type);
+                    var holder = new XDocument();
+                    using (var writer = holder.CreateWriter())
+                    {
+                        serializer.WriteObject(writer, pair.Value);
+                    }
+
+                    root.Add(new XElement("Setting", new XAttribute("Key", pair.Key), new XAttribute("Type", type.AssemblyQualifiedName), holder.Root));
+                }
+                catch (Exception)
+                {
+                    // A value that cannot be serialised lives only as long as the process, as on the phone.
+                }
             }
 
-            foreach (var setting in XDocument.Load(SettingsFile).Root.Elements("Setting"))
+            return root;
+        }
+
+        /// <summary>Reads the values that Write wrote into the dictionary.</summary>
+        internal static void Read(XElement root, IDictionary<string, object> into)
+        {
+            foreach (var setting in root.Elements("Setting"))
             {
+                if (setting.Attribute("Type") == null)
+                {
+                    into[(string)setting.Attribute("Key")] = null;
+                    continue;
+                }
+
                 try
                 {
                     var type = Type.GetType((string)setting.Attribute("Type"), false);
@@ -202,12 +215,20 @@ namespace System.IO.IsolatedStorage
 
                     using (var reader = setting.Elements().First().CreateReader())
                     {
-                        values[(string)setting.Attribute("Key")] = new DataContractSerializer(type).ReadObject(reader);
+                        into[(string)setting.Attribute("Key")] = new DataContractSerializer(type).ReadObject(reader);
                     }
                 }
                 catch (Exception)
                 {
                 }
+            }
+        }
+
+        private void Load()
+        {
+            if (File.Exists(SettingsFile))
+            {
+                Read(XDocument.Load(SettingsFile).Root, values);
             }
         }
 
