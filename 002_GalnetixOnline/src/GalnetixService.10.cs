@@ -54,6 +54,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs<FilterItemResult> result = new VideoItemResultArgs<FilterItemResult>();
                 ResultState state = new ResultState();
+                result.State = state;
                 state.Code = -1;
                 state.Success = false;
                 state.Description = ex.ToString();

@@ -220,6 +220,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs<VideoDetailResult> result = new VideoItemResultArgs<VideoDetailResult>();
                 ResultState resultState = new ResultState();
+                result.State = resultState;
                 resultState.Code = -1;
                 resultState.Success = false;
                 resultState.Description = ex.ToString();
@@ -374,6 +375,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs<ShowDetailResult> result = new VideoItemResultArgs<ShowDetailResult>();
                 ResultState resultState = new ResultState();
+                result.State = resultState;
                 resultState.Code = -1;
                 resultState.Success = false;
                 resultState.Description = ex.ToString();
@@ -504,6 +506,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs<ChannelItemResult> result = new VideoItemResultArgs<ChannelItemResult>();
                 ResultState resultState = new ResultState();
+                result.State = resultState;
                 resultState.Code = -1;
                 resultState.Success = false;
                 resultState.Description = ex.ToString();

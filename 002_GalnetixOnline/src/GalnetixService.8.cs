@@ -167,6 +167,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs args = new VideoItemResultArgs();
                 ResultState state = new ResultState();
+                args.State = state;
                 state.Code = -1;
                 state.Success = false;
                 state.Description = ioex.ToString();
@@ -294,6 +295,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs<ShowItemResult> args = new VideoItemResultArgs<ShowItemResult>();
                 ResultState state = new ResultState();
+                args.State = state;
                 state.Code = -1;
                 state.Success = false;
                 state.Description = ioex.ToString();
@@ -452,6 +454,7 @@ namespace Galnetix.Online
             {
                 VideoItemResultArgs args = new VideoItemResultArgs();
                 ResultState state = new ResultState();
+                args.State = state;
                 state.Code = -1;
                 state.Success = false;
                 state.Description = ioex.ToString();
