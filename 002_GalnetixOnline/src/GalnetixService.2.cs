@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows;
@@ -103,7 +104,7 @@ namespace Galnetix.Online
                                         ThumbnailUrl = results1.Element("img").Value,
                                         //评分
                                         //分值
-                                        Reputation = double.Parse(results1.Element("reputation").Value),
+                                        Reputation = double.Parse(results1.Element("reputation").Value, CultureInfo.InvariantCulture),
                                         //总计
                                         PlayCount = results1.Element("total_pv").Value
                                     }
@@ -588,7 +589,7 @@ namespace Galnetix.Online
                                         ThumbnailUrl = results1.Element("img").Value,
                                         //评分
                                         //分值
-                                        Reputation = double.Parse(results1.Element("reputation").Value),
+                                        Reputation = double.Parse(results1.Element("reputation").Value, CultureInfo.InvariantCulture),
                                         //总计
                                         PlayCount = results1.Element("total_pv").Value
                                     }

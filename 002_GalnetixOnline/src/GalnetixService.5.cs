@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Windows;
@@ -180,10 +181,10 @@ namespace Galnetix.Online
                                       {
                                           // Every field must be present in each item. A missing
                                           // element or an unparsable reputation fails the whole
-                                          // list. double.Parse uses the device's current culture.
+                                          // list. The reputation is read with a decimal point, whatever the device's culture.
                                           Duration = results.Element("duration").Value,
                                           PlayCount = results.Element("total_pv").Value,
-                                          Reputation = double.Parse(results.Element("reputation").Value),
+                                          Reputation = double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                           ThumbnailUrl = results.Element("img").Value,
                                           Title = results.Element("title").Value,
                                           VideoId = results.Element("videoid").Value

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
@@ -433,7 +434,7 @@ namespace Galnetix.Online
                                 {
                                     Duration = results.Element("duration").Value,
                                     PlayCount = results.Element("total_pv").Value,
-                                    Reputation = Double.Parse(results.Element("reputation").Value),
+                                    Reputation = Double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                     ThumbnailUrl = results.Element("img").Value,
                                     Title = results.Element("title").Value,
                                     VideoId = results.Element("videoid").Value

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
@@ -272,8 +273,8 @@ namespace Galnetix.Online
                                          TotalUp = int.Parse(results.Element("total_up").Value),
                                          ID = results.Element("videoid").Value,
                                          Title = results.Element("title").Value,
-                                         Reputation = Double.Parse(results.Element("reputation").Value),
-                                         Duration = Double.Parse(results.Element("duration").Value),
+                                         Reputation = Double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
+                                         Duration = Double.Parse(results.Element("duration").Value, CultureInfo.InvariantCulture),
                                          ShowId = results.Element("showid").Value
                                      };
 
@@ -296,8 +297,8 @@ namespace Galnetix.Online
                                          TotalUp = int.Parse(results.Element("total_up").Value),
                                          ID = results.Element("videoid").Value,
                                          Title = results.Element("title").Value,
-                                         Reputation = Double.Parse(results.Element("reputation").Value),
-                                         Duration = Double.Parse(results.Element("duration").Value)
+                                         Reputation = Double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
+                                         Duration = Double.Parse(results.Element("duration").Value, CultureInfo.InvariantCulture)
                                      };
 
                         result.Results = querys.ToArray();
@@ -424,14 +425,14 @@ namespace Galnetix.Online
                                      TotalUp = int.Parse(results.Element("showtotal_up").Value),
                                      ID = results.Element("showid").Value,
                                      Title = results.Element("showname").Value,
-                                     Reputation = Double.Parse(results.Element("reputation").Value),
+                                     Reputation = Double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                      EpisodeTotalNumber = results.Element("episode_total").Value,
                                      FirstVideoId = results.Element("firstepisode_videoid").Value,
                                      LastEpisodeNumber = results.Element("episode_last").Value,
                                      LastVideoId = results.Element("lastepisode_videoid").Value,
                                      CreateTime = DateTime.Parse(results.Element("showcreatetime").Value),
                                      ShowTotalComment = int.Parse(results.Element("showtotal_comment").Value),
-                                     ShowLength = Double.Parse(results.Element("showlength").Value)
+                                     ShowLength = Double.Parse(results.Element("showlength").Value, CultureInfo.InvariantCulture)
                                  };
 
                     // Results stays unset when the status is not a success and no "results"

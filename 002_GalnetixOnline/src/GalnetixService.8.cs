@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Xml.Linq;
@@ -212,7 +213,7 @@ namespace Galnetix.Online
                                 {
                                     Duration = item.Element("duration").Value,
                                     PlayCount = item.Element("total_pv").Value,
-                                    Reputation = double.Parse(item.Element("reputation").Value),
+                                    Reputation = double.Parse(item.Element("reputation").Value, CultureInfo.InvariantCulture),
                                     ThumbnailUrl = item.Element("img").Value,
                                     Title = item.Element("title").Value,
                                     VideoId = item.Element("videoid").Value
@@ -352,13 +353,13 @@ namespace Galnetix.Online
                             result.EpisodeTotalNumber = item.Element("episode_total").Value;
                             result.LastVideoId = item.Element("lastepisode_videoid").Value;
                             result.FirstVideoId = item.Element("firstepisode_videoid").Value;
-                            result.Reputation = double.Parse(item.Element("reputation").Value);
+                            result.Reputation = double.Parse(item.Element("reputation").Value, CultureInfo.InvariantCulture);
                             result.ShowId = item.Element("showid").Value;
                             result.ThumbnailUrl = item.Element("show_thumburl").Value;
                             result.Vthumburl = item.Element("show_vthumburl").Value;
                             result.ShowName = item.Element("showname").Value;
                             result.PlayCount = item.Element("showtotal_vv").Value;
-                            result.ShowLength = double.Parse(item.Element("showlength").Value);
+                            result.ShowLength = double.Parse(item.Element("showlength").Value, CultureInfo.InvariantCulture);
                             resultItems.Add(result);
                             
                         }
@@ -369,12 +370,12 @@ namespace Galnetix.Online
                             result.EpisodeTotalNumber = item.Element("episode_total").Value;
                             result.LastVideoId = item.Element("lastepisode_videoid").Value;
                             result.FirstVideoId = item.Element("firstepisode_videoid").Value;
-                            result.Reputation = double.Parse(item.Element("reputation").Value);
+                            result.Reputation = double.Parse(item.Element("reputation").Value, CultureInfo.InvariantCulture);
                             result.ShowId = item.Element("showid").Value;
                             result.ThumbnailUrl = item.Element("show_thumburl").Value;
                             result.ShowName = item.Element("showname").Value;
                             result.PlayCount = item.Element("showtotal_vv").Value;
-                            result.ShowLength = double.Parse(item.Element("showlength").Value);
+                            result.ShowLength = double.Parse(item.Element("showlength").Value, CultureInfo.InvariantCulture);
                             resultItems.Add(result);
                         }
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Globalization;
 using System.Net;
 using System.Xml.Linq;
 using System.Collections.Generic;
@@ -101,12 +102,12 @@ namespace Galnetix.Online
                         select
                             new VideoItemResult
                             {
-                                // double.Parse uses the phone's current culture; a reputation
-                                // value it cannot read throws, and the whole reply is reported as
-                                // -3.
+                                // The reputation is read with a decimal point, whatever the phone's
+                                // culture; a value it cannot read throws, and the whole reply is
+                                // reported as -3.
                                 Duration = results.Element("duration").Value,
                                 PlayCount = results.Element("total_pv").Value,
-                                Reputation = double.Parse(results.Element("reputation").Value),
+                                Reputation = double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                 ThumbnailUrl = results.Element("img").Value,
                                 Title = results.Element("title").Value,
                                 VideoId = results.Element("videoid").Value,
@@ -128,7 +129,7 @@ namespace Galnetix.Online
                             {
                                 Duration = results.Element("duration").Value,
                                 PlayCount = results.Element("total_pv").Value,
-                                Reputation = double.Parse(results.Element("reputation").Value),
+                                Reputation = double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                 ThumbnailUrl = results.Element("img").Value,
                                 Title = results.Element("title").Value,
                                 VideoId = results.Element("videoid").Value,
@@ -437,7 +438,7 @@ namespace Galnetix.Online
                         {
                             Duration = results.Element("duration").Value,
                             PlayCount = results.Element("total_pv").Value,
-                            Reputation = double.Parse(results.Element("reputation").Value),
+                            Reputation = double.Parse(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                             ThumbnailUrl = results.Element("img").Value,
                             Title = results.Element("title").Value,
                             VideoId = results.Element("videoid").Value,

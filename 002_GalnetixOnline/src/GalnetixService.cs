@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using Galnetix.Online.EventArguments;
@@ -110,7 +111,7 @@ namespace Galnetix.Online
                                     {
                                         VideoId = results.Element("videoid").Value,
                                         Title = results.Element("title").Value,
-                                        Reputation = Convert.ToDouble(results.Element("reputation").Value),
+                                        Reputation = Convert.ToDouble(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                         Duration = results.Element("duration").Value,
                                         ThumbnailUrl = results.Element("img").Value,
                                         PlayCount = results.Element("total_pv").Value,
@@ -208,7 +209,7 @@ namespace Galnetix.Online
                                                {
                                                    VideoId = results.Element("videoid").Value,
                                                    Title = results.Element("title").Value,
-                                                   Reputation = Convert.ToDouble(results.Element("reputation").Value),
+                                                   Reputation = Convert.ToDouble(results.Element("reputation").Value, CultureInfo.InvariantCulture),
                                                    ThumbnailUrl = results.Element("img").Value,
                                                    PlayCount = results.Element("total_pv").Value,
 

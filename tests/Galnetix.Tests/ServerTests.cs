@@ -2,6 +2,7 @@ namespace Galnetix.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.IO;
     using System.IO.IsolatedStorage;
     using System.Linq;
@@ -139,6 +140,27 @@ namespace Galnetix.Tests
             Assert.Contains(suggested.Results, s => s.SuggestWord == recommended.RecommendWord && s.Count > 0);
             var nothing = Call<VideoItemResultArgs>(h => service.SearchVideoCompleted += h, () => service.SearchVideoAsnyc(new SearchArgs { SearchWord = string.Empty, PageOffset = 1, PageSize = 5 }));
             Assert.Equal(-1, nothing.State.Code);
+        }
+
+        [Fact]
+        public void RatingsOnACommaDecimalPhone()
+        {
+            CultureInfo phone = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                // The server writes ratings out of 10 with a decimal point, e.g. 6.7.
+                var top = Call<VideoItemResultArgs>(h => service.GetTopVideoCompleted += h, () => service.GetTopVideosAsync(new TopVideoArgs { Offset = 1, PageSize = 20 }));
+                var channel = Call<VideoItemResultArgs>(h => service.GetChannelVideosCompleted += h, () => service.GetChannelVideosAsync(new ChannelVideoArgs { ChannelId = "91", PageIndex = 1, PageSize = 20, OrderBy = 1 }));
+                var shows = Call<VideoItemResultArgs<ShowItemResult>>(h => service.GetChannelShowsCompleted += h, () => service.GetChannelShowsAsync(new ChannelShowArgs { ChannelId = "97", PageIndex = 1, PageSize = 20, OrderBy = 100, Filter = ":" }));
+                var episodes = Call<VideoItemResultArgs>(h => service.GetShowVideosCompleted += h, () => service.GetShowVideosAsync(new ShowVideoArgs { ShowId = shows.Results[0].ShowId, PageIndex = 1, PageSize = 20 }));
+                var found = Call<VideoItemResultArgs>(h => service.SearchVideoCompleted += h, () => service.SearchVideoAsnyc(new SearchArgs { SearchWord = shows.Results[0].ShowName, PageOffset = 1, PageSize = 20 }));
+                Assert.All(new[] { top, channel, episodes, found }.SelectMany(list => list.Results).Select(v => v.Reputation).Concat(shows.Results.Select(s => s.Reputation)), r => Assert.InRange(r, 0, 10));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = phone;
+            }
         }
 
         [Fact]
