@@ -440,7 +440,7 @@ namespace Galnetix.Online
                                                         string text4 = text2.Substring(num2 + 2, num6 - num2);
                                                         if (num7 > 0)
                                                         {
-                                                            string text5 = text2.Substring(num3 + 12, num7 - num3 - 12);
+                                                            string text5 = text2.Substring(num3 + 12, num7 - num3 - 10);
                                                             if (num8 > 0)
                                                             {
                                                                 string text6 = text2.Substring(num4 + 2, num8 - num4);

@@ -60,7 +60,7 @@ namespace GalnetixServer
             return new XElement("guid", guid);
         }
 
-        /// <summary>E2: by nick name or e-mail, with the password's MD5. The session goes out as four cookies, the last padded by two characters that the client drops.</summary>
+        /// <summary>E2: by nick name or e-mail, with the password's MD5. The session goes out as four cookies.</summary>
         public object Login(HttpContext c)
         {
             string name = Query(c, "uname") ?? string.Empty;
@@ -76,7 +76,7 @@ namespace GalnetixServer
             c.Response.Headers.Append("Set-Cookie", "u=" + Uri.EscapeDataString(user.Name) + "; path=/");
             c.Response.Headers.Append("Set-Cookie", "k=" + token + "; path=/");
             c.Response.Headers.Append("Set-Cookie", "v=" + Catalogue.Md5(user.Id + token) + "; path=/");
-            c.Response.Headers.Append("Set-Cookie", SessionCookie + "=" + Token() + "00; path=/");
+            c.Response.Headers.Append("Set-Cookie", SessionCookie + "=" + Token() + "; path=/");
             return null;
         }
 

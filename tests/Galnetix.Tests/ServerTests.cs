@@ -100,6 +100,7 @@ namespace Galnetix.Tests
 
             SignUp("lin");
             Assert.Equal("lin", UserLoginSession.GetUserName());
+            Assert.Matches("^[0-9A-F]{32}$", UserLoginSession.GetUserLoginCookie()["YOUKUSESSID"].Value);
             UserRegResult taken = Call<UserRegResult>(h => service.RegisterUserCompleted += h, () => service.RegisterUserAsync(new UserRegArgs { puid = "lin", email = "other@galnetix.example", pwd = "secret1" }));
             Assert.Equal((-4, "用户名存在"), (taken.State.Code, taken.State.Description));
 
