@@ -73,8 +73,8 @@ namespace Galnetix.Online
                 if (e.Error == null)
                 {
                     XDocument xdoc = XDocument.Parse(e.Result);
-                    // A missing status, code, desc or results element throws on .Value and is
-                    // reported through the -3 branch below.
+                    // A missing status, code or desc element throws on .Value and is reported
+                    // through the -3 branch below; a missing results element gives no values.
                     string status = xdoc.Root.Element("status").Value;
                     if (string.Equals("success", status.ToLower()))
                     {
@@ -89,13 +89,13 @@ namespace Galnetix.Online
                     // Values from every category are flattened into one array in document order;
                     // each title's ValueCount says how many consecutive entries belong to it, e.g.
                     // counts 3 and 2 map to Value[0..2] and Value[3..4].
-                    var values = from results in xdoc.Root.Element("results").Elements("item").Elements("items").Elements("item")
+                    var values = from results in xdoc.Root.Elements("results").Elements("item").Elements("items").Elements("item")
                                  select new FilterValueResult()
                                  {
                                      Value = results.Element("title").Value
                                  };
                     result1.Value = values.ToArray();
-                    var titles = from results in xdoc.Root.Element("results").Elements("item")
+                    var titles = from results in xdoc.Root.Elements("results").Elements("item")
                                  select new FilterTitleResult()
                                  {
                                      Title = results.Element("title").Value,

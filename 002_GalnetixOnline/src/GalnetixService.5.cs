@@ -170,13 +170,13 @@ namespace Galnetix.Online
                     }
                     else
                     {
-                        // A failed status still falls through to parse results. If the results
-                        // element is missing, the exception below replaces this code with -3.
+                        // A failed status still falls through to parse results. A reply without a
+                        // results element gives an empty list and keeps this code.
                         resultdesc.Code = int.Parse(xdoc.Root.Element("code").Value);
                         resultdesc.Success = false;
                         resultdesc.Description = xdoc.Root.Element("desc").Value;
                     }
-                    var Results = from results in xdoc.Root.Element("results").Elements("item")
+                    var Results = from results in xdoc.Root.Elements("results").Elements("item")
                                   select new VideoItemResult
                                       {
                                           // Every field must be present in each item. A missing
@@ -284,7 +284,7 @@ namespace Galnetix.Online
                         resultdesc.Description = xdoc.Root.Element("desc").Value;
                     }
                     // Only items directly under the banner element are read.
-                    var Results = from results in xdoc.Root.Element("banner").Elements("item")
+                    var Results = from results in xdoc.Root.Elements("banner").Elements("item")
                                   select new PosterResult
                                   {
                                       // Titles arrive HTML-encoded and are decoded before display.
@@ -382,7 +382,7 @@ namespace Galnetix.Online
                     }
                     // Items from every result list under datalist are flattened into one array, in
                     // document order.
-                    var Results = from results in xdoc.Root.Element("datalist").Elements("item").Elements("result").Elements("item")
+                    var Results = from results in xdoc.Root.Elements("datalist").Elements("item").Elements("result").Elements("item")
                                   select new PosterResultItems
                                   {
                                       // VideoId is filled from tid, the same as TId.

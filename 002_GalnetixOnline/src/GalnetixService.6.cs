@@ -34,15 +34,14 @@ namespace Galnetix.Online
                         state.Description = xDoc.Root.Element("desc").Value;
                     }
 
-                    // Total and results are read even when status is not success. If either is
-                    // absent, the exception lands in the catch and the server's code and desc are
-                    // replaced by -3 and the exception text.
-                    int commentTotal = int.Parse(xDoc.Root.Element("total").Value);
+                    // Total is read only when status is success. A failed reply without results
+                    // gives an empty list, so the server's code and desc are kept.
+                    int commentTotal = state.Success ? int.Parse(xDoc.Root.Element("total").Value) : 0;
 
                     // This query is lazy, and ToArray runs it inside the try. A missing child
                     // element therefore throws here and becomes code -3, rather than failing later
                     // in a handler that enumerates Results.
-                    var comments = from results in xDoc.Root.Element("results").Elements("item")
+                    var comments = from results in xDoc.Root.Elements("results").Elements("item")
                                    select new CommentResult
                                    {
                                        // The same overall total is copied onto every comment item.
@@ -429,7 +428,7 @@ namespace Galnetix.Online
                         state.Description = xDoc.Root.Element("desc").Value;
                     }
 
-                    var query = from results in xDoc.Root.Element("results").Elements("item")
+                    var query = from results in xDoc.Root.Elements("results").Elements("item")
                                 select new VideoItemResult
                                 {
                                     Duration = results.Element("duration").Value,

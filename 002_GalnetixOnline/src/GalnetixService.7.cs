@@ -55,11 +55,10 @@ namespace Galnetix.Online
                         resultState.Description = xmlDoc.Root.Element("desc").Value;
                     }
 
-                    // If there is no "results" or "format3gphd" element, a NullReferenceException
-                    // occurs. It is caught below as -3, which replaces the server's failure
-                    // description.
+                    // If there is no "results" or "format3gphd" element, the list is empty, so a
+                    // failure reply keeps the server's code and description.
                     var querys = from resultSet in
-                                     xmlDoc.Root.Element("results").Element("format3gphd").Elements("item")
+                                     xmlDoc.Root.Elements("results").Elements("format3gphd").Elements("item")
                                  select new VideoPlayUrlResult()
                                  {
                                      Seconds = int.Parse(resultSet.Element("seconds").Value),

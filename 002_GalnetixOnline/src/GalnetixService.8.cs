@@ -82,9 +82,9 @@ namespace Galnetix.Online
                     }
 
                     // Results are read even when the status is not success. If such a reply lacks
-                    // a results element, the lookup throws, and the catch replaces the service
-                    // code and description with -3.
-                    var items = from item in xDoc.Root.Element("results").Elements("item")
+                    // a results element, the list is empty and the service code and description
+                    // are kept.
+                    var items = from item in xDoc.Root.Elements("results").Elements("item")
                                 select new ChannelItemResult
                                 {
                                     ChannelId = item.Element("id").Value,
@@ -208,7 +208,7 @@ namespace Galnetix.Online
                     // Every listed element must exist in each item, because Element returns null
                     // for a missing one. A single incomplete item makes the whole call report -3
                     // with no results.
-                    var items = from item in xDoc.Root.Element("results").Elements("item")
+                    var items = from item in xDoc.Root.Elements("results").Elements("item")
                                 select new VideoItemResult
                                 {
                                     Duration = item.Element("duration").Value,
@@ -221,9 +221,10 @@ namespace Galnetix.Online
 
                     // ToArray forces the deferred query here, inside the try.
                     args.Results = items.ToArray();
-                    // Total is read after Results has been assigned. A missing or non-numeric
-                    // total therefore leaves Results filled while the state reports -3.
-                    args.Total = int.Parse(xDoc.Root.Element("total").Value);
+                    // Total is read after Results has been assigned, and only on success. A
+                    // missing or non-numeric total therefore leaves Results filled while the state
+                    // reports -3.
+                    args.Total = state.Success ? int.Parse(xDoc.Root.Element("total").Value) : 0;
                 }
                 else if (e.Cancelled && e.Error is WebException)
                 {
@@ -335,7 +336,7 @@ namespace Galnetix.Online
 
                     // Items are copied one by one into a list rather than projected, so the two
                     // shapes of item can be told apart.
-                    IEnumerable<XElement> items = xDoc.Root.Element("results").Elements("item");
+                    IEnumerable<XElement> items = xDoc.Root.Elements("results").Elements("item");
                     List<ShowItemResult> resultItems = new List<ShowItemResult>();
                     foreach (var item in items)
                     {
@@ -382,7 +383,7 @@ namespace Galnetix.Online
                     args.Results = resultItems.ToArray();
                     // As with the videos reply, a bad total after a good item list still reports
                     // -3 with Results set.
-                    args.Total = int.Parse(xDoc.Root.Element("total").Value);
+                    args.Total = state.Success ? int.Parse(xDoc.Root.Element("total").Value) : 0;
                 }
                 else if (e.Cancelled && e.Error is WebException)
                 {
@@ -493,9 +494,9 @@ namespace Galnetix.Online
                         state.Success = false;
                         state.Description = xDoc.Root.Element("desc").Value;
                     }
-                    // Total is read whatever the status. On an error reply without a total element
-                    // this throws, and -3 overwrites the service's own code.
-                    args.Total = int.Parse(xDoc.Root.Element("total").Value);
+                    // Total is read only on success, so an error reply without a total element
+                    // keeps the service's own code.
+                    args.Total = state.Success ? int.Parse(xDoc.Root.Element("total").Value) : 0;
                 }
                 else
                 {

@@ -86,8 +86,8 @@ namespace Galnetix.Online
                     else
                     {
                         // The items are still read after a failed status; a reply that has no
-                        // results element or incomplete items then throws, and the catch sets -3
-                        // in place of this code.
+                        // results element gives an empty list, while incomplete items throw and
+                        // the catch sets -3 in place of this code.
                         rs.Code = int.Parse(xDocument.Root.Element("code").Value);
                         rs.Success = false;
                         rs.Description = xDocument.Root.Element("desc").Value;
@@ -98,7 +98,7 @@ namespace Galnetix.Online
                     if (e.Result.ToString().Contains("show_videostage"))
                     {
                         IEnumerable<VideoItemResult> range =
-                        from results in xDocument.Root.Element("results").Elements("item")
+                        from results in xDocument.Root.Elements("results").Elements("item")
                         select
                             new VideoItemResult
                             {
@@ -123,7 +123,7 @@ namespace Galnetix.Online
                     {
                         // Items without stage data get an empty Videostage rather than null.
                         IEnumerable<VideoItemResult> range =
-                        from results in xDocument.Root.Element("results").Elements("item")
+                        from results in xDocument.Root.Elements("results").Elements("item")
                         select
                             new VideoItemResult
                             {
@@ -233,7 +233,7 @@ namespace Galnetix.Online
                     // Weight must be an integer: "12" parses, but "1.5" throws and the reply ends
                     // as -3.
                     IEnumerable<SearchRecommendResult> range =
-                    from results in xDocument.Root.Element("results").Elements("item")
+                    from results in xDocument.Root.Elements("results").Elements("item")
                     select
                         new SearchRecommendResult
                         {
@@ -331,7 +331,7 @@ namespace Galnetix.Online
                     // Each item needs both keyword and count; one missing element fails the whole
                     // reply with -3.
                     IEnumerable<SearchSuggestionResult> range =
-                    from results in xDocument.Root.Element("results").Elements("item")
+                    from results in xDocument.Root.Elements("results").Elements("item")
                     select
                         new SearchSuggestionResult
                         {
@@ -432,7 +432,7 @@ namespace Galnetix.Online
                     // Search items set neither Videostage nor Cats, so those stay unset, unlike
                     // show videos.
                     IEnumerable<VideoItemResult> range =
-                    from results in xDocument.Root.Element("results").Elements("item")
+                    from results in xDocument.Root.Elements("results").Elements("item")
                     select
                         new VideoItemResult
                         {

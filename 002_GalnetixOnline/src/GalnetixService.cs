@@ -106,7 +106,7 @@ namespace Galnetix.Online
                         state.Description = document.Root.Element("desc").Value;
                     }
 
-                    var videos = from results in document.Root.Element("results").Elements("item")
+                    var videos = from results in document.Root.Elements("results").Elements("item")
                                  select new VideoItemResult
                                     {
                                         VideoId = results.Element("videoid").Value,
