@@ -31,10 +31,10 @@ namespace Galnetix.Online
                 if (e.Error == null)
                 {
                     // Element names in XML cannot start with a digit, so the "3gphd" tag would
-                    // make XDocument.Parse throw. Every occurrence in the text is renamed,
-                    // including any inside values. The query below depends on the new
+                    // make XDocument.Parse throw. Only its start and end tags are renamed, so
+                    // values such as URLs keep their text. The query below depends on the new
                     // "format3gphd" name.
-                    string newXml = e.Result.Replace("3gphd", "format3gphd");
+                    string newXml = e.Result.Replace("<3gphd", "<format3gphd").Replace("</3gphd", "</format3gphd");
                     XDocument xmlDoc = XDocument.Parse(newXml);
 
                     string status = xmlDoc.Root.Element("status").Value;
