@@ -333,6 +333,11 @@ namespace Galnetix.Online
                         state.Code = -7;
                         state.Description = ex.ToString();
                     }
+                    finally
+                    {
+                        if (response != null)
+                            response.Close();
+                    }
                     // Raised once after either the success path or any of the catches.
                     InvokeEventHandler(ao, result);
                 }, request);
@@ -477,6 +482,11 @@ namespace Galnetix.Online
                     {
                         state.Code = -3;
                         state.Description = ex.ToString();
+                    }
+                    finally
+                    {
+                        if (response != null)
+                            response.Close();
                     }
                     InvokeEventHandler(aq, result);
                 }, request);

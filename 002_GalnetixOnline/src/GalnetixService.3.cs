@@ -327,6 +327,8 @@ namespace Galnetix.Online
                     }
                     finally
                     {
+                        if (response != null)
+                            response.Close();
                         // In finally so the completion event is raised once, whatever happened in
                         // the callback.
                         InvokeEventHandler(aw, result);

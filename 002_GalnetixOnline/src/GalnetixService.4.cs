@@ -677,6 +677,11 @@ namespace Galnetix.Online
                         state.Code = -3;
                         state.Description = ex2.ToString();
                     }
+                    finally
+                    {
+                        if (httpWebResponse != null)
+                            httpWebResponse.Close();
+                    }
 
                     this.InvokeEventHandler<UserRegResult>(this.bf, result);
                 }, httpwebRequest);

@@ -335,6 +335,11 @@ namespace Galnetix.Online
                         state.Code = -3;
                         state.Description = string.Format("未知错误，代码 {0}", state.Code);
                     }
+                    finally
+                    {
+                        if (res != null)
+                            res.Close();
+                    }
                     InvokeEventHandler(bt, result);
                 }
                     , request);
