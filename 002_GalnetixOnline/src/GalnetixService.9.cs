@@ -386,9 +386,9 @@ namespace Galnetix.Online
             // PageIndex.
             args.Add("pg", search.PageOffset);
             args.Add("pz", search.PageSize);
-            // The search word goes into the path rather than through args, so text that new Uri
-            // rejects is caught below and reported as -1.
-            string url = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/videos/search/" + search.SearchWord + ".xml", args);
+            // The search word goes into the path rather than through args, escaped so that a "/",
+            // "?" or "#" in it stays part of the word.
+            string url = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/videos/search/" + Uri.EscapeDataString(search.SearchWord ?? string.Empty) + ".xml", args);
             WebClient downloadClient = new WebClient();
             downloadClient.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
             downloadClient.DownloadStringCompleted += SearchVideoHelper;
