@@ -380,8 +380,9 @@ namespace Galnetix.Online
                 return;
             }
             var builder = new Dictionary<string, object>();
-            // Only the free-text description is HTML-encoded. Items and guid are passed as given.
-            builder.Add("feedback_other", HttpUtility.HtmlEncode(arg.Description));
+            // Only the free-text description is HTML-encoded, then URL-encoded. Items and guid are
+            // passed as given.
+            builder.Add("feedback_other", HttpUtility.UrlEncode(HttpUtility.HtmlEncode(arg.Description)));
             builder.Add("feedback_items", arg.FeedbackItems);
             builder.Add("guid", arg.Guid);
 

@@ -232,7 +232,7 @@ namespace Galnetix.Online
             }
 
             Dictionary<string, object> httpArgs = new Dictionary<string, object>();
-            httpArgs.Add("content", newCommentArgs.Content);
+            httpArgs.Add("content", HttpUtility.UrlEncode(newCommentArgs.Content));
             string url = BuidUrlWithArgs(string.Format(@"http://api.3g.galnetix.com/openapi-wireless/videos/{0}/comments/add.xml", newCommentArgs.VideoId), httpArgs);
 
             try

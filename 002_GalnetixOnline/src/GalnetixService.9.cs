@@ -284,7 +284,7 @@ namespace Galnetix.Online
                 return;
             Dictionary<string, object> args = new Dictionary<string, object>();
             args.Add("format", 4);
-            args.Add("keywords", searchSuggestion.SearchWord);
+            args.Add("keywords", HttpUtility.UrlEncode(searchSuggestion.SearchWord));
             // The number of suggestions is fixed at 8, however long the typed text is.
             args.Add("pz", 8);
             string url = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/keywords/suggest.xml", args);

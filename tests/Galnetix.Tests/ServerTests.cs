@@ -83,11 +83,11 @@ namespace Galnetix.Tests
 
             SignUp("commenter");
             int before = Comments(id).Results.Length;
-            NewCommentArgs comment = new NewCommentArgs { VideoId = id, Content = "第一次来", CommentTempId = "t1" };
+            NewCommentArgs comment = new NewCommentArgs { VideoId = id, Content = "第一次来 & 再来 #2", CommentTempId = "t1" };
             Assert.True(Call<NewCommentResultArgs>(h => service.NewCommentCompleted += h, () => service.NewCommentAsync(comment)).State.Success);
             var after = Comments(id);
             Assert.Equal((before + 1, before + 1), (after.Results.Length, after.Results[0].CommentTotal));
-            Assert.Equal(("第一次来", "commenter"), (after.Results[0].Content, after.Results[0].Name));
+            Assert.Equal(("第一次来 & 再来 #2", "commenter"), (after.Results[0].Content, after.Results[0].Name));
             Assert.Equal(-400, Call<NewCommentResultArgs>(h => service.NewCommentCompleted += h, () => service.NewCommentAsync(comment)).State.Code);
         }
 
