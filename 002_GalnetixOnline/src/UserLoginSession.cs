@@ -154,9 +154,10 @@ namespace Galnetix.Online
             object value;
             if (DeviceExtendedProperties.TryGetValue("DeviceUniqueId", out value))
                 deviceId = (byte[])value;
-            // The raw device id bytes are base64-encoded into the deviceid parameter.
-            id = Convert.ToBase64String(deviceId);
-            string url = "http://api.3g.galnetix.com/openapi-wireless/initial.xml?pid=YOUR_PARTNER_ID&ver=1.3.1&os=WindowsPhone&os_ver=" + Environment.OSVersion.Version.ToString().Replace(" ", "") + "&brand=" + DeviceStatus.DeviceManufacturer.Replace(" ", "") + "&btype=" + DeviceStatus.DeviceName.Replace(" ", "") + "&deviceid=" + id;
+            // The raw device id bytes are base64-encoded into the deviceid parameter; a phone that
+            // gives no device id sends it empty.
+            id = deviceId == null ? string.Empty : Convert.ToBase64String(deviceId);
+            string url = "http://api.3g.galnetix.com/openapi-wireless/initial.xml?pid=YOUR_PARTNER_ID&ver=1.3.1&os=WindowsPhone&os_ver=" + Environment.OSVersion.Version.ToString().Replace(" ", "") + "&brand=" + DeviceStatus.DeviceManufacturer.Replace(" ", "") + "&btype=" + DeviceStatus.DeviceName.Replace(" ", "") + "&deviceid=" + HttpUtility.UrlEncode(id);
             if (DeviceNetworkInformation.CellularMobileOperator != "" && DeviceNetworkInformation.CellularMobileOperator != null)
             {
                 url += "&operator=" + DeviceNetworkInformation.CellularMobileOperator.Replace(" ", "");
@@ -197,7 +198,11 @@ namespace Galnetix.Online
                         }
                         response.Close();
                     }
-                    catch { }
+                    catch
+                    {
+                        if (response != null)
+                            response.Close();
+                    }
                 }, Request);
             }
             catch { }

@@ -9,6 +9,7 @@ namespace Galnetix.Tests
     using System.Threading;
     using Galnetix.Online;
     using Galnetix.Online.EventArguments;
+    using Microsoft.Phone.Info;
     using Xunit;
     using static ServerFixture;
 
@@ -96,6 +97,17 @@ namespace Galnetix.Tests
             IsolatedStorageSettings.ApplicationSettings.Remove("UUID");
             UserLoginSession.GetUuid();
             Assert.True(SpinWait.SpinUntil(() => IsolatedStorageSettings.ApplicationSettings.Contains("UUID"), TimeSpan.FromSeconds(30)));
+            // A phone that gives no device id still starts.
+            object deviceId = DeviceExtendedProperties.Values["DeviceUniqueId"];
+            DeviceExtendedProperties.Values.Remove("DeviceUniqueId");
+            try
+            {
+                UserLoginSession.GetUuid();
+            }
+            finally
+            {
+                DeviceExtendedProperties.Values["DeviceUniqueId"] = deviceId;
+            }
 
             SignUp("lin");
             Assert.Equal("lin", UserLoginSession.GetUserName());
