@@ -76,6 +76,7 @@ namespace Galnetix.Tests
             typed.Execute(0);
             typed.Execute(5);
             Assert.Equal(new[] { 5 }, seen);
+            Assert.False(typed.CanExecute(null));
             Assert.Throws<InvalidCastException>(() => typed.Execute("5"));
         }
     }

@@ -65,8 +65,8 @@ namespace Galnetix.Pattern.Command
             }
 
             // The parameter is cast to T. With T as int, a string "5" throws InvalidCastException
-            // and null throws NullReferenceException.
-            return this.canExecuteAction((T)parameter);
+            // and null gives default(T), 0.
+            return this.canExecuteAction(parameter == null ? default(T) : (T)parameter);
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Galnetix.Pattern.Command
             {
                 // The cast is repeated for the action, and a parameter that passed the predicate
                 // casts the same way.
-                this.executeAction((T)parameter);
+                this.executeAction(parameter == null ? default(T) : (T)parameter);
             }
         }
 
