@@ -1,6 +1,7 @@
 namespace Galnetix.Online
 {
     using System;
+    using System.Globalization;
     using System.Net;
     using System.Net.Sockets;
     using System.Text;
@@ -158,12 +159,15 @@ namespace Galnetix.Online
 							}
 		                }
 
-		                var offset = int.Parse(matchCollection[0].Groups["Offset"].Value);
+		                var offset = long.Parse(matchCollection[0].Groups["Offset"].Value);
 		                var segmentSize = int.Parse(matchCollection[0].Groups["SegmentSize"].Value);
-		                var tempPercent = double.Parse(matchCollection[0].Groups["Percent"].Value);
+		                var tempPercent = double.Parse(matchCollection[0].Groups["Percent"].Value, CultureInfo.InvariantCulture);
 
 		                if (tempPercent >= 100)
+		                {
+		                    percent = tempPercent;
 		                    break;
+		                }
 		                videoStream.Position = offset;
 		                // Clamps the segment to what remains. Length 1000, offset 900 and size 256
 		                // send 100 bytes. An offset past the end reads 0 bytes and takes the
@@ -265,7 +269,7 @@ namespace Galnetix.Online
             }
             double outPercent;
             // The text after "+OK:" must parse as the percent, or the status counts as failed.
-            if (double.TryParse(response.Substring(4), out outPercent))
+            if (double.TryParse(response.Substring(4), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out outPercent))
             {
                 percent = outPercent;
                 if (notifyChange != null)
