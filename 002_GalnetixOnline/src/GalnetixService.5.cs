@@ -51,9 +51,11 @@ namespace Galnetix.Online
             }
             else
             {
-                // With no stored UUID, a fresh Guid stands in, so the id differs on every call.
-                Para.Add("sessionid", MD5Core.GetHashString(DateTime.Now.ToString("yyMMddHHmmss") + "000" + Guid.NewGuid().ToString() + (e.Argument as PlayHistoryArgs).Vid));
-                Para.Add("guid", Guid.NewGuid().ToString());
+                // With no stored UUID, a fresh Guid stands in, so the id differs on every call. The
+                // session id is hashed from the same Guid that is sent as guid.
+                string guid = Guid.NewGuid().ToString();
+                Para.Add("sessionid", MD5Core.GetHashString(DateTime.Now.ToString("yyMMddHHmmss") + "000" + guid + (e.Argument as PlayHistoryArgs).Vid));
+                Para.Add("guid", guid);
             }
             Para.Add("id", (e.Argument as PlayHistoryArgs).Vid);
             Para.Add("type", "begin");
