@@ -396,7 +396,7 @@ namespace Galnetix.ViewModels
         private string userName = string.Empty;
         private string passwordForLogin = string.Empty;
 
-        static Regex emailRegx = new Regex(@"\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*");
+        static Regex emailRegx = new Regex(@"^\w+([-+.]\w+)*@\w+([-.]\w+)*\.\w+([-.]\w+)*$");
         #endregion
     }
 }
