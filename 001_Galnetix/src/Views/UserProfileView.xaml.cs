@@ -116,6 +116,7 @@ namespace Galnetix.Views
             if (UserLoginSession.CheckIsUserLogin())//判断是否已经登陆过用户账号
             {
                 this.textBlock1.Text = AppResources.MyPlayTitle1;
+                this.videoList2.Visibility = System.Windows.Visibility.Collapsed;
                 this.listBox1.Visibility = System.Windows.Visibility.Visible;
                 //登陆状态的历史，收藏，上传列表显示
                 this.listBox.Visibility = this.Visibility;
