@@ -204,7 +204,8 @@ namespace Galnetix.Views
                     };
                 }
                 // The fourth tab, at index 3, is kept only for channels 97, 96, 85, 100 and 95.
-                // This runs only on a new navigation.
+                // This runs on a new navigation, and again below for a page rebuilt after a
+                // tombstone.
                 if (querystring["ChannelId"] != "97" && querystring["ChannelId"] != "96" && querystring["ChannelId"] != "85" && querystring["ChannelId"] != "100" && querystring["ChannelId"] != "95")
                 {
                     pivotControl.Items.Remove((pivotControl.Items[3]));
@@ -214,6 +215,10 @@ namespace Galnetix.Views
             //延迟加载详细频道
             if (e.NavigationMode == NavigationMode.Back && App.IsTombstoneList == true)
             {
+                if (querystring["ChannelId"] != "97" && querystring["ChannelId"] != "96" && querystring["ChannelId"] != "85" && querystring["ChannelId"] != "100" && querystring["ChannelId"] != "95")
+                {
+                    pivotControl.Items.Remove((pivotControl.Items[3]));
+                }
 
                 // After a tombstone, the channel id is taken again from the query string, the data
                 // is restored, and the layout is re-applied to the selected tab only. This runs
