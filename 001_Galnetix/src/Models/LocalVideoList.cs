@@ -496,10 +496,14 @@ namespace Galnetix.Models
                 }
 
                 // A pause requested while the response was pending stops here, before the first
-                // read.
+                // read, and closes the new response stream.
                 if (this.Status != DownLoadStatus.Pause)
                 {
                     rStream.BeginRead(data, 0, data.Length, new AsyncCallback(ReadAsyncCallBack), request);
+                }
+                else
+                {
+                    rStream.Close();
                 }
             }
             catch
@@ -511,6 +515,8 @@ namespace Galnetix.Models
                 Deployment.Current.Dispatcher.BeginInvoke(() => this.VideoProcess = sum);
                 this.streamToWriteTo.Close();
                 this.streamToWriteTo.Dispose();
+                if (this.rStream != null)
+                    this.rStream.Close();
             }
         }
 
@@ -607,8 +613,8 @@ namespace Galnetix.Models
         {
             try
             {
-                // An active download is stopped first. Pause ends the read chain, and the write
-                // stream is closed before its file is deleted.
+                // An active download is stopped first. Pause ends the read chain, and both streams
+                // are closed before the file is deleted.
                 if (Status == DownLoadStatus.Down || Status == DownLoadStatus.Wait)
                 {
                     Status = DownLoadStatus.Pause;
@@ -620,6 +626,8 @@ namespace Galnetix.Models
                         this.streamToWriteTo.Close();
                         this.streamToWriteTo.Dispose();
                     }
+                    if (this.rStream != null)
+                        this.rStream.Close();
                 }
 
                 using (var store = IsolatedStorageFile.GetUserStoreForApplication())
