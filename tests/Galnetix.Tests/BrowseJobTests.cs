@@ -25,6 +25,13 @@ namespace Galnetix.Tests
     {
         private readonly GalnetixService service = new GalnetixService();
 
+        private readonly GalnetixServer.Catalogue server;
+
+        public BrowseJobTests(ServerFixture fixture)
+        {
+            server = fixture.Catalogue;
+        }
+
         [Fact]
         public void ChannelTabsAndAFilterValueListTheServersShows()
         {
@@ -47,6 +54,17 @@ namespace Galnetix.Tests
                     phone.Select("pivotControl", tab);
                     Assert.Equal(Shows(tabs[tab].Item2, ":"), Titles(Named<ListBox>(channel, tabs[tab].Item1)));
                 }
+
+                // The list has run out: no more is offered, until another channel's list is loaded.
+                phone.Select("pivotControl", 0);
+                phone.Scroll("listBox");
+                Assert.False(ViewModelLocator.ChannelPage.ContextMostViewed.LoadVideoCommandVisible);
+                phone.Back();
+                phone.Item("ItemsControl#2", 3, null);
+                Assert.True(ViewModelLocator.ChannelPage.ContextMostViewed.LoadVideoCommandVisible);
+                phone.Back();
+                phone.Item("ItemsControl#2", 0, null);
+                channel = Assert.IsType<ChannelPageView>(phone.Page);
 
                 phone.Select("pivotControl", 3);
                 Assert.Contains("ItemsControl#1 (ItemsControl) 4 items: \"古装\", \"武侠\"", phone.Screen());
@@ -149,6 +167,94 @@ namespace Galnetix.Tests
         }
 
         [Fact]
+        public void ChannelVideosPageOnWhenNewVideosPushTheListDown()
+        {
+            var added = new List<GalnetixServer.Video>();
+            lock (server)
+            {
+                for (int n = 0; n < 15; n++)
+                {
+                    added.Add(server.AddVideo("t98_" + n, "往期赛事 " + n, server.Channel("98"), 600, server.Now.AddDays(-100 - n)));
+                }
+            }
+
+            try
+            {
+                using (var phone = Start())
+                {
+                    phone.Select("MainPivot", 1);
+                    phone.Item("ItemsControl#2", 8, null);
+                    phone.Select("pivotControl", 2);
+                    VideoListContext latest = ViewModelLocator.ChannelPage.ContextLatest;
+                    Assert.Equal(20, latest.VideoList.Count);
+
+                    // Five new videos move the second page down by five: those come again and are
+                    // skipped, and the third page still follows.
+                    lock (server)
+                    {
+                        for (int n = 0; n < 5; n++)
+                        {
+                            added.Add(server.AddVideo("t98_new" + n, "今日赛事 " + n, server.Channel("98"), 600, System.DateTime.Now));
+                        }
+                    }
+
+                    phone.Scroll("listBox2");
+                    Assert.Equal(35, latest.VideoList.Count);
+                    phone.Scroll("listBox2");
+                    Assert.Equal(45, latest.VideoList.Count);
+                }
+            }
+            finally
+            {
+                lock (server)
+                {
+                    added.ForEach(server.RemoveVideo);
+                }
+            }
+        }
+
+        [Fact]
+        public void PostersWithAnAmpersandInTheTitleOpenTheirDetail()
+        {
+            GalnetixServer.Show show;
+            GalnetixServer.Video video;
+            string[] titles;
+            lock (server)
+            {
+                show = server.Show("s97_02");
+                video = GalnetixServer.Catalogue.Order(server.Channel("91").Videos, 2, System.DateTime.MinValue).First();
+                titles = new[] { show.Name, video.Title };
+                show.Name = "夜雨 & 风雪";
+                video.Title = "早间 & 晚间";
+            }
+
+            // As in a new process, the start page loads its posters afresh.
+            System.Windows.Threading.Dispatcher.UI.Invoke(() => ViewModelLocator.MainPage.HotTodayList.Clear());
+            try
+            {
+                using (var phone = Start())
+                {
+                    List<PosterItem> posters = ViewModelLocator.MainPage.HotTodayList.ToList();
+                    // A show's poster opens at once, a video's after its details come.
+                    foreach (var poster in new[] { ("s97_02", "夜雨 & 风雪"), (video.Id, "早间 & 晚间") })
+                    {
+                        phone.Item("ItemsControl#1", posters.FindIndex(p => p.TId == poster.Item1), null);
+                        Assert.IsType<DetailPageView>(phone.Page);
+                        Assert.Equal(poster.Item2, ((DetailPageArgs)ViewModelLocator.DetailPage.NavigateParam).VideoTitle);
+                        phone.Back();
+                    }
+                }
+            }
+            finally
+            {
+                lock (server)
+                {
+                    (show.Name, video.Title) = (titles[0], titles[1]);
+                }
+            }
+        }
+
+        [Fact]
         public void PlayLaunchesTheMediaPlayerAndIsRecorded()
         {
             using (var phone = Start())
@@ -179,6 +285,12 @@ namespace Galnetix.Tests
                 phone.Tap("重试");
                 Assert.Contains("listBox (ListBox) 20 items", phone.Screen());
                 Assert.DoesNotContain("重试", phone.Screen());
+
+                // A show channel's retry asks for the page that failed.
+                phone.Back();
+                WithoutNetwork(() => phone.Item("ItemsControl#2", 0, null));
+                phone.Tap("重试");
+                Assert.Contains("listBox (ListBox) 3 items: \"江湖夜雨", phone.Screen());
 
                 phone.Back();
                 phone.Select("MainPivot", 2);

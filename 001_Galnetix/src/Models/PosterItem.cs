@@ -49,7 +49,7 @@ namespace Galnetix.Models
                 {
                     // ChannelId is always sent empty from here.
                     InteractionService.NavigatePage(
-                        new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title="+this.VideoTitle+"&ShowId="+ this.TId + "&ChannelId=", UriKind.Relative));
+                        new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title="+Uri.EscapeDataString(this.VideoTitle)+"&ShowId="+ this.TId + "&ChannelId=", UriKind.Relative));
                 }               
             }
             catch
@@ -67,15 +67,14 @@ namespace Galnetix.Models
         {
             try
             {
-                    // An empty result list throws here and the catch swallows it, so the tap does
-                    // nothing.
+                    // An empty result list throws here and the catch tells the user.
                     TId = e.Results[0].ShowId;
                     InteractionService.NavigatePage(
-                                    new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + this.VideoTitle + "&ShowId=" + this.TId + "&ChannelId=", UriKind.Relative));                
+                                    new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + Uri.EscapeDataString(this.VideoTitle) + "&ShowId=" + this.TId + "&ChannelId=", UriKind.Relative));                
             }
             catch
             {
-
+                InteractionService.ShowMessageBox("无法获取视频详情");
             }
         }
 

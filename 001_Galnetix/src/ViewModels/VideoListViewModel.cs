@@ -43,6 +43,7 @@ namespace Galnetix.ViewModels
         int pageCount1;
         int pageCount2;
         int pageCount3;
+        int skippedCount;
         Boolean canLoadVideo;
         ObservableCollection<BaseVideoItem> videoListForShow;
         ObservableCollection<BaseVideoItem> musicListForShow;
@@ -103,7 +104,8 @@ namespace Galnetix.ViewModels
         }
 
         /// <summary>
-        /// Starts true so View More shows before the first page. Only the load handlers change it.
+        /// Starts true so View More shows before the first page. The load handlers change it, and
+        /// ClearVideoList sets it true again for the next list.
         /// </summary>
         public Boolean LoadVideoCommandVisible
         {
@@ -360,6 +362,8 @@ namespace Galnetix.ViewModels
             this.PageCount1 = 0;
             this.PageCount2 = 0;
             this.PageCount3 = 0;
+            this.skippedCount = 0;
+            this.LoadVideoCommandVisible = true;
         }
 
         #region LoadVideo命令
@@ -369,10 +373,10 @@ namespace Galnetix.ViewModels
             args.ChannelId = channelId;
             args.OrderBy = oderBy;
             args.PageSize = ViewModelLocator.MaxLoadNumber;
-            // PageIndex is 1-based and comes from what is already listed. With PageSize 20 and 45
-            // items loaded, 45 / 20 + 1 = 3 by integer division. Clearing VideoList restarts at
-            // page 1.
-            args.PageIndex = VideoList.Count / args.PageSize + 1;//从添加的记录总数除以每一页显示的数等于将要调到的页索引。
+            // PageIndex is 1-based and comes from what is already listed, counting the duplicates
+            // skipped. With PageSize 20 and 45 items loaded, 45 / 20 + 1 = 3 by integer division.
+            // Clearing VideoList restarts at page 1.
+            args.PageIndex = (VideoList.Count + skippedCount) / args.PageSize + 1;//从添加的记录总数除以每一页显示的数等于将要调到的页索引。
 
             GalnetixService cs = new GalnetixService();
             cs.GetChannelVideosBegin += new EventHandler<ChannelVideoArgs>(LoadVideoCommandMethodForVideosBeginHelper);
@@ -474,11 +478,15 @@ namespace Galnetix.ViewModels
                     // added so far and leaving LoadVideoCommandVisible unchanged.
                     item.InfoValue = System.TimeSpan.FromSeconds(double.Parse(result.Duration)).ToString();
                     // Items whose VideoId is already listed are skipped, so overlapping pages show
-                    // no duplicates.
+                    // no duplicates; they are counted, so the next page index still moves on.
                     int listCount = VideoList.Where(x => x.VideoId == item.VideoId).Count();
                     if (listCount == 0)
                     {
                         VideoList.Add(item);
+                    }
+                    else
+                    {
+                        skippedCount++;
                     }
                 }
                 // View More stays visible until the list count equals Total exactly.
@@ -504,7 +512,7 @@ namespace Galnetix.ViewModels
             // Each sort order keeps its own page counter: 2 uses PageCount, 3 uses PageCount1, 1
             // uses PageCount2 and 100 uses PageCount3. Switching order leaves the other counters
             // untouched. Any other OrderBy leaves PageIndex at its default. The counter advances
-            // when the request is sent, before any result arrives.
+            // when the request is sent, before any result arrives, and goes back if it fails.
             if (args.OrderBy == 2)
             {
                 args.PageIndex = PageCount + 1;
@@ -552,6 +560,24 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
+                // The page counter advanced when the request was sent; it goes back, so the
+                // retry asks for the failed page again.
+                if (oderBy == 2)
+                {
+                    PageCount = PageCount - 1;
+                }
+                if (oderBy == 3)
+                {
+                    PageCount1 = PageCount1 - 1;
+                }
+                if (oderBy == 1)
+                {
+                    PageCount2 = PageCount2 - 1;
+                }
+                if (oderBy == 100)
+                {
+                    PageCount3 = PageCount3 - 1;
+                }
                 if (e.State.Code == -911)
                 {
                     LoadVideoCommandMethodForShows();
