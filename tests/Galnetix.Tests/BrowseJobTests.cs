@@ -255,6 +255,50 @@ namespace Galnetix.Tests
         }
 
         [Fact]
+        public void ShowDetailListsTheEpisodesWithTheirRatingAndPlaysTheLatest()
+        {
+            // The latest of 长安月's aired episodes (12 of 40) has no votes: its rating is a whole 5.
+            GalnetixServer.Video latest;
+            List<GalnetixServer.Activity> votes;
+            lock (server)
+            {
+                latest = server.Show("s97_01").Episodes.Last();
+                votes = latest.Activities.Where(a => a.Kind == GalnetixServer.ActivityKind.Up || a.Kind == GalnetixServer.ActivityKind.Down).ToList();
+                latest.Activities.RemoveAll(votes.Contains);
+            }
+
+            try
+            {
+                using (var phone = Start())
+                {
+                    System.Windows.Threading.Dispatcher.UI.Invoke(() =>
+                    {
+                        ViewModelLocator.ShowDetailPage.NavigateParam = new DetailPageArgs { ShowId = "s97_01", ChannelId = "97", VideoTitle = "长安月" };
+                        InteractionService.NavigatePage(Pages.ShowDetailPage);
+                    });
+                    phone.Settle();
+                    Assert.IsType<ShowDetailPageView>(phone.Page);
+                    phone.Select("pivotControl", 1);
+                    ShowDetailPageViewModel show = ViewModelLocator.ShowDetailPage;
+                    Assert.Equal(12, show.VideoList.Count);
+                    Assert.Equal("5", show.VideoList.Single(v => v.VideoId == latest.Id).Reputation);
+                    Assert.All(show.VideoList, v => Assert.Matches(@"^\d+(\.\d)?$", v.Reputation));
+
+                    phone.Select("pivotControl", 0);
+                    phone.Tap("播放");
+                    Assert.Contains("task open: MediaPlayerLauncher Media=http://media.galnetix.com/media/" + latest.Id + ".mp4 ", phone.Screen());
+                }
+            }
+            finally
+            {
+                lock (server)
+                {
+                    latest.Activities.AddRange(votes);
+                }
+            }
+        }
+
+        [Fact]
         public void PlayLaunchesTheMediaPlayerAndIsRecorded()
         {
             using (var phone = Start())

@@ -413,8 +413,15 @@ namespace Galnetix.ViewModels
                     video.VideoId = e.Results[0].ID;
                     video.Title = e.Results[0].Title;
                     // Keeps the first three characters of the reputation text, e.g. 8.75 becomes
-                    // "8.7".
-                    video.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
+                    // "8.7"; shorter text such as "9" is kept whole.
+                    if (e.Results[0].Reputation.ToString().Length >= 3)
+                    {
+                        video.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
+                    }
+                    else
+                    {
+                        video.Reputation = e.Results[0].Reputation.ToString();
+                    }
                     video.InfoValue = e.Results[0].PlayCount;
                     StorageService.GetInstance().SaveData(video);
                     // The busy signal is raised again for playback and lowered only when
@@ -429,7 +436,9 @@ namespace Galnetix.ViewModels
 
                 }
                 catch
-                { }
+                {
+                    InteractionService.ShowMessageBox("发生未知错误!");
+                }
             });
 
             string videoId2Play;
@@ -692,7 +701,14 @@ namespace Galnetix.ViewModels
                     VideoItem video = new VideoItem();
                     video.Duration = item.Duration;
                     video.InfoValue = item.PlayCount;
-                    video.Reputation = item.Reputation.ToString().Substring(0, 2);
+                    if (item.Reputation.ToString().Length >= 3)
+                    {
+                        video.Reputation = item.Reputation.ToString().Substring(0, 3);
+                    }
+                    else
+                    {
+                        video.Reputation = item.Reputation.ToString();
+                    }
                     video.ThumbnailUrl = item.ThumbnailUrl;
                     video.Title = item.Title;
                     video.VideoId = item.VideoId;
@@ -716,6 +732,8 @@ namespace Galnetix.ViewModels
             }
             catch 
             {
+                // A page that cannot be read, such as null results, ends the list.
+                LoadVideoCommandVisible = false;
                 return;
             }
             // A successful load clears any earlier error display.
