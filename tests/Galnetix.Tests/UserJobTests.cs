@@ -138,7 +138,15 @@ namespace Galnetix.Tests
                 phone.AppBar(0, false);
                 Assert.IsType<UploadVideoView>(phone.Page);
                 phone.Tap(AppResources.MyUploadTitle15);
-                Assert.IsType<RecordVideoView>(phone.Page);
+                var camera = Assert.IsType<RecordVideoView>(phone.Page);
+
+                // Back after a fast app switch, the new recording's clock starts again from zero.
+                TextBlock clock = PhoneTests.Named<TextBlock>(camera, "timerText");
+                Assert.True(SpinWait.SpinUntil(() => Dispatcher.UI.Invoke(() => clock.Text) == "0:0:2", TimeSpan.FromSeconds(10)));
+                phone.Deactivate();
+                phone.Activate();
+                Assert.True(SpinWait.SpinUntil(() => Dispatcher.UI.Invoke(() => clock.Text) != "0:0:2", TimeSpan.FromSeconds(10)));
+                Assert.Equal("0:0:1", Dispatcher.UI.Invoke(() => clock.Text));
                 string recording = ViewModelLocator.UploadVideoPage.GetUploadFileName();
                 phone.AppBar(0, false);
                 Assert.IsType<UploadVideoView>(phone.Page);

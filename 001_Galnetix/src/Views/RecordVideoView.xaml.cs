@@ -109,7 +109,9 @@ namespace Galnetix.Views
 
                     // Display the viewfinder.
                     this.UpdateUI(AppResources.MyUploadTitle15 + "...");
-                    // The elapsed-time counter runs only when a camera was found.
+                    // The elapsed-time counter runs only when a camera was found, from zero for
+                    // each new recorder.
+                    i = 0;
                     this._timer.Start();
                 }
                 else
