@@ -189,6 +189,40 @@ namespace Galnetix.Tests
                     }
                 }
 
+                // A second upload, paused once it runs and then deleted, ends and is not tried again.
+                UploadVideoPageViewModel.UploadingItem second = null;
+                ViewModelLocator.UploadVideoPage.VideoList.CollectionChanged += (s, e) =>
+                {
+                    foreach (UploadVideoPageViewModel.UploadingItem item in e.NewItems ?? new object[0])
+                    {
+                        if (second == null && item.Title == "落日")
+                        {
+                            second = item;
+                            int changes = 0;
+                            item.PropertyChanged += (o, p) =>
+                            {
+                                if (++changes == 2)
+                                {
+                                    item.DetailCommand.Execute(null);
+                                }
+                            };
+                        }
+                    }
+                };
+                phone.AppBar(0, false);
+                phone.Tap(AppResources.MyUploadTitle15);
+                phone.AppBar(0, false);
+                phone.Type("titleTextBox", "落日");
+                phone.Type("tagsTextBox", "旅行 海边");
+                phone.AppBar(0, false);
+                phone.Tap(AppResources.MyUploadTitle9);
+                Assert.Contains("ItemsControl#2 (ItemsControl) 1 items: \"落日 | " + AppResources.TiShiYu46, phone.Screen());
+                phone.Item("ItemsControl#2", 0, AppResources.ButtonText7);
+                Assert.True(SpinWait.SpinUntil(() => second.ProgressRecorded != null, TimeSpan.FromSeconds(30)));
+                phone.Settle();
+                Assert.False(second.ProgressRecorded.State.Success);
+                Assert.Equal(UploadVideoPageViewModel.UploadStatus.Closed, second.TheUploadStatus);
+
                 phone.Back();
                 LogOut(phone);
             }

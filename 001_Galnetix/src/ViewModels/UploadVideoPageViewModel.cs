@@ -117,12 +117,13 @@ namespace Galnetix.ViewModels
             {
                 // Raised before the loop so the revision in use is also deleted, and so the next
                 // recording gets a new name. With _revisionPlus at 2 this removes MyVideo{n}0 to
-                // MyVideo{n}2 and their .jpg files, for every index from 0 to _fileIndex.
+                // MyVideo{n}2 and their .jpg files, for every index from 0 to _fileIndex; an
+                // earlier index that reached a higher revision is covered by _revisionMax.
                 _revisionPlus++;
                 IsolatedStorageFile isf = IsolatedStorageFile.GetUserStoreForApplication();
                 for (int index = 0; index <= _fileIndex; index++)
                 {
-                    for (int i = 0; i < _revisionPlus; i++)
+                    for (int i = 0; i < Math.Max(_revisionMax, _revisionPlus); i++)
                     {
                         string fileName = string.Format("MyVideo{0}{1}.mp4", index, i);
                         TryCleanFiles(isf, fileName);
@@ -199,6 +200,7 @@ namespace Galnetix.ViewModels
             // Counts items queued and not yet closed; UploadOK gives the slot back, and
             // CheckIsAbleToUpload compares this with MaxUploadCount.
             _uploadCount++;
+            _revisionMax = Math.Max(_revisionMax, _revisionPlus + 1);
             _revisionPlus = 0;
             _recordedVideo = false;
             RecordVideoImage = null;
@@ -221,6 +223,7 @@ namespace Galnetix.ViewModels
         private bool _recordedVideo = false;
         private static BitmapImage _recordImage = new BitmapImage(new Uri("/Misc/Images/MainPage/MostViewed.png", UriKind.Relative));
         private int _revisionPlus = 0;
+        private int _revisionMax = 0;
         public BitmapImage _screenCaptured = null;
         private int _fileIndex = 0;
         private int _uploadCount = 0;
@@ -644,9 +647,10 @@ namespace Galnetix.ViewModels
             private void DeleteCommandMethod()
             {
                 // The item is removed before UploadOK so that QueryNextUpdate cannot pick it
-                // again.
+                // again. A paused upload is let go, so its closed stream ends it.
                 ViewModelLocator.UploadVideoPage.VideoList.Remove(this);
                 ViewModelLocator.UploadVideoPage.UploadOK(this);
+                _pauseEvent.Set();
             }
 
             private void DetailCommandMethod()
@@ -708,6 +712,9 @@ namespace Galnetix.ViewModels
                 this.ProgressRecorded = e;
                 if (!e.State.Success)
                 {
+                    // A deleted item (Closed) has lost its stream, so it is not tried again.
+                    if (TheUploadStatus == UploadStatus.Closed)
+                        return;
                     _backupInfo = this.InfoValue;
                     switch (e.State.Code)
                     {
