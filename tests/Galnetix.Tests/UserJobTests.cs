@@ -138,7 +138,15 @@ namespace Galnetix.Tests
                 phone.AppBar(0, false);
                 Assert.IsType<UploadVideoView>(phone.Page);
                 phone.Tap(AppResources.MyUploadTitle15);
-                Assert.IsType<RecordVideoView>(phone.Page);
+                var camera = Assert.IsType<RecordVideoView>(phone.Page);
+
+                // Back after a fast app switch, the new recording's clock starts again from zero.
+                TextBlock clock = PhoneTests.Named<TextBlock>(camera, "timerText");
+                Assert.True(SpinWait.SpinUntil(() => Dispatcher.UI.Invoke(() => clock.Text) == "0:0:2", TimeSpan.FromSeconds(10)));
+                phone.Deactivate();
+                phone.Activate();
+                Assert.True(SpinWait.SpinUntil(() => Dispatcher.UI.Invoke(() => clock.Text) != "0:0:2", TimeSpan.FromSeconds(10)));
+                Assert.Equal("0:0:1", Dispatcher.UI.Invoke(() => clock.Text));
                 string recording = ViewModelLocator.UploadVideoPage.GetUploadFileName();
                 phone.AppBar(0, false);
                 Assert.IsType<UploadVideoView>(phone.Page);
@@ -180,6 +188,40 @@ namespace Galnetix.Tests
                         Assert.Equal(bytes.ToArray(), video.Data);
                     }
                 }
+
+                // A second upload, paused once it runs and then deleted, ends and is not tried again.
+                UploadVideoPageViewModel.UploadingItem second = null;
+                ViewModelLocator.UploadVideoPage.VideoList.CollectionChanged += (s, e) =>
+                {
+                    foreach (UploadVideoPageViewModel.UploadingItem item in e.NewItems ?? new object[0])
+                    {
+                        if (second == null && item.Title == "落日")
+                        {
+                            second = item;
+                            int changes = 0;
+                            item.PropertyChanged += (o, p) =>
+                            {
+                                if (++changes == 2)
+                                {
+                                    item.DetailCommand.Execute(null);
+                                }
+                            };
+                        }
+                    }
+                };
+                phone.AppBar(0, false);
+                phone.Tap(AppResources.MyUploadTitle15);
+                phone.AppBar(0, false);
+                phone.Type("titleTextBox", "落日");
+                phone.Type("tagsTextBox", "旅行 海边");
+                phone.AppBar(0, false);
+                phone.Tap(AppResources.MyUploadTitle9);
+                Assert.Contains("ItemsControl#2 (ItemsControl) 1 items: \"落日 | " + AppResources.TiShiYu46, phone.Screen());
+                phone.Item("ItemsControl#2", 0, AppResources.ButtonText7);
+                Assert.True(SpinWait.SpinUntil(() => second.ProgressRecorded != null, TimeSpan.FromSeconds(30)));
+                phone.Settle();
+                Assert.False(second.ProgressRecorded.State.Success);
+                Assert.Equal(UploadVideoPageViewModel.UploadStatus.Closed, second.TheUploadStatus);
 
                 phone.Back();
                 LogOut(phone);
