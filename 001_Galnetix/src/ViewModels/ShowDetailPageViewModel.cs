@@ -414,14 +414,7 @@ namespace Galnetix.ViewModels
                     video.Title = e.Results[0].Title;
                     // Keeps the first three characters of the reputation text, e.g. 8.75 becomes
                     // "8.7"; shorter text such as "9" is kept whole.
-                    if (e.Results[0].Reputation.ToString().Length >= 3)
-                    {
-                        video.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
-                    }
-                    else
-                    {
-                        video.Reputation = e.Results[0].Reputation.ToString();
-                    }
+                    video.Reputation = e.Results[0].Reputation.ToString().Substring(0, Math.Min(3, e.Results[0].Reputation.ToString().Length));
                     video.InfoValue = e.Results[0].PlayCount;
                     StorageService.GetInstance().SaveData(video);
                     // The busy signal is raised again for playback and lowered only when
@@ -701,14 +694,7 @@ namespace Galnetix.ViewModels
                     VideoItem video = new VideoItem();
                     video.Duration = item.Duration;
                     video.InfoValue = item.PlayCount;
-                    if (item.Reputation.ToString().Length >= 3)
-                    {
-                        video.Reputation = item.Reputation.ToString().Substring(0, 3);
-                    }
-                    else
-                    {
-                        video.Reputation = item.Reputation.ToString();
-                    }
+                    video.Reputation = item.Reputation.ToString().Substring(0, Math.Min(3, item.Reputation.ToString().Length));
                     video.ThumbnailUrl = item.ThumbnailUrl;
                     video.Title = item.Title;
                     video.VideoId = item.VideoId;
