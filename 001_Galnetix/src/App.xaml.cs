@@ -77,10 +77,9 @@ namespace Galnetix
                     }
                     else
                     {
-                        if (InteractionService.ShowMessageBox("您的手机网络连接可能已断开，请检查您的网络数据连接，或稍后重试。", "", MessageBoxButton.OK) == MessageBoxResult.OK)
-                        {
-                            Quit();
-                        }
+                        // Dismissed with OK or Back alike, the message leaves only quitting.
+                        InteractionService.ShowMessageBox("您的手机网络连接可能已断开，请检查您的网络数据连接，或稍后重试。", "", MessageBoxButton.OK);
+                        Quit();
                     }
                 }
                 catch

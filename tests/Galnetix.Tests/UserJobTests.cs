@@ -245,6 +245,13 @@ namespace Galnetix.Tests
                     Assert.False(store.FileExists(id + ".mp4"));
                 }
             }
+
+            // With none kept, an offline start quits also when Back dismisses its message.
+            using (phone = new Phone(null, true))
+            {
+                phone.Answer(MessageBoxResult.Cancel);
+                Assert.StartsWith("QuitException", phone.Ended);
+            }
         }
 
         [Fact]
