@@ -120,6 +120,17 @@ namespace Galnetix.Tests
                     Assert.Equal((0, 1, 2), (demo.Favourites.Count, demo.History.Count, server.Videos.Values.Count(v => v.Owner == demo)));
                 }
 
+                // An upload deleted elsewhere meanwhile: the server refuses its delete, and the page says so.
+                phone.Tap("我的上传");
+                lock (server)
+                {
+                    server.RemoveVideo(server.Videos[ViewModelLocator.UserProfilePage.MyUpload.VideoList[0].VideoId]);
+                }
+
+                phone.Item("ItemsControl#3", 0, AppResources.ButtonText7);
+                phone.Answer(MessageBoxResult.OK);
+                Assert.Contains("\"" + AppResources.TiShiYu28 + "\"", phone.Screen());
+                phone.Back();
                 LogOut(phone);
             }
         }

@@ -113,6 +113,7 @@ namespace Galnetix.ViewModels
                         this.ErrorHandler.HasError = true;
                         this.ErrorHandler.ErrorTitle = AppResources.TiShiYu28;
                         this.ErrorHandler.ErrorDetail = e.State.Description;
+                        return;
                     }
                     else
                     {
