@@ -5,6 +5,7 @@ namespace Galnetix.Tests
     using System.Net;
     using System.Windows;
     using System.Windows.Controls;
+    using System.Windows.Threading;
     using Galnetix.Models;
     using Galnetix.Online;
     using Galnetix.Online.EventArguments;
@@ -79,6 +80,15 @@ namespace Galnetix.Tests
                 phone.Tap("月榜");
                 Assert.Equal(Ranked(4, "month", 1), Ids(ranking.ContextCollected.VideoList));
                 Assert.Contains("ListBox#3 (ListBox) 20 items", phone.Screen());
+
+                // A second period picked before the first one's reply: the list holds the second's page alone.
+                Dispatcher.UI.Invoke(() =>
+                {
+                    ranking.SelectPeriodCommand.Execute("today");
+                    ranking.SelectPeriodCommand.Execute("week");
+                });
+                phone.Settle();
+                Assert.Equal(Ranked(4, "week", 1), Ids(ranking.ContextCollected.VideoList));
             }
         }
 
@@ -129,6 +139,15 @@ namespace Galnetix.Tests
                 Assert.Contains("\"评论：" + (comments.Length + 1) + "\"", phone.Screen());
                 CommentResult mine = Comments(id)[0];
                 Assert.Equal(("demo", "画面很清楚\n一一来自于示例视频WP7客户端"), (mine.Name, mine.Content));
+
+                // A second comment posted before the first one's reply: the replies confirm both.
+                Dispatcher.UI.Invoke(() =>
+                {
+                    detail.NewCommentCommand.Execute("第一条");
+                    detail.NewCommentCommand.Execute("第二条");
+                });
+                phone.Settle();
+                Assert.All(detail.CommentList.Where(c => c.IsMyComment), c => Assert.Empty(c.ErrorMessage));
 
                 phone.Select("pivotControl", 0);
                 phone.AppBar(0, false);

@@ -688,11 +688,11 @@ namespace Galnetix.ViewModels
                 VideoId = this.navigateParam.VideoId,
                 Content = content
             };
-            // With the stored UUID present, every pending comment shares this id. The completion
-            // handler then updates the first item that matches.
+            // Each pending comment gets an id of its own, also with the stored UUID present, so the
+            // completion handler updates the item its reply belongs to.
             if (IsolatedStorageSettings.ApplicationSettings.Contains("UUID"))
             {
-                args.CommentTempId = IsolatedStorageSettings.ApplicationSettings["UUID"].ToString();
+                args.CommentTempId = IsolatedStorageSettings.ApplicationSettings["UUID"].ToString() + Guid.NewGuid().ToString();
             }
             else
             {
@@ -1154,7 +1154,7 @@ namespace Galnetix.ViewModels
             int number = 0;
             try
             {
-                VideoItemResult[] array = e.Results;
+                VideoItemResult[] array = e.Results ?? new VideoItemResult[0];
                 for (int i = 0; i < array.Length; i++)
                 {
                     VideoItemResult result = array[i];
@@ -1182,7 +1182,7 @@ namespace Galnetix.ViewModels
                 // The load-more command is hidden after a short page, a page with any repeat, or
                 // no additions. With MaxLoadNumber 20, 20 results of which one is already held add
                 // 19, so it hides.
-                if (e.Results.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.VideoList.Count)
+                if (array.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.VideoList.Count)
                 {
                     this.LoadVideoCommandVisible = false;
                 }
@@ -1261,7 +1261,7 @@ namespace Galnetix.ViewModels
             int number = 0;
             try
             {
-                VideoItemResult[] array = e.Results;
+                VideoItemResult[] array = e.Results ?? new VideoItemResult[0];
                 for (int i = 0; i < array.Length; i++)
                 {
                     VideoItemResult result = array[i];
@@ -1321,7 +1321,7 @@ namespace Galnetix.ViewModels
                         number++;
                     }
                 }
-                if (e.Results.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.ShowVideoList.Count)
+                if (array.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.ShowVideoList.Count)
                 {
                     this.LoadVideoCommandVisible = false;
                 }

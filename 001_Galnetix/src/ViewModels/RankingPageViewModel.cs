@@ -84,6 +84,13 @@ namespace Galnetix.ViewModels
         }
 
         public ICommand LoadVideoCommand { get; set; }
+
+        /// <summary>
+        /// The service of the ranking request started last. A reply from an earlier one (another
+        /// period, or the tab chosen again before its reply) is dropped. The search list asks
+        /// through its own command and leaves this null.
+        /// </summary>
+        GalnetixService loading;
         #endregion
 
         #region 构造函数
@@ -122,6 +129,7 @@ namespace Galnetix.ViewModels
             // A new service instance per request, so handlers from earlier requests are never
             // attached to this one.
             GalnetixService server = new GalnetixService();
+            loading = server;
             server.GetRankingVideoBegin += LoadVideoCommandMethodBeginHelper;
             server.GetRankingVideoCompleted += LoadVideoCommandMethodCompletedHelper;
             server.GetRankingVideoAsync(Args);
@@ -137,6 +145,11 @@ namespace Galnetix.ViewModels
         protected void LoadVideoCommandMethodCompletedHelper(object sender, VideoItemResultArgs e)
         {
             RequestFreeSignal();
+            if (loading != null && sender != loading)
+            {
+                return;
+            }
+
             // Loading is allowed again on every outcome, including errors, so the retry command
             // can run.
             CanLoadVideo = true;
