@@ -7,7 +7,7 @@ namespace Galnetix.Converters
     public class BoolToOppositeVisibilityConverter : IValueConverter
     {
         /// <summary>
-        /// True, or any value whose text parses as "True" ignoring case, gives Visible. False, null
+        /// False, or any value whose text parses as "False" ignoring case, gives Visible. True, null
         /// and unparseable values give Collapsed.
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)//转换器
@@ -17,7 +17,7 @@ namespace Galnetix.Converters
                 bool bValue = false;
                 if (Boolean.TryParse(value.ToString(), out bValue))
                 {
-                    if (bValue == true)
+                    if (bValue == false)
                     {
                         return Visibility.Visible;
                     }

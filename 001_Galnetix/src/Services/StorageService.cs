@@ -389,7 +389,7 @@ namespace Galnetix.Services
 
         public void SaveCompleteDataLocal(LocalVideoList _videoItem)
         {
-            LocalVideoList existItem = LocalVideo.FirstOrDefault(delegate(LocalVideoList item)
+            LocalVideoList existItem = CompleteVideoList.FirstOrDefault(delegate(LocalVideoList item)
             {
                 return item.VideoId.Equals(_videoItem.VideoId, StringComparison.OrdinalIgnoreCase);
             });

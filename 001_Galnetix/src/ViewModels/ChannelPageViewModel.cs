@@ -90,7 +90,7 @@ namespace Galnetix.ViewModels
             }
             set
             {
-                isVisibilityFilter = false;
+                isVisibilityFilter = value;
                 NotifyPropertyChanged("IsVisibilityFilter");
             }
         }
@@ -597,6 +597,7 @@ namespace Galnetix.ViewModels
             if (mlist.Contains(channelId))
             {
                     Type = "show";
+                    IsVisibilityFilter = true;
             }
             else
             {

@@ -153,9 +153,9 @@ namespace Galnetix.ViewModels
         /// </summary>
         public void SaveTombstoneFilter()
         {
-            if (this.ChannelName != "")
+            if (!string.IsNullOrEmpty(this.ChannelName))
                 IsolatedStorageSettings.ApplicationSettings["FilterChannelName"] = ViewModelLocator.FilterPage.ChannelName;
-            if (this.FilterName != "")
+            if (!string.IsNullOrEmpty(this.FilterName))
                 IsolatedStorageSettings.ApplicationSettings["FilterFilterName"] = ViewModelLocator.FilterPage.FilterName;
             if (this.ContextFilter.VideoListForShow.Count > 0)
                 IsolatedStorageSettings.ApplicationSettings["FilterListForShow"] = ViewModelLocator.FilterPage.ContextFilter.VideoListForShow;
