@@ -222,8 +222,9 @@ namespace Galnetix.Models
         /// </summary>
         private void TvPinToStartCommandMethod()
         {
-            // Matches any tile whose navigation URI contains "VideoId=" followed by this id.
-            var shelltile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("VideoId=" + this.VideoId));
+            // Matches the tile whose navigation URI holds "VideoId=" followed by this id and the
+            // "&" that ends it, so another id that starts with this one does not match.
+            var shelltile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("VideoId=" + this.VideoId + "&"));
             if (this.InfoValue.Contains("更新至第"))
             {
                 // Drops the first five characters and the last one, so a 9-character value keeps
@@ -253,7 +254,7 @@ namespace Galnetix.Models
             {
                 // The tile URI carries the same query as a detail-page navigation, so tapping the
                 // tile opens this video's detail page.
-                ShellTile.Create(new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + this.Title + "&ShowId=" + ShowId + "&ChannelId=" + ChannelId, UriKind.Relative), data);
+                ShellTile.Create(new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + Uri.EscapeDataString(this.Title) + "&ShowId=" + ShowId + "&ChannelId=" + ChannelId, UriKind.Relative), data);
             }
             else
             {
@@ -282,7 +283,7 @@ namespace Galnetix.Models
                         ChannelId = this.ChannelId
                     };
 
-                    InteractionService.NavigatePage(new Uri("/Views/SecondDetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + this.Title + "&ShowId=" + ShowId + "&ChannelId=" + ChannelId, UriKind.Relative));
+                    InteractionService.NavigatePage(new Uri("/Views/SecondDetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + Uri.EscapeDataString(this.Title) + "&ShowId=" + ShowId + "&ChannelId=" + ChannelId, UriKind.Relative));
                     return;
                 }
                 ViewModelLocator.DetailPage.NavigateParam = new DetailPageArgs 
@@ -292,7 +293,7 @@ namespace Galnetix.Models
                     ShowId = this.ShowId,
                     ChannelId = this.ChannelId
                 };
-                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + this.Title + "&ShowId=" + ShowId + "&ChannelId=" + ChannelId, UriKind.Relative));
+                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml?VideoId=" + this.VideoId + "&Title=" + Uri.EscapeDataString(this.Title) + "&ShowId=" + ShowId + "&ChannelId=" + ChannelId, UriKind.Relative));
             }
             catch
             {
@@ -344,7 +345,8 @@ namespace Galnetix.Models
         }
         /// <summary>
         /// Queues the video for offline download unless it is already complete or already queued,
-        /// then starts its download. Exceptions anywhere in this method are swallowed.
+        /// then starts its download. An exception anywhere in this method tells the user that the
+        /// video cannot be kept.
         /// </summary>
         private void VideoDowloadCommandMethod()
         {
@@ -422,7 +424,10 @@ namespace Galnetix.Models
             }
             catch
             {
-
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    InteractionService.ShowMessageBox("该视频暂不能缓存至本地");
+                });
             }
         }
 

@@ -483,6 +483,10 @@ namespace Galnetix.ViewModels
         /// </summary>
         public override void Cleanup()
         {
+            if (posterTimer != null)
+            {
+                posterTimer.Dispose();
+            }
             base.Cleanup();
         }
 
@@ -860,7 +864,7 @@ namespace Galnetix.ViewModels
                 else
                 {
                     // ChannelId is passed empty in this link.
-                    InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + item.VideoId + "&Title=" + item.VideoTitle + "&ShowId=" + item.TId + "&ChannelId=", UriKind.Relative));
+                    InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + item.VideoId + "&Title=" + Uri.EscapeDataString(item.VideoTitle) + "&ShowId=" + item.TId + "&ChannelId=", UriKind.Relative));
 
                 }
             }
@@ -882,12 +886,13 @@ namespace Galnetix.ViewModels
                 // TId is overwritten with the ShowId of the first result before it goes into the
                 // link as ShowId.
                 item1.TId = e.Results[0].ShowId;
-                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + item1.VideoId + "&Title=" + item1.VideoTitle + "&ShowId=" + item1.TId + "&ChannelId=", UriKind.Relative));
+                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + item1.VideoId + "&Title=" + Uri.EscapeDataString(item1.VideoTitle) + "&ShowId=" + item1.TId + "&ChannelId=", UriKind.Relative));
 
             }
             catch
             {
-
+                // A failed lookup, or one with no results, leaves nothing to open.
+                InteractionService.ShowMessageBox("无法获取视频详情");
             }
 
 
@@ -1342,6 +1347,10 @@ namespace Galnetix.ViewModels
                     // Setting the index also refreshes the count shown with it, which the empty
                     // list had left at 0.
                     this.CurrentPosterIndex = 0;
+                    if (posterTimer != null)
+                    {
+                        posterTimer.Dispose();
+                    }
                     // The due time of 0 queues the first tick at once. Later ticks come every 4 *
                     // 1000 = 4000 ms, and each one moves the slideshow forward by one poster.
                     posterTimer = new Timer(PosterTimerHelper, null, 0, 4 * 1000);
