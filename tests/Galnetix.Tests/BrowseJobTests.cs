@@ -248,7 +248,7 @@ namespace Galnetix.Tests
             }
 
             // As in a new process, the start page loads its posters afresh.
-            System.Windows.Threading.Dispatcher.UI.Invoke(() => ViewModelLocator.MainPage.HotTodayList.Clear());
+            Dispatcher.UI.Invoke(() => ViewModelLocator.MainPage.HotTodayList.Clear());
             try
             {
                 using (var phone = Start())
@@ -290,7 +290,7 @@ namespace Galnetix.Tests
             {
                 using (var phone = Start())
                 {
-                    System.Windows.Threading.Dispatcher.UI.Invoke(() =>
+                    Dispatcher.UI.Invoke(() =>
                     {
                         ViewModelLocator.ShowDetailPage.NavigateParam = new DetailPageArgs { ShowId = "s97_01", ChannelId = "97", VideoTitle = "长安月" };
                         InteractionService.NavigatePage(Pages.ShowDetailPage);
