@@ -3,7 +3,6 @@ namespace Galnetix.Pattern
     using System;
     using System.Linq;
     using System.ComponentModel;
-    using System.Threading;
     using System.Linq.Expressions;
     using System.Reflection;
 
@@ -54,24 +53,12 @@ namespace Galnetix.Pattern
         {
             get
             {
-                bool lockTaken = false;
-                bool res;
-                try
+                lock (isBusyLocker)
                 {
-                    Monitor.Enter(isBusyLocker, ref lockTaken);
                     // isBusy is a counter, not a flag. Two busy requests and one free leave it at
                     // 1, so IsBusy stays true.
-                    res = this.isBusy > 0;
+                    return this.isBusy > 0;
                 }
-                finally
-                {
-                    if (lockTaken)
-                    {
-                        Monitor.Exit(isBusyLocker);
-                    }
-                }
-
-                return res;
             }
         }
 
@@ -90,23 +77,14 @@ namespace Galnetix.Pattern
         /// </summary>
         protected virtual void RequestBusySignal()
         {
-            bool lockTaken = false;
-            try
+            lock (isBusyLocker)
             {
-                Monitor.Enter(isBusyLocker, ref lockTaken);
                 // Every request raises the IsBusy change, even when already busy, and each must be
                 // matched by one RequestFreeSignal.
                 this.isBusy++;
                 // Raised while the lock is held. Handlers run on the calling thread, and other
                 // threads reading IsBusy wait until they return.
                 NotifyPropertyChanged("IsBusy");
-            }
-            finally
-            {
-                if (lockTaken)
-                {
-                    Monitor.Exit(isBusyLocker);
-                }
             }
         }
 
@@ -115,23 +93,14 @@ namespace Galnetix.Pattern
         /// </summary>
         protected virtual void RequestFreeSignal()
         {
-            bool lockTaken = false;
-            try
+            lock (isBusyLocker)
             {
-                Monitor.Enter(isBusyLocker, ref lockTaken);
                 // Extra free requests are ignored without notification, so the count never goes
                 // below zero.
                 if (this.isBusy > 0)
                 {
                     this.isBusy--;
                     NotifyPropertyChanged("IsBusy");
-                }
-            }
-            finally
-            {
-                if (lockTaken)
-                {
-                    Monitor.Exit(isBusyLocker);
                 }
             }
         }
