@@ -27,7 +27,7 @@ namespace Galnetix.Pattern.Command
         public event EventHandler CanExecuteChanged;
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ActionCommand"/> class.
+        /// Initializes a new instance of the <see cref="ActionCommand{T}"/> class.
         /// </summary>
         /// <param name="executeAction">The execute action.</param>
         public ActionCommand(Action<T> executeAction)
@@ -36,7 +36,7 @@ namespace Galnetix.Pattern.Command
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ActionCommand"/> class.
+        /// Initializes a new instance of the <see cref="ActionCommand{T}"/> class.
         /// </summary>
         /// <param name="executeAction">The execute action.</param>
         /// <param name="canExecuteAction">The can execute action.</param>
