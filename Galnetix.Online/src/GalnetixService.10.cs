@@ -18,12 +18,7 @@ namespace Galnetix.Online
 {
     public partial class GalnetixService
     {
-        public event EventHandler<VideoItemResultArgs<FilterItemResult>> GetFilterValuesCompleted
-        {
-            add { cu += value; }
-            remove { cu -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<FilterItemResult>> cu;
+        public event EventHandler<VideoItemResultArgs<FilterItemResult>> GetFilterValuesCompleted;
 
         public void GetFilterValuesAsync(FilterArgs e)
         {
@@ -58,7 +53,7 @@ namespace Galnetix.Online
                 state.Code = -1;
                 state.Success = false;
                 state.Description = ex.ToString();
-                this.InvokeEventHandler(cu, result);
+                this.InvokeEventHandler(GetFilterValuesCompleted, result);
             }
         }
 
@@ -125,7 +120,7 @@ namespace Galnetix.Online
                 state.Description = ex.ToString();
             }
             // This is raised on every path; Result is only filled when the download had no error.
-            this.InvokeEventHandler(cu, result);
+            this.InvokeEventHandler(GetFilterValuesCompleted, result);
         }
 
         private void InvokeEventHandler<T>(EventHandler<T> eventName, T e) where T : EventArgs

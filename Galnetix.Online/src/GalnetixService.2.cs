@@ -191,18 +191,8 @@ namespace Galnetix.Online
         /// <summary>
         /// 收藏视频，调用该方法需要先调用登录方法
         /// </summary>
-        public event EventHandler<AddOrRemoveVideoArgs> AddFavoriteVideoBegin
-        {
-            add { an += value; }
-            remove { an -= value; }
-        }
-        private EventHandler<AddOrRemoveVideoArgs> an;
-        public event EventHandler<VideoItemResultArgs<object>> AddFavoriteVideoCompleted
-        {
-            add { ao += value; }
-            remove { ao -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<object>> ao;
+        public event EventHandler<AddOrRemoveVideoArgs> AddFavoriteVideoBegin;
+        public event EventHandler<VideoItemResultArgs<object>> AddFavoriteVideoCompleted;
         /// <summary>
         /// 收藏视频
         /// </summary>
@@ -211,7 +201,7 @@ namespace Galnetix.Online
         {
             // The Begin event is raised synchronously on the caller's thread, with the same
             // argument object, before any work starts.
-            InvokeEventHandler(an, e);
+            InvokeEventHandler(AddFavoriteVideoBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             // Each call gets its own worker and its own result, so overlapping calls do not share
             // state.
@@ -232,7 +222,7 @@ namespace Galnetix.Online
                 // Add and remove use -2 for "not logged in", while the list calls use -4.
                 state.Code = -2;
                 state.Description = "用户尚未登录";
-                InvokeEventHandler(ao, result);
+                InvokeEventHandler(AddFavoriteVideoCompleted, result);
                 return;
             }
 
@@ -339,14 +329,14 @@ namespace Galnetix.Online
                             response.Close();
                     }
                     // Raised once after either the success path or any of the catches.
-                    InvokeEventHandler(ao, result);
+                    InvokeEventHandler(AddFavoriteVideoCompleted, result);
                 }, request);
             }
             catch (Exception ex)
             {
                 state.Code = -1;
                 state.Description = ex.ToString();
-                InvokeEventHandler(ao, result);
+                InvokeEventHandler(AddFavoriteVideoCompleted, result);
                 return;
             }
         }
@@ -357,25 +347,15 @@ namespace Galnetix.Online
         /// <summary>
         /// 取消收藏视频，调用该方法需要先调用登录方法
         /// </summary>
-        public event EventHandler<AddOrRemoveVideoArgs> RemoveFavoriteVideoBegin
-        {
-            add { ap += value; }
-            remove { ap -= value; }
-        }
-        private EventHandler<AddOrRemoveVideoArgs> ap;
-        public event EventHandler<VideoItemResultArgs<object>> RemoveFavoriteVideoCompleted
-        {
-            add { aq += value; }
-            remove { aq -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<object>> aq;
+        public event EventHandler<AddOrRemoveVideoArgs> RemoveFavoriteVideoBegin;
+        public event EventHandler<VideoItemResultArgs<object>> RemoveFavoriteVideoCompleted;
         /// <summary>
         /// 取消收藏视频
         /// </summary>
         /// <param name="e"></param>
         public void RemoveFavoriteVideoAsync(AddOrRemoveVideoArgs e)
         {
-            InvokeEventHandler(ap, e);
+            InvokeEventHandler(RemoveFavoriteVideoBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(RemoveFavoriteVideo);
             worker.RunWorkerAsync(e);
@@ -393,7 +373,7 @@ namespace Galnetix.Online
             {
                 state.Code = -2;
                 state.Description = "用户尚未登录";
-                InvokeEventHandler(aq, result);
+                InvokeEventHandler(RemoveFavoriteVideoCompleted, result);
                 return;
             }
 
@@ -488,14 +468,14 @@ namespace Galnetix.Online
                         if (response != null)
                             response.Close();
                     }
-                    InvokeEventHandler(aq, result);
+                    InvokeEventHandler(RemoveFavoriteVideoCompleted, result);
                 }, request);
             }
             catch (Exception ex)
             {
                 state.Code = -1;
                 state.Description = ex.ToString();
-                InvokeEventHandler(aq, result);
+                InvokeEventHandler(RemoveFavoriteVideoCompleted, result);
                 return;
             }
         }
@@ -506,18 +486,8 @@ namespace Galnetix.Online
         /// <summary>
         /// 获取用户已经上传的视频，调用该方法需要先调用登录方法
         /// </summary>
-        public event EventHandler<UploadVideoArgs> GetUploadVideoBegin
-        {
-            add { at += value; }
-            remove { at -= value; }
-        }
-        private EventHandler<UploadVideoArgs> at;
-        public event EventHandler<VideoItemResultArgs> GetUploadVideoCompleted
-        {
-            add { au += value; }
-            remove { au -= value; }
-        }
-        private EventHandler<VideoItemResultArgs> au;
+        public event EventHandler<UploadVideoArgs> GetUploadVideoBegin;
+        public event EventHandler<VideoItemResultArgs> GetUploadVideoCompleted;
         /// <summary>
         /// 获取用户已经上传的视频
         /// </summary>
@@ -526,7 +496,7 @@ namespace Galnetix.Online
         {
             // The Begin event is raised synchronously on the caller's thread before the worker
             // starts.
-            InvokeEventHandler(at, e);
+            InvokeEventHandler(GetUploadVideoBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(GetUploadVideo);
             worker.RunWorkerAsync(e);
@@ -545,7 +515,7 @@ namespace Galnetix.Online
                 // -4 is the "not logged in" code for the upload list, the same as for favourites.
                 state.Code = -4;
                 state.Description = "用户尚未登录";
-                InvokeEventHandler(au, result);
+                InvokeEventHandler(GetUploadVideoCompleted, result);
                 return;
             }
 
@@ -659,7 +629,7 @@ namespace Galnetix.Online
                             response.Close();
                     }
                     // Subscribers get exactly one result per call, whatever path was taken.
-                    InvokeEventHandler(au, result);
+                    InvokeEventHandler(GetUploadVideoCompleted, result);
                 }, request);
             }
             catch (Exception ex)
@@ -667,7 +637,7 @@ namespace Galnetix.Online
                 // -1 means the request could not be created or started.
                 state.Code = -1;
                 state.Description = ex.ToString();
-                InvokeEventHandler(au, result);
+                InvokeEventHandler(GetUploadVideoCompleted, result);
                 return;
             }
         }

@@ -14,26 +14,11 @@ namespace Galnetix.Online
     {
         #region  上传
 
-        public event EventHandler<VideoUploadArgs> UploadVideoBegin
-        {
-            add { az += value; }
-            remove { az -= value; }
-        }
-        private EventHandler<VideoUploadArgs> az;
+        public event EventHandler<VideoUploadArgs> UploadVideoBegin;
 
-        public event EventHandler<UploadVideoProgressChangedArgs> UploadVideoProgressChanged
-        {
-            add { ba += value; }
-            remove { ba -= value; }
-        }
-        private EventHandler<UploadVideoProgressChangedArgs> ba;
+        public event EventHandler<UploadVideoProgressChangedArgs> UploadVideoProgressChanged;
 
-        public event EventHandler<VideoUploadResult> UploadVideoCompleted
-        {
-            add { bb += value; }
-            remove { bb -= value; }
-        }
-        private EventHandler<VideoUploadResult> bb;
+        public event EventHandler<VideoUploadResult> UploadVideoCompleted;
 
         public void UploadVideoAsync(VideoUploadArgs arg)
         {
@@ -72,7 +57,7 @@ namespace Galnetix.Online
             {
                 preResult.State.Code = -1;
                 preResult.State.Description = ex.ToString();
-                InvokeEventHandler(bb, preResult);
+                InvokeEventHandler(UploadVideoCompleted, preResult);
             }
         }
 
@@ -96,7 +81,7 @@ namespace Galnetix.Online
                                                        // step: 0 gives 10, 50 gives 50, 100 gives 90. The
                                                        // same args object is reused for every report.
                                                        upArgs.Percent = 10 + 80 * upPer / 100;
-                                                       InvokeEventHandler(ba, upArgs);
+                                                       InvokeEventHandler(UploadVideoProgressChanged, upArgs);
                                                    });
             }
             // The connector is already disposed here. On failure the finish request is never sent
@@ -105,7 +90,7 @@ namespace Galnetix.Online
             {
                 result.State.Code = -9;
                 result.State.Description = "上传文件失败";
-                InvokeEventHandler(bb, result);
+                InvokeEventHandler(UploadVideoCompleted, result);
                 return;
             }
             var builderFinish = new StringBuilder(Upload_Server);
@@ -176,39 +161,29 @@ namespace Galnetix.Online
                 // Every path through the callback ends here, so the completion event is raised
                 // exactly once per finish request. A non-OK status is not parsed and leaves State
                 // unsuccessful, but it is still reported.
-                InvokeEventHandler(bb, result);
+                InvokeEventHandler(UploadVideoCompleted, result);
             }, webRequestFinish);
 
             // Raised as soon as the finish request is started, not when it returns, so this 98
             // report and the completion event can reach handlers in either order.
             UploadVideoProgressChangedArgs args = new UploadVideoProgressChangedArgs();
             args.Percent = 98;
-            InvokeEventHandler(ba, args);
+            InvokeEventHandler(UploadVideoProgressChanged, args);
         }
 
         #endregion
 
         #region 修改
 
-        public event EventHandler<AddOrRemoveVideoArgs> DeleteUploadVideoBegin
-        {
-            add { av += value; }
-            remove { av -= value; }
-        }
-        private EventHandler<AddOrRemoveVideoArgs> av;
+        public event EventHandler<AddOrRemoveVideoArgs> DeleteUploadVideoBegin;
 
-        public event EventHandler<VideoItemResultArgs<object>> DeleteUploadVideoCompleted
-        {
-            add { aw += value; }
-            remove { aw -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<object>> aw;
+        public event EventHandler<VideoItemResultArgs<object>> DeleteUploadVideoCompleted;
 
         public void DeleteUploadVideoAsync(AddOrRemoveVideoArgs e)
         {
             // The begin event is raised on the caller's thread before the worker starts. The
             // completion event comes from the worker or the response callback.
-            InvokeEventHandler(av, e);
+            InvokeEventHandler(DeleteUploadVideoBegin, e);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(DeleteUploadVideo);
             bw.RunWorkerAsync(e);
@@ -229,7 +204,7 @@ namespace Galnetix.Online
             {
                 state.Code = -10;
                 state.Description = "用户尚未登录";
-                InvokeEventHandler(aw, result);
+                InvokeEventHandler(DeleteUploadVideoCompleted, result);
                 return;
             }
             var builder = new Dictionary<string, object>();
@@ -331,7 +306,7 @@ namespace Galnetix.Online
                             response.Close();
                         // In finally so the completion event is raised once, whatever happened in
                         // the callback.
-                        InvokeEventHandler(aw, result);
+                        InvokeEventHandler(DeleteUploadVideoCompleted, result);
                     }
                 }, webRequest);
             }
@@ -341,7 +316,7 @@ namespace Galnetix.Online
                 // callback are reported there.
                 state.Code = -1;
                 state.Description = ex.ToString();
-                InvokeEventHandler(aw, result);
+                InvokeEventHandler(DeleteUploadVideoCompleted, result);
             }
         }
 
@@ -349,23 +324,13 @@ namespace Galnetix.Online
 
         #region 意见反馈
 
-        public event EventHandler<FeedbackArgs> SendFeedbackBegin
-        {
-            add { ax += value; }
-            remove { ax -= value; }
-        }
-        private EventHandler<FeedbackArgs> ax;
+        public event EventHandler<FeedbackArgs> SendFeedbackBegin;
 
-        public event EventHandler<VideoItemResultArgs<object>> SendFeedbackCompleted
-        {
-            add { ay += value; }
-            remove { ay -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<object>> ay;
+        public event EventHandler<VideoItemResultArgs<object>> SendFeedbackCompleted;
 
         public void SendFeedbackAsync(FeedbackArgs e)
         {
-            InvokeEventHandler(ax, e);
+            InvokeEventHandler(SendFeedbackBegin, e);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(SendFeedback);
             bw.RunWorkerAsync(e);
@@ -405,7 +370,7 @@ namespace Galnetix.Online
                 state.Code = -1;
                 state.Success = false;
                 state.Description = ex.ToString();
-                InvokeEventHandler(ay, result);
+                InvokeEventHandler(SendFeedbackCompleted, result);
             }
         }
 
@@ -450,7 +415,7 @@ namespace Galnetix.Online
             }
             finally
             {
-                InvokeEventHandler(ay, result);
+                InvokeEventHandler(SendFeedbackCompleted, result);
             }
         }
 

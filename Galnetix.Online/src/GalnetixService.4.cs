@@ -42,7 +42,7 @@ namespace Galnetix.Online
             {
                 resultState.Code = -11;
                 resultState.Description = "参数错误，没有供上传的视频";
-                InvokeEventHandler<VideoUploadResult>(bb, result);
+                InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace Galnetix.Online
             {
                 resultState.Code = -12;
                 resultState.Description = "请先登陆，再来上传视频";
-                InvokeEventHandler<VideoUploadResult>(bb, result);
+                InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                 return;
             }
 
@@ -126,11 +126,11 @@ namespace Galnetix.Online
                 {
                     resultState.Code = -5;
                     resultState.Description = "获取超级上传服务器失败";
-                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                     return;
                 }
 
-                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
                 result.SuperUploadServerName = superServerName.ToString();
                 syncObj.Reset();
 
@@ -213,7 +213,7 @@ namespace Galnetix.Online
                 }, webRequest);
 
                 progressArgs.Percent = 8;
-                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
 
                 syncObj.WaitOne(10 * 1000);
 
@@ -224,7 +224,7 @@ namespace Galnetix.Online
                         resultState.Code = -7;
                         resultState.Description = "提交上传信息失败";
                     }
-                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                     return;
                 }
                 result.Sid = sid;
@@ -273,7 +273,7 @@ namespace Galnetix.Online
                     }, webRequest);
 
                 progressArgs.Percent = 10;
-                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
 
                 syncObj.WaitOne(10 * 1000);
 
@@ -281,7 +281,7 @@ namespace Galnetix.Online
                 {
                     resultState.Code = -8;
                     resultState.Description = "获取上传文件ID失败";
-                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                     return;
                 }
 
@@ -293,78 +293,24 @@ namespace Galnetix.Online
             {
                 resultState.Code = -1;
                 resultState.Description = ex.ToString();
-                InvokeEventHandler<VideoUploadResult>(bb,result);
+                InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted,result);
             }
         }
         /// <summary>
         /// 用户登陆开始异步事件
         /// </summary>
-        public event EventHandler<UserLoginArgs> LoginUserBegin
-        {
-            add
-            {
-                EventHandler<UserLoginArgs> eventHandler = this.bc;
-                EventHandler<UserLoginArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginArgs> value2 = (EventHandler<UserLoginArgs>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginArgs>>(ref this.bc, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserLoginArgs> eventHandler = this.bc;
-                EventHandler<UserLoginArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginArgs> value2 = (EventHandler<UserLoginArgs>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginArgs>>(ref this.bc, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserLoginArgs> bc;
+        public event EventHandler<UserLoginArgs> LoginUserBegin;
         /// <summary>
         /// 用户登陆结束异步事件
         /// </summary>
-        public event EventHandler<UserLoginResult> LoginUserCompleted
-        {
-            add
-            {
-                EventHandler<UserLoginResult> eventHandler = this.bd;
-                EventHandler<UserLoginResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginResult> value2 = (EventHandler<UserLoginResult>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginResult>>(ref this.bd, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserLoginResult> eventHandler = this.bd;
-                EventHandler<UserLoginResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginResult> value2 = (EventHandler<UserLoginResult>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginResult>>(ref this.bd, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserLoginResult> bd;
+        public event EventHandler<UserLoginResult> LoginUserCompleted;
         /// <summary>
         /// 异步开始用户登陆
         /// </summary>
         /// <param name="arg"></param>
         public void LoginUserAsync(UserLoginArgs arg)
         {
-            this.InvokeEventHandler<UserLoginArgs>(this.bc, arg);
+            this.InvokeEventHandler<UserLoginArgs>(this.LoginUserBegin, arg);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(this.LoginUserWorkProc);
             bw.RunWorkerAsync(arg);
@@ -495,85 +441,31 @@ namespace Galnetix.Online
                         state.Code = -3;
                         state.Description = ex2.ToString();
                     }
-                    this.InvokeEventHandler<UserLoginResult>(this.bd, result);
+                    this.InvokeEventHandler<UserLoginResult>(this.LoginUserCompleted, result);
                 }, httpwebRequest);
             }
             catch (Exception ex)
             {
                 state.Code = -1;
                 state.Description = ex.ToString();
-                this.InvokeEventHandler<UserLoginResult>(this.bd, result);
+                this.InvokeEventHandler<UserLoginResult>(this.LoginUserCompleted, result);
             }
         }
         /// <summary>
         /// 用户注册开始异步事件
         /// </summary>
-        public event EventHandler<UserRegArgs> RegisterUserBegin
-        {
-            add
-            {
-                EventHandler<UserRegArgs> eventHandler = this.be;
-                EventHandler<UserRegArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegArgs> value2 = (EventHandler<UserRegArgs>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegArgs>>(ref this.be, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserRegArgs> eventHandler = this.be;
-                EventHandler<UserRegArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegArgs> value2 = (EventHandler<UserRegArgs>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegArgs>>(ref this.be, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserRegArgs> be;
+        public event EventHandler<UserRegArgs> RegisterUserBegin;
         /// <summary>
         /// 用户注册结束异步事件
         /// </summary>
-        public event EventHandler<UserRegResult> RegisterUserCompleted
-        {
-            add
-            {
-                EventHandler<UserRegResult> eventHandler = this.bf;
-                EventHandler<UserRegResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegResult> value2 = (EventHandler<UserRegResult>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegResult>>(ref this.bf, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserRegResult> eventHandler = this.bf;
-                EventHandler<UserRegResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegResult> value2 = (EventHandler<UserRegResult>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegResult>>(ref this.bf, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserRegResult> bf;
+        public event EventHandler<UserRegResult> RegisterUserCompleted;
         /// <summary>
         /// 异步开始用户注册
         /// </summary>
         /// <param name="arg"></param>
         public void RegisterUserAsync(UserRegArgs arg)
         {
-            this.InvokeEventHandler<UserRegArgs>(this.be, arg);
+            this.InvokeEventHandler<UserRegArgs>(this.RegisterUserBegin, arg);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(this.RegisterUserWorkProc);
             bw.RunWorkerAsync(arg);
@@ -683,85 +575,31 @@ namespace Galnetix.Online
                             httpWebResponse.Close();
                     }
 
-                    this.InvokeEventHandler<UserRegResult>(this.bf, result);
+                    this.InvokeEventHandler<UserRegResult>(this.RegisterUserCompleted, result);
                 }, httpwebRequest);
             }
             catch (Exception ex)
             {
                 state.Code = -1;
                 state.Description = ex.ToString();
-                this.InvokeEventHandler<UserRegResult>(this.bf, result);
+                this.InvokeEventHandler<UserRegResult>(this.RegisterUserCompleted, result);
             }
         }
         /// <summary>
         /// 播放历史开始异步事件
         /// </summary>
-        public event EventHandler<PlayHistoryArgs> PlayHistoryBegin
-        {
-            add
-            {
-                EventHandler<PlayHistoryArgs> eventHandler = this.bg;
-                EventHandler<PlayHistoryArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgs> value2 = (EventHandler<PlayHistoryArgs>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgs>>(ref this.bg, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<PlayHistoryArgs> eventHandler = this.bg;
-                EventHandler<PlayHistoryArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgs> value2 = (EventHandler<PlayHistoryArgs>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgs>>(ref this.bg, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<PlayHistoryArgs> bg;
+        public event EventHandler<PlayHistoryArgs> PlayHistoryBegin;
         /// <summary>
         /// 播放历史结束异步事件
         /// </summary>
-        public event EventHandler<PlayHistoryArgsResult> PlayHistoryCompleted
-        {
-            add
-            {
-                EventHandler<PlayHistoryArgsResult> eventHandler = this.bh;
-                EventHandler<PlayHistoryArgsResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgsResult> value2 = (EventHandler<PlayHistoryArgsResult>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgsResult>>(ref this.bh, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<PlayHistoryArgsResult> eventHandler = this.bh;
-                EventHandler<PlayHistoryArgsResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgsResult> value2 = (EventHandler<PlayHistoryArgsResult>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgsResult>>(ref this.bh, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<PlayHistoryArgsResult> bh;
+        public event EventHandler<PlayHistoryArgsResult> PlayHistoryCompleted;
         /// <summary>
         /// 异步开始播放历史
         /// </summary>
         /// <param name="arg"></param>
         public void PlayHistoryAsync(PlayHistoryArgs arg)
         {
-            this.InvokeEventHandler<PlayHistoryArgs>(this.bg, arg);
+            this.InvokeEventHandler<PlayHistoryArgs>(this.PlayHistoryBegin, arg);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(this.PlayHistoryWorkProc);
             bw.RunWorkerAsync(arg);
@@ -812,7 +650,7 @@ namespace Galnetix.Online
                         return;
                     }
 
-                    this.InvokeEventHandler<PlayHistoryArgsResult>(this.bh, result);
+                    this.InvokeEventHandler<PlayHistoryArgsResult>(this.PlayHistoryCompleted, result);
                 }, httpwebRequest);
             }
             catch

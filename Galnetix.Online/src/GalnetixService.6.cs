@@ -75,25 +75,15 @@ namespace Galnetix.Online
             InvokeEventHandler(GetCommentsCompleted, result);
         }
 
-        public event EventHandler<EvaluateVideoArgs> EvaluateVideoBegin
-        {
-            add { bq += value; }
-            remove { bq -= value; }
-        }
-        private EventHandler<EvaluateVideoArgs> bq;
+        public event EventHandler<EvaluateVideoArgs> EvaluateVideoBegin;
 
-        public event EventHandler<VideoItemResultArgs<object>> EvaluateVideoCompleted
-        {
-            add { br += value; }
-            remove { br -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<object>> br;
+        public event EventHandler<VideoItemResultArgs<object>> EvaluateVideoCompleted;
 
         public void EvaluateVideoAsync(EvaluateVideoArgs e)
         {
             // Begin is raised on the caller's thread before the worker starts, so it always
             // precedes Completed.
-            InvokeEventHandler(bq, e);
+            InvokeEventHandler(EvaluateVideoBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(EvaluateVideo);
             worker.RunWorkerAsync(e);
@@ -132,7 +122,7 @@ namespace Galnetix.Online
                 state.Success = false;
                 state.Description = ex.ToString();
                 
-                InvokeEventHandler(br, result);
+                InvokeEventHandler(EvaluateVideoCompleted, result);
             }
 
         }
@@ -172,26 +162,16 @@ namespace Galnetix.Online
                 state.Description = ex.ToString();
             }
 
-            InvokeEventHandler(br, result);
+            InvokeEventHandler(EvaluateVideoCompleted, result);
         }
 
-        public event EventHandler<NewCommentArgs> NewCommentBegin
-        {
-            add { bs += value; }
-            remove { bs -= value; }
-        }
-        private EventHandler<NewCommentArgs> bs;
+        public event EventHandler<NewCommentArgs> NewCommentBegin;
 
-        public event EventHandler<NewCommentResultArgs> NewCommentCompleted
-        {
-            add { bt += value; }
-            remove { bt -= value; }
-        }
-        private EventHandler<NewCommentResultArgs> bt;
+        public event EventHandler<NewCommentResultArgs> NewCommentCompleted;
 
         public void NewCommentAsync(NewCommentArgs e)
         {
-            InvokeEventHandler(bs, e);
+            InvokeEventHandler(NewCommentBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(NewComment);
             worker.RunWorkerAsync(e);
@@ -211,7 +191,7 @@ namespace Galnetix.Online
             {
                 state.Code = -4; //传入参数有误
                 state.Description = "传入非法参数";
-                InvokeEventHandler(bt, result);
+                InvokeEventHandler(NewCommentCompleted, result);
                 return;
             }
             // These are copied before any check that can fail, so every completion from here on
@@ -227,7 +207,7 @@ namespace Galnetix.Online
             {
                 state.Code = -4;
                 state.Description = "尚未登录";
-                InvokeEventHandler(bt, result);
+                InvokeEventHandler(NewCommentCompleted, result);
                 return;
             }
 
@@ -340,7 +320,7 @@ namespace Galnetix.Online
                         if (res != null)
                             res.Close();
                     }
-                    InvokeEventHandler(bt, result);
+                    InvokeEventHandler(NewCommentCompleted, result);
                 }
                     , request);
             }
@@ -350,28 +330,18 @@ namespace Galnetix.Online
                 // callback is registered.
                 state.Code = -1;
                 state.Description = string.Format("未知错误，代码 {0}", state.Code);
-                InvokeEventHandler(bt, result);
+                InvokeEventHandler(NewCommentCompleted, result);
             }
 
 
         }
-        public event EventHandler<RelatedVideoArgs> GetRelatedVideosBegin
-        {
-            add { bu += value; }
-            remove { bu -= value; }
-        }
-        private EventHandler<RelatedVideoArgs> bu;
+        public event EventHandler<RelatedVideoArgs> GetRelatedVideosBegin;
 
-        public event EventHandler<VideoItemResultArgs> GetRelatedVideosCompleted
-        {
-            add { bv += value; }
-            remove { bv -= value; }
-        }
-        private EventHandler<VideoItemResultArgs> bv;
+        public event EventHandler<VideoItemResultArgs> GetRelatedVideosCompleted;
 
         public void GetRelatedVideosAsync(RelatedVideoArgs e)
         {
-            InvokeEventHandler(bu, e);
+            InvokeEventHandler(GetRelatedVideosBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(GetRelatedVideos);
             worker.RunWorkerAsync(e);
@@ -408,7 +378,7 @@ namespace Galnetix.Online
                 state.Success = false;
                 state.Description = ex.ToString();
 
-                InvokeEventHandler(bv, result);
+                InvokeEventHandler(GetRelatedVideosCompleted, result);
             }
         }
 
@@ -459,26 +429,16 @@ namespace Galnetix.Online
                 state.Description = ex.ToString();
             }
 
-            InvokeEventHandler(bv, result);
+            InvokeEventHandler(GetRelatedVideosCompleted, result);
         }
 
-        public event EventHandler<VideoPlayUrlArgs> GetVideoPlayUrlsBegin
-        {
-            add { bw += value; }
-            remove { bw -= value; }
-        }
-        private EventHandler<VideoPlayUrlArgs> bw;
+        public event EventHandler<VideoPlayUrlArgs> GetVideoPlayUrlsBegin;
 
-        public event EventHandler<VideoItemResultArgs<VideoPlayUrlResult>> GetVideoPlayUrlsCompleted
-        {
-            add { bx += value; }
-            remove { bx -= value; }
-        }
-        private EventHandler<VideoItemResultArgs<VideoPlayUrlResult>> bx;
+        public event EventHandler<VideoItemResultArgs<VideoPlayUrlResult>> GetVideoPlayUrlsCompleted;
 
         public void GetVideoPlayUrlsAsync(VideoPlayUrlArgs e)
         {
-            InvokeEventHandler(bw, e);
+            InvokeEventHandler(GetVideoPlayUrlsBegin, e);
             BackgroundWorker worker = new BackgroundWorker();
             worker.DoWork += new DoWorkEventHandler(GetVideoPlayUrls);
             worker.RunWorkerAsync(e);
@@ -511,7 +471,7 @@ namespace Galnetix.Online
                 state.Success = false;
                 state.Description = ex.ToString();
 
-                InvokeEventHandler(bx, result);
+                InvokeEventHandler(GetVideoPlayUrlsCompleted, result);
             }
         }
     }

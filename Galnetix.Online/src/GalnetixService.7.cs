@@ -134,7 +134,7 @@ namespace Galnetix.Online
                                 result.State.Description = ex.ToString();
                             }
 
-                            InvokeEventHandler(bx, result);
+                            InvokeEventHandler(GetVideoPlayUrlsCompleted, result);
                         }, request);
 
                     }
@@ -160,7 +160,7 @@ namespace Galnetix.Online
                 // When no redirect request was made, PlayCode always ends as "-999". This includes
                 // a "success" status with an empty item list, where Success stays true.
                 resultState.PlayCode = "-999";
-                InvokeEventHandler(bx, result);
+                InvokeEventHandler(GetVideoPlayUrlsCompleted, result);
             }
         }
 
