@@ -333,7 +333,7 @@ namespace Galnetix.Online
 
             string md5Password=MD5Core.GetHashString(args.pwd);
             dictionary.Add("pwd", md5Password);
-            string text = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/login.xml", dictionary);
+            string url = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/login.xml", dictionary);
             UserLoginResult result = new UserLoginResult();
             result.k = args.pwd;
             result.u = args.uname;
@@ -342,66 +342,66 @@ namespace Galnetix.Online
             state.Success = false;
             try
             {
-                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(text);
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpwebRequest.UserAgent = UserLoginSession.userAgent;
                 httpwebRequest.Method = "POST";
                 httpwebRequest.BeginGetResponse(delegate (IAsyncResult ar)
                 {
-                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
-                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse = (HttpWebResponse)request.EndGetResponse(ar);
                         if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                         {
-                            object value = httpWebResponse.Headers["Set-Cookie"];
-                            if (value != null)
+                            object setCookie = httpWebResponse.Headers["Set-Cookie"];
+                            if (setCookie != null)
                             {
-                                string text2 = value.ToString();
-                                int num = text2.IndexOf("v=");
-                                int num2 = text2.LastIndexOf("u=");
-                                int num3 = text2.IndexOf("YOUKUSESSID=");
-                                int num4 = text2.IndexOf("k=");
-                                if (num >= 0)
+                                string cookieText = setCookie.ToString();
+                                int vIndex = cookieText.IndexOf("v=");
+                                int uIndex = cookieText.LastIndexOf("u=");
+                                int sessionIdIndex = cookieText.IndexOf("YOUKUSESSID=");
+                                int kIndex = cookieText.IndexOf("k=");
+                                if (vIndex >= 0)
                                 {
-                                    int num5 = text2.IndexOf(";", num + 2);
-                                    if (num2 >= 0)
+                                    int vEnd = cookieText.IndexOf(";", vIndex + 2);
+                                    if (uIndex >= 0)
                                     {
-                                        int num6 = text2.IndexOf(";", num2 + 2);
-                                        if (num3 >= 0)
+                                        int uEnd = cookieText.IndexOf(";", uIndex + 2);
+                                        if (sessionIdIndex >= 0)
                                         {
-                                            int num7 = text2.IndexOf(";", num3);
-                                            if (num4 >= 0)
+                                            int sessionIdEnd = cookieText.IndexOf(";", sessionIdIndex);
+                                            if (kIndex >= 0)
                                             {
-                                                int num8 = text2.IndexOf(";", num4 + 2);
-                                                num5 -= 2;
-                                                num6 -= 2;
-                                                num8 -= 2;
-                                                num7 -= 2;
-                                                if (num5 > 0)
+                                                int kEnd = cookieText.IndexOf(";", kIndex + 2);
+                                                vEnd -= 2;
+                                                uEnd -= 2;
+                                                kEnd -= 2;
+                                                sessionIdEnd -= 2;
+                                                if (vEnd > 0)
                                                 {
-                                                    string text3 = text2.Substring(num + 2, num5 - num);
-                                                    if (num6 > 0)
+                                                    string vValue = cookieText.Substring(vIndex + 2, vEnd - vIndex);
+                                                    if (uEnd > 0)
                                                     {
-                                                        string text4 = text2.Substring(num2 + 2, num6 - num2);
-                                                        if (num7 > 0)
+                                                        string uValue = cookieText.Substring(uIndex + 2, uEnd - uIndex);
+                                                        if (sessionIdEnd > 0)
                                                         {
-                                                            string text5 = text2.Substring(num3 + 12, num7 - num3 - 10);
-                                                            if (num8 > 0)
+                                                            string sessionId = cookieText.Substring(sessionIdIndex + 12, sessionIdEnd - sessionIdIndex - 10);
+                                                            if (kEnd > 0)
                                                             {
-                                                                string text6 = text2.Substring(num4 + 2, num8 - num4);
-                                                                if (!string.IsNullOrEmpty(text3))
+                                                                string kValue = cookieText.Substring(kIndex + 2, kEnd - kIndex);
+                                                                if (!string.IsNullOrEmpty(vValue))
                                                                 {
-                                                                    result.v = text3;
-                                                                    if (!string.IsNullOrEmpty(text4))
+                                                                    result.v = vValue;
+                                                                    if (!string.IsNullOrEmpty(uValue))
                                                                     {
-                                                                        result.u = text4;
-                                                                        if (!string.IsNullOrEmpty(text5))
+                                                                        result.u = uValue;
+                                                                        if (!string.IsNullOrEmpty(sessionId))
                                                                         {
-                                                                            result.y = text5;
-                                                                            if (!string.IsNullOrEmpty(text6))
+                                                                            result.y = sessionId;
+                                                                            if (!string.IsNullOrEmpty(kValue))
                                                                             {
-                                                                                result.k = text6;
+                                                                                result.k = kValue;
                                                                                 result.State.Success = true;
                                                                                 UserLoginSession.UserLogout();
                                                                                 UserLoginSession.RefreshLoginSession(result.u, result.k, result.v, result.y);
@@ -436,10 +436,10 @@ namespace Galnetix.Online
                         if (ex.Response != null)
                             ex.Response.Close();
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
                         state.Code = -3;
-                        state.Description = ex2.ToString();
+                        state.Description = ex.ToString();
                     }
                     this.InvokeEventHandler<UserLoginResult>(this.LoginUserCompleted, result);
                 }, httpwebRequest);
@@ -488,7 +488,7 @@ namespace Galnetix.Online
             dictionary.Add("puid", HttpUtility.UrlEncode(args.puid));
             dictionary.Add("email", HttpUtility.UrlEncode(args.email));
             dictionary.Add("pwd", HttpUtility.UrlEncode(args.pwd));
-            string text = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/register.xml", dictionary);
+            string url = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/register.xml", dictionary);
             UserRegResult result = new UserRegResult();
             ResultState state = new ResultState();
             result.State = state;
@@ -498,16 +498,16 @@ namespace Galnetix.Online
             state.Success = false;
             try
             {
-                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(text);
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpwebRequest.UserAgent = UserLoginSession.userAgent;
                 httpwebRequest.Method = "POST";
                 httpwebRequest.BeginGetResponse(delegate(IAsyncResult ar)
                 {
-                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
-                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse = (HttpWebResponse)request.EndGetResponse(ar);
                         if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                         {
                             XDocument resultDoc = XDocument.Load(httpWebResponse.GetResponseStream());
@@ -564,10 +564,10 @@ namespace Galnetix.Online
                         if (res != null)
                             res.Close();
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
                         state.Code = -3;
-                        state.Description = ex2.ToString();
+                        state.Description = ex.ToString();
                     }
                     finally
                     {
@@ -638,11 +638,11 @@ namespace Galnetix.Online
                 httpwebRequest.Method = "POST";
                 httpwebRequest.BeginGetResponse(delegate(IAsyncResult ar)
                 {
-                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
-                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse = (HttpWebResponse)request.EndGetResponse(ar);
                         httpWebResponse.Close();
                     }
                     catch
