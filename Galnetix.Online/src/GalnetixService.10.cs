@@ -34,16 +34,16 @@ namespace Galnetix.Online
             FilterArgs args = e.Argument as FilterArgs;
             if (args == null)
                 return;
-            Dictionary<string, object> dic1 = new Dictionary<string, object>();
-            dic1.Add("type", args.Type);
-            dic1.Add("cid", args.Cid);
-            string webReq = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/filters.xml", dic1);
-            WebClient wc = new WebClient();
-            wc.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
-            wc.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GetFilterValuesHelper);
+            Dictionary<string, object> requestArgs = new Dictionary<string, object>();
+            requestArgs.Add("type", args.Type);
+            requestArgs.Add("cid", args.Cid);
+            string url = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/filters.xml", requestArgs);
+            WebClient client = new WebClient();
+            client.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
+            client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GetFilterValuesHelper);
             try
             {
-                wc.DownloadStringAsync(new Uri(webReq));
+                client.DownloadStringAsync(new Uri(url));
             }
             catch (Exception ex)
             {
@@ -60,7 +60,7 @@ namespace Galnetix.Online
         private void GetFilterValuesHelper(object sender, DownloadStringCompletedEventArgs e)
         {
             VideoItemResultArgs<FilterItemResult> result = new VideoItemResultArgs<FilterItemResult>();
-            FilterItemResult result1 = new FilterItemResult();
+            FilterItemResult filterResult = new FilterItemResult();
             ResultState state = new ResultState();
             result.State = state;
             try
@@ -89,7 +89,7 @@ namespace Galnetix.Online
                                  {
                                      Value = results.Element("title").Value
                                  };
-                    result1.Value = values.ToArray();
+                    filterResult.Value = values.ToArray();
                     var titles = from results in xdoc.Root.Elements("results").Elements("item")
                                  select new FilterTitleResult()
                                  {
@@ -97,8 +97,8 @@ namespace Galnetix.Online
                                      Cat = results.Element("cat").Value,
                                      ValueCount = results.Elements("items").Elements("item").Count()
                                  };
-                    result1.Title = titles.ToArray();
-                    result.Result = result1;
+                    filterResult.Title = titles.ToArray();
+                    result.Result = filterResult;
                 }
                 else if (e.Cancelled && e.Error is WebException)
                 {
@@ -123,15 +123,15 @@ namespace Galnetix.Online
             this.InvokeEventHandler(GetFilterValuesCompleted, result);
         }
 
-        private void InvokeEventHandler<T>(EventHandler<T> eventName, T e) where T : EventArgs
+        private void InvokeEventHandler<T>(EventHandler<T> handler, T e) where T : EventArgs
         {
-            if (eventName != null)
+            if (handler != null)
             {
                 // BeginInvoke queues the handler on the UI thread, because this runs from the
                 // worker or the download callback. The handler runs after this method returns.
                 Deployment.Current.Dispatcher.BeginInvoke(() =>
                 {
-                    eventName(this, e);
+                    handler(this, e);
                 });
             }
         }

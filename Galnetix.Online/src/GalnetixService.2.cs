@@ -94,19 +94,19 @@ namespace Galnetix.Online
                             {
                                 var results = xDoc.Root.Element("results")
                                     .Elements("item")
-                                    .Select(results1 => new VideoItemResult
+                                    .Select(item => new VideoItemResult
                                     {
                                         //视频编号
-                                        VideoId = results1.Element("videoid").Value,
+                                        VideoId = item.Element("videoid").Value,
                                         //视频标题
-                                        Title = results1.Element("title").Value,
+                                        Title = item.Element("title").Value,
                                         //图片
-                                        ThumbnailUrl = results1.Element("img").Value,
+                                        ThumbnailUrl = item.Element("img").Value,
                                         //评分
                                         //分值
-                                        Reputation = double.Parse(results1.Element("reputation").Value, CultureInfo.InvariantCulture),
+                                        Reputation = double.Parse(item.Element("reputation").Value, CultureInfo.InvariantCulture),
                                         //总计
-                                        PlayCount = results1.Element("total_pv").Value
+                                        PlayCount = item.Element("total_pv").Value
                                     }
                                     );
                                 // ToArray runs the query inside the try. A missing element or an
@@ -559,19 +559,19 @@ namespace Galnetix.Online
                                 // total_pv, or parsing throws.
                                 var results = xDoc.Root.Element("results")
                                     .Elements("item")
-                                    .Select(results1 => new VideoItemResult
+                                    .Select(item => new VideoItemResult
                                     {
                                         //视频编号
-                                        VideoId = results1.Element("videoid").Value,
+                                        VideoId = item.Element("videoid").Value,
                                         //视频标题
-                                        Title = results1.Element("title").Value,
+                                        Title = item.Element("title").Value,
                                         //图片
-                                        ThumbnailUrl = results1.Element("img").Value,
+                                        ThumbnailUrl = item.Element("img").Value,
                                         //评分
                                         //分值
-                                        Reputation = double.Parse(results1.Element("reputation").Value, CultureInfo.InvariantCulture),
+                                        Reputation = double.Parse(item.Element("reputation").Value, CultureInfo.InvariantCulture),
                                         //总计
-                                        PlayCount = results1.Element("total_pv").Value
+                                        PlayCount = item.Element("total_pv").Value
                                     }
                                     );
                                 // ToArray forces parsing inside the try, so a bad item is reported

@@ -31,16 +31,16 @@ namespace Galnetix.Online
         /// </summary>
         private void GetShowVideos(object sender, DoWorkEventArgs e)
         {
-            var v = e.Argument as ShowVideoArgs;
-            if (v == null)
+            var showVideoArgs = e.Argument as ShowVideoArgs;
+            if (showVideoArgs == null)
                 return;
             Dictionary<string, object> args = new Dictionary<string, object>();
-            args.Add("pg", v.PageIndex);
-            args.Add("pz", v.PageSize);
+            args.Add("pg", showVideoArgs.PageIndex);
+            args.Add("pz", showVideoArgs.PageSize);
             args.Add("format", 4);
             // For ShowId 123 the path is ".../shows/123/videos.xml", and the pg, pz and format
             // arguments are then added to it.
-            string url = BuidUrlWithArgs(string.Format("http://api.3g.galnetix.com/openapi-wireless/shows/{0}/videos.xml", v.ShowId), args);
+            string url = BuidUrlWithArgs(string.Format("http://api.3g.galnetix.com/openapi-wireless/shows/{0}/videos.xml", showVideoArgs.ShowId), args);
             WebClient downloadClient = new WebClient();
             downloadClient.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
             downloadClient.DownloadStringCompleted += GetShowVideosHelper;
@@ -52,13 +52,13 @@ namespace Galnetix.Online
             }
             catch (Exception ex)
             {
-                VideoItemResultArgs args1 = new VideoItemResultArgs();
+                VideoItemResultArgs resultArgs = new VideoItemResultArgs();
                 ResultState rs = new ResultState();
-                args1.State = rs;
+                resultArgs.State = rs;
                 rs.Code = -1;
                 rs.Success = false;
                 rs.Description = ex.ToString();
-                InvokeEventHandler<VideoItemResultArgs>(GetShowVideosCompleted, args1);
+                InvokeEventHandler<VideoItemResultArgs>(GetShowVideosCompleted, resultArgs);
             }
         }
 
@@ -195,13 +195,13 @@ namespace Galnetix.Online
             }
             catch (Exception ex)
             {
-                VideoItemResultArgs<SearchRecommendResult> args1 = new VideoItemResultArgs<SearchRecommendResult>();
+                VideoItemResultArgs<SearchRecommendResult> resultArgs = new VideoItemResultArgs<SearchRecommendResult>();
                 ResultState rs = new ResultState();
-                args1.State = rs;
+                resultArgs.State = rs;
                 rs.Code = -1;
                 rs.Success = false;
                 rs.Description = ex.ToString();
-                InvokeEventHandler<VideoItemResultArgs<SearchRecommendResult>>(GetSearchRecommendCompleted, args1);
+                InvokeEventHandler<VideoItemResultArgs<SearchRecommendResult>>(GetSearchRecommendCompleted, resultArgs);
             }
         }
 
@@ -297,13 +297,13 @@ namespace Galnetix.Online
             }
             catch (Exception ex)
             {
-                VideoItemResultArgs<SearchSuggestionResult> args1 = new VideoItemResultArgs<SearchSuggestionResult>();
+                VideoItemResultArgs<SearchSuggestionResult> resultArgs = new VideoItemResultArgs<SearchSuggestionResult>();
                 ResultState rs = new ResultState();
-                args1.State = rs;
+                resultArgs.State = rs;
                 rs.Code = -1;
                 rs.Success = false;
                 rs.Description = ex.ToString();
-                InvokeEventHandler<VideoItemResultArgs<SearchSuggestionResult>>(GetSearchSuggestionCompleted, args1);
+                InvokeEventHandler<VideoItemResultArgs<SearchSuggestionResult>>(GetSearchSuggestionCompleted, resultArgs);
             }
         }
 
@@ -398,13 +398,13 @@ namespace Galnetix.Online
             }
             catch (Exception ex)
             {
-                VideoItemResultArgs args1 = new VideoItemResultArgs();
+                VideoItemResultArgs resultArgs = new VideoItemResultArgs();
                 ResultState rs = new ResultState();
-                args1.State = rs;
+                resultArgs.State = rs;
                 rs.Code = -1;
                 rs.Success = false;
                 rs.Description = ex.ToString();
-                InvokeEventHandler<VideoItemResultArgs>(SearchVideoCompleted, args1);
+                InvokeEventHandler<VideoItemResultArgs>(SearchVideoCompleted, resultArgs);
             }
         }
 

@@ -54,10 +54,10 @@ namespace Galnetix.Online
         private string Connect(String hostName, Int32 portNumber)
         {
             var response = string.Empty;
-            var hostEntry1 = new DnsEndPoint(hostName, portNumber);
+            var hostEndPoint = new DnsEndPoint(hostName, portNumber);
             Close();
             _socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
-            var socketEventArg = new SocketAsyncEventArgs { RemoteEndPoint = hostEntry1 };
+            var socketEventArg = new SocketAsyncEventArgs { RemoteEndPoint = hostEndPoint };
             EventHandler<SocketAsyncEventArgs> completed;
             socketEventArg.Completed += completed = (s, e) =>
             {
