@@ -131,7 +131,7 @@ namespace Galnetix.Online
                 }
 
                 InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
-                result.SuperUploadServerName = superServerName.ToString();
+                result.SuperUploadServerName = superServerName;
                 syncObj.Reset();
 
                 string sid = null;

@@ -234,7 +234,7 @@ namespace Galnetix.Online
                     try
                     {
                         res = (HttpWebResponse)req.EndGetResponse(ar);
-                        if ((int)res.StatusCode == 200)
+                        if (res.StatusCode == HttpStatusCode.OK)
                         {
                             var xDoc = XDocument.Load(res.GetResponseStream());
                             string status = xDoc.Root.Element("status").Value;
@@ -253,7 +253,7 @@ namespace Galnetix.Online
                         HttpWebResponse webResponse = webEx.Response as HttpWebResponse;
                         // A 400 response carries an error document. Code is set to -4 first as a
                         // provisional value in case the body cannot be read.
-                        if (webResponse != null && (int)webResponse.StatusCode == 400)
+                        if (webResponse != null && webResponse.StatusCode == HttpStatusCode.BadRequest)
                         {
                             try
                             {

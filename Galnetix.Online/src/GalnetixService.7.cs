@@ -75,7 +75,7 @@ namespace Galnetix.Online
                         isGetVideoUrl = true;
                         HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(result.Results[0].VideoUrl);
                         // The same user agent is sent as on the API calls.
-                        request.UserAgent = (string)UserLoginSession.userAgent;
+                        request.UserAgent = UserLoginSession.userAgent;
                         // Redirects are not followed here, so the 302 response can be read and its
                         // Location header kept as the stream address.
                         request.AllowAutoRedirect = false;
@@ -208,7 +208,7 @@ namespace Galnetix.Online
             string fullUrl = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/videos/" + arg.VideoId + ".xml", newDic);
 
             WebClient webClient = new WebClient();
-            webClient.Headers[HttpRequestHeader.UserAgent] = (string)UserLoginSession.userAgent;
+            webClient.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
             webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GetVideoDetailsHelper);
             try
             {
@@ -365,7 +365,7 @@ namespace Galnetix.Online
             string fullUrl = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/shows/" + arg.ShowId + ".xml", newDic);
 
             WebClient webClient = new WebClient();
-            webClient.Headers[HttpRequestHeader.UserAgent] = (string)UserLoginSession.userAgent;
+            webClient.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
             webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GetShowDetailsHelper);
             try
             {
@@ -496,7 +496,7 @@ namespace Galnetix.Online
             string fullUrl = BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/channels.xml", newDic);
 
             WebClient webClient = new WebClient();
-            webClient.Headers[HttpRequestHeader.UserAgent] = (string)UserLoginSession.userAgent;
+            webClient.Headers[HttpRequestHeader.UserAgent] = UserLoginSession.userAgent;
             webClient.DownloadStringCompleted += new DownloadStringCompletedEventHandler(GetChannelListHelper);
             try
             {
