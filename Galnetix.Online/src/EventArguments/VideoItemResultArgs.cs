@@ -1,163 +1,44 @@
 using System;
-using System.Windows;
-using Microsoft.Phone.Controls;
 
 namespace Galnetix.Online.EventArguments
 {
     /// <summary>
-    /// 视频列表类
+    /// The result of one web-API call: its state, then a page of items (Results), or for the
+    /// filter call one aggregate item (Result), and the server's total count.
     /// </summary>
-    public class VideoItemResult
+    public class VideoItemResultArgs<T> : EventArgs
     {
-        /// <summary>
-        /// 视频Id
-        /// </summary>
-        public string VideoId { get; set; }
+        public ResultState State { get; set; }
 
-        /// <summary>
-        /// 标题
-        /// </summary>
-        public string Title { get; set; }
+        public T[] Results { get; set; }
 
-        /// <summary>
-        /// 图片
-        /// </summary>
-        public string ThumbnailUrl { get; set; }
+        public T Result { get; set; }
 
-        /// <summary>
-        /// 评分
-        /// </summary>
-        public double Reputation { get; set; }
-
-        /// <summary>
-        /// 播放数
-        /// </summary>
-        public string PlayCount { get; set; }
-
-        /// <summary>
-        /// 时长
-        /// </summary>
-        public string Duration { get; set; }
-
-        /// <summary>
-        /// 版定类型
-        /// </summary>
-        public string Videostage { get; set; }
-
-        /// <summary>
-        /// 类型
-        /// </summary>
-        public string Cats { get; set; }
+        public int Total { get; set; }
     }
 
     /// <summary>
-    /// 频道视频参数
+    /// The result of a call that answers a list of videos.
     /// </summary>
-    public class ChannelVideoArgs : EventArgs
+    public class VideoItemResultArgs : VideoItemResultArgs<VideoItemResult>
     {
-        /// <summary>
-        /// 频道ID
-        /// </summary>
-        public string ChannelId { get; set; }
-
-        /// <summary>
-        /// 第几页
-        /// </summary>
-        public int PageIndex { get; set; }
-
-        /// <summary>
-        /// 每页显示项数
-        /// </summary>
-        public int PageSize { get; set; }
-
-        /// <summary>
-        /// 排序
-        /// </summary>
-        public int OrderBy { get; set; }
     }
 
     /// <summary>
-    /// 上传视频参数
+    /// The outcome of a call. Code: -1 the request could not start, -2 a transport error, -3 any
+    /// other error (parsing included); other values are the server's code or call-specific.
     /// </summary>
-    public class UploadVideoArgs : EventArgs
+    public class ResultState
     {
-        /// <summary>
-        /// 字段
-        /// </summary>
-        public string Fields { get; set; }
+        public int Code { get; set; }
+
+        public bool Success { get; set; }
+
+        public string Description { get; set; }
 
         /// <summary>
-        /// 偏移量
+        /// Play-URL call only: "200" on success, else the server's code text, or "-999".
         /// </summary>
-        public int Offset { get; set; }
-
-        /// <summary>
-        /// 每页显示项数
-        /// </summary>
-        public int PageSize { get; set; }
-    }
-
-    /// <summary>
-    /// 搜索建议
-    /// </summary>
-    public class SearchSuggestionArgs : EventArgs
-    {
-        /// <summary>
-        /// 关键字
-        /// </summary>
-        public string SearchWord { get; set; }
-    }
-
-    /// <summary>
-    /// 频道项结果
-    /// </summary>
-    public class ChannelItemResult
-    {
-        /// <summary>
-        /// 频道ID
-        /// </summary>
-        public string ChannelId { get; set; }
-
-        /// <summary>
-        /// 频道名
-        /// </summary>
-        public string ChannelName { get; set; }
-    }
-
-    /// <summary>
-    /// 搜索参数
-    /// </summary>
-    public class SearchArgs : EventArgs
-    {
-        /// <summary>
-        /// 搜索词
-        /// </summary>
-        public string SearchWord { get; set; }
-
-        /// <summary>
-        /// 偏移量
-        /// </summary>
-        public int PageOffset { get; set; }
-
-        /// <summary>
-        /// 每次返回结果个数
-        /// </summary>
-        public int PageSize { get; set; }
-    }
-
-    /// <summary>
-    /// 筛选参数
-    /// </summary>
-    public class FilterArgs : EventArgs
-    {
-        /// <summary>
-        /// 返回筛选的类型
-        /// </summary>
-        public string Type { get; set; }
-
-        /// <summary>
-        /// 筛选条件中指定的该视频所属的类型
-        /// </summary>
-        public string Cid { get; set; }
+        public string PlayCode { get; set; }
     }
 }

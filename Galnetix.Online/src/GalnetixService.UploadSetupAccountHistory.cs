@@ -42,7 +42,7 @@ namespace Galnetix.Online
             {
                 resultState.Code = -11;
                 resultState.Description = "参数错误，没有供上传的视频";
-                InvokeEventHandler<VideoUploadResult>(bb, result);
+                InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                 return;
             }
 
@@ -52,7 +52,7 @@ namespace Galnetix.Online
             {
                 resultState.Code = -12;
                 resultState.Description = "请先登陆，再来上传视频";
-                InvokeEventHandler<VideoUploadResult>(bb, result);
+                InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                 return;
             }
 
@@ -126,12 +126,12 @@ namespace Galnetix.Online
                 {
                     resultState.Code = -5;
                     resultState.Description = "获取超级上传服务器失败";
-                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                     return;
                 }
 
-                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
-                result.SuperUploadServerName = superServerName.ToString();
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
+                result.SuperUploadServerName = superServerName;
                 syncObj.Reset();
 
                 string sid = null;
@@ -213,7 +213,7 @@ namespace Galnetix.Online
                 }, webRequest);
 
                 progressArgs.Percent = 8;
-                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
 
                 syncObj.WaitOne(10 * 1000);
 
@@ -224,7 +224,7 @@ namespace Galnetix.Online
                         resultState.Code = -7;
                         resultState.Description = "提交上传信息失败";
                     }
-                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                     return;
                 }
                 result.Sid = sid;
@@ -273,7 +273,7 @@ namespace Galnetix.Online
                     }, webRequest);
 
                 progressArgs.Percent = 10;
-                InvokeEventHandler<UploadVideoProgressChangedArgs>(ba, progressArgs);
+                InvokeEventHandler<UploadVideoProgressChangedArgs>(UploadVideoProgressChanged, progressArgs);
 
                 syncObj.WaitOne(10 * 1000);
 
@@ -281,7 +281,7 @@ namespace Galnetix.Online
                 {
                     resultState.Code = -8;
                     resultState.Description = "获取上传文件ID失败";
-                    InvokeEventHandler<VideoUploadResult>(bb, result);
+                    InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted, result);
                     return;
                 }
 
@@ -293,78 +293,24 @@ namespace Galnetix.Online
             {
                 resultState.Code = -1;
                 resultState.Description = ex.ToString();
-                InvokeEventHandler<VideoUploadResult>(bb,result);
+                InvokeEventHandler<VideoUploadResult>(UploadVideoCompleted,result);
             }
         }
         /// <summary>
         /// 用户登陆开始异步事件
         /// </summary>
-        public event EventHandler<UserLoginArgs> LoginUserBegin
-        {
-            add
-            {
-                EventHandler<UserLoginArgs> eventHandler = this.bc;
-                EventHandler<UserLoginArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginArgs> value2 = (EventHandler<UserLoginArgs>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginArgs>>(ref this.bc, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserLoginArgs> eventHandler = this.bc;
-                EventHandler<UserLoginArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginArgs> value2 = (EventHandler<UserLoginArgs>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginArgs>>(ref this.bc, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserLoginArgs> bc;
+        public event EventHandler<UserLoginArgs> LoginUserBegin;
         /// <summary>
         /// 用户登陆结束异步事件
         /// </summary>
-        public event EventHandler<UserLoginResult> LoginUserCompleted
-        {
-            add
-            {
-                EventHandler<UserLoginResult> eventHandler = this.bd;
-                EventHandler<UserLoginResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginResult> value2 = (EventHandler<UserLoginResult>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginResult>>(ref this.bd, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserLoginResult> eventHandler = this.bd;
-                EventHandler<UserLoginResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserLoginResult> value2 = (EventHandler<UserLoginResult>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserLoginResult>>(ref this.bd, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserLoginResult> bd;
+        public event EventHandler<UserLoginResult> LoginUserCompleted;
         /// <summary>
         /// 异步开始用户登陆
         /// </summary>
         /// <param name="arg"></param>
         public void LoginUserAsync(UserLoginArgs arg)
         {
-            this.InvokeEventHandler<UserLoginArgs>(this.bc, arg);
+            this.InvokeEventHandler<UserLoginArgs>(this.LoginUserBegin, arg);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(this.LoginUserWorkProc);
             bw.RunWorkerAsync(arg);
@@ -387,7 +333,7 @@ namespace Galnetix.Online
 
             string md5Password=MD5Core.GetHashString(args.pwd);
             dictionary.Add("pwd", md5Password);
-            string text = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/login.xml", dictionary);
+            string url = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/login.xml", dictionary);
             UserLoginResult result = new UserLoginResult();
             result.k = args.pwd;
             result.u = args.uname;
@@ -396,66 +342,66 @@ namespace Galnetix.Online
             state.Success = false;
             try
             {
-                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(text);
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpwebRequest.UserAgent = UserLoginSession.userAgent;
                 httpwebRequest.Method = "POST";
                 httpwebRequest.BeginGetResponse(delegate (IAsyncResult ar)
                 {
-                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
-                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse = (HttpWebResponse)request.EndGetResponse(ar);
                         if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                         {
-                            object value = httpWebResponse.Headers["Set-Cookie"];
-                            if (value != null)
+                            object setCookie = httpWebResponse.Headers["Set-Cookie"];
+                            if (setCookie != null)
                             {
-                                string text2 = value.ToString();
-                                int num = text2.IndexOf("v=");
-                                int num2 = text2.LastIndexOf("u=");
-                                int num3 = text2.IndexOf("YOUKUSESSID=");
-                                int num4 = text2.IndexOf("k=");
-                                if (num >= 0)
+                                string cookieText = setCookie.ToString();
+                                int vIndex = cookieText.IndexOf("v=");
+                                int uIndex = cookieText.LastIndexOf("u=");
+                                int sessionIdIndex = cookieText.IndexOf("YOUKUSESSID=");
+                                int kIndex = cookieText.IndexOf("k=");
+                                if (vIndex >= 0)
                                 {
-                                    int num5 = text2.IndexOf(";", num + 2);
-                                    if (num2 >= 0)
+                                    int vEnd = cookieText.IndexOf(";", vIndex + 2);
+                                    if (uIndex >= 0)
                                     {
-                                        int num6 = text2.IndexOf(";", num2 + 2);
-                                        if (num3 >= 0)
+                                        int uEnd = cookieText.IndexOf(";", uIndex + 2);
+                                        if (sessionIdIndex >= 0)
                                         {
-                                            int num7 = text2.IndexOf(";", num3);
-                                            if (num4 >= 0)
+                                            int sessionIdEnd = cookieText.IndexOf(";", sessionIdIndex);
+                                            if (kIndex >= 0)
                                             {
-                                                int num8 = text2.IndexOf(";", num4 + 2);
-                                                num5 -= 2;
-                                                num6 -= 2;
-                                                num8 -= 2;
-                                                num7 -= 2;
-                                                if (num5 > 0)
+                                                int kEnd = cookieText.IndexOf(";", kIndex + 2);
+                                                vEnd -= 2;
+                                                uEnd -= 2;
+                                                kEnd -= 2;
+                                                sessionIdEnd -= 2;
+                                                if (vEnd > 0)
                                                 {
-                                                    string text3 = text2.Substring(num + 2, num5 - num);
-                                                    if (num6 > 0)
+                                                    string vValue = cookieText.Substring(vIndex + 2, vEnd - vIndex);
+                                                    if (uEnd > 0)
                                                     {
-                                                        string text4 = text2.Substring(num2 + 2, num6 - num2);
-                                                        if (num7 > 0)
+                                                        string uValue = cookieText.Substring(uIndex + 2, uEnd - uIndex);
+                                                        if (sessionIdEnd > 0)
                                                         {
-                                                            string text5 = text2.Substring(num3 + 12, num7 - num3 - 10);
-                                                            if (num8 > 0)
+                                                            string sessionId = cookieText.Substring(sessionIdIndex + 12, sessionIdEnd - sessionIdIndex - 10);
+                                                            if (kEnd > 0)
                                                             {
-                                                                string text6 = text2.Substring(num4 + 2, num8 - num4);
-                                                                if (!string.IsNullOrEmpty(text3))
+                                                                string kValue = cookieText.Substring(kIndex + 2, kEnd - kIndex);
+                                                                if (!string.IsNullOrEmpty(vValue))
                                                                 {
-                                                                    result.v = text3;
-                                                                    if (!string.IsNullOrEmpty(text4))
+                                                                    result.v = vValue;
+                                                                    if (!string.IsNullOrEmpty(uValue))
                                                                     {
-                                                                        result.u = text4;
-                                                                        if (!string.IsNullOrEmpty(text5))
+                                                                        result.u = uValue;
+                                                                        if (!string.IsNullOrEmpty(sessionId))
                                                                         {
-                                                                            result.y = text5;
-                                                                            if (!string.IsNullOrEmpty(text6))
+                                                                            result.y = sessionId;
+                                                                            if (!string.IsNullOrEmpty(kValue))
                                                                             {
-                                                                                result.k = text6;
+                                                                                result.k = kValue;
                                                                                 result.State.Success = true;
                                                                                 UserLoginSession.UserLogout();
                                                                                 UserLoginSession.RefreshLoginSession(result.u, result.k, result.v, result.y);
@@ -490,90 +436,36 @@ namespace Galnetix.Online
                         if (ex.Response != null)
                             ex.Response.Close();
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
                         state.Code = -3;
-                        state.Description = ex2.ToString();
+                        state.Description = ex.ToString();
                     }
-                    this.InvokeEventHandler<UserLoginResult>(this.bd, result);
+                    this.InvokeEventHandler<UserLoginResult>(this.LoginUserCompleted, result);
                 }, httpwebRequest);
             }
             catch (Exception ex)
             {
                 state.Code = -1;
                 state.Description = ex.ToString();
-                this.InvokeEventHandler<UserLoginResult>(this.bd, result);
+                this.InvokeEventHandler<UserLoginResult>(this.LoginUserCompleted, result);
             }
         }
         /// <summary>
         /// 用户注册开始异步事件
         /// </summary>
-        public event EventHandler<UserRegArgs> RegisterUserBegin
-        {
-            add
-            {
-                EventHandler<UserRegArgs> eventHandler = this.be;
-                EventHandler<UserRegArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegArgs> value2 = (EventHandler<UserRegArgs>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegArgs>>(ref this.be, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserRegArgs> eventHandler = this.be;
-                EventHandler<UserRegArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegArgs> value2 = (EventHandler<UserRegArgs>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegArgs>>(ref this.be, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserRegArgs> be;
+        public event EventHandler<UserRegArgs> RegisterUserBegin;
         /// <summary>
         /// 用户注册结束异步事件
         /// </summary>
-        public event EventHandler<UserRegResult> RegisterUserCompleted
-        {
-            add
-            {
-                EventHandler<UserRegResult> eventHandler = this.bf;
-                EventHandler<UserRegResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegResult> value2 = (EventHandler<UserRegResult>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegResult>>(ref this.bf, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<UserRegResult> eventHandler = this.bf;
-                EventHandler<UserRegResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<UserRegResult> value2 = (EventHandler<UserRegResult>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<UserRegResult>>(ref this.bf, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<UserRegResult> bf;
+        public event EventHandler<UserRegResult> RegisterUserCompleted;
         /// <summary>
         /// 异步开始用户注册
         /// </summary>
         /// <param name="arg"></param>
         public void RegisterUserAsync(UserRegArgs arg)
         {
-            this.InvokeEventHandler<UserRegArgs>(this.be, arg);
+            this.InvokeEventHandler<UserRegArgs>(this.RegisterUserBegin, arg);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(this.RegisterUserWorkProc);
             bw.RunWorkerAsync(arg);
@@ -596,7 +488,7 @@ namespace Galnetix.Online
             dictionary.Add("puid", HttpUtility.UrlEncode(args.puid));
             dictionary.Add("email", HttpUtility.UrlEncode(args.email));
             dictionary.Add("pwd", HttpUtility.UrlEncode(args.pwd));
-            string text = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/register.xml", dictionary);
+            string url = this.BuidUrlWithArgs("http://api.3g.galnetix.com/openapi-wireless/user/register.xml", dictionary);
             UserRegResult result = new UserRegResult();
             ResultState state = new ResultState();
             result.State = state;
@@ -606,16 +498,16 @@ namespace Galnetix.Online
             state.Success = false;
             try
             {
-                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(text);
+                HttpWebRequest httpwebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpwebRequest.UserAgent = UserLoginSession.userAgent;
                 httpwebRequest.Method = "POST";
                 httpwebRequest.BeginGetResponse(delegate(IAsyncResult ar)
                 {
-                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
-                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse = (HttpWebResponse)request.EndGetResponse(ar);
                         if (httpWebResponse.StatusCode == HttpStatusCode.OK)
                         {
                             XDocument resultDoc = XDocument.Load(httpWebResponse.GetResponseStream());
@@ -672,10 +564,10 @@ namespace Galnetix.Online
                         if (res != null)
                             res.Close();
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
                         state.Code = -3;
-                        state.Description = ex2.ToString();
+                        state.Description = ex.ToString();
                     }
                     finally
                     {
@@ -683,85 +575,31 @@ namespace Galnetix.Online
                             httpWebResponse.Close();
                     }
 
-                    this.InvokeEventHandler<UserRegResult>(this.bf, result);
+                    this.InvokeEventHandler<UserRegResult>(this.RegisterUserCompleted, result);
                 }, httpwebRequest);
             }
             catch (Exception ex)
             {
                 state.Code = -1;
                 state.Description = ex.ToString();
-                this.InvokeEventHandler<UserRegResult>(this.bf, result);
+                this.InvokeEventHandler<UserRegResult>(this.RegisterUserCompleted, result);
             }
         }
         /// <summary>
         /// 播放历史开始异步事件
         /// </summary>
-        public event EventHandler<PlayHistoryArgs> PlayHistoryBegin
-        {
-            add
-            {
-                EventHandler<PlayHistoryArgs> eventHandler = this.bg;
-                EventHandler<PlayHistoryArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgs> value2 = (EventHandler<PlayHistoryArgs>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgs>>(ref this.bg, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<PlayHistoryArgs> eventHandler = this.bg;
-                EventHandler<PlayHistoryArgs> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgs> value2 = (EventHandler<PlayHistoryArgs>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgs>>(ref this.bg, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<PlayHistoryArgs> bg;
+        public event EventHandler<PlayHistoryArgs> PlayHistoryBegin;
         /// <summary>
         /// 播放历史结束异步事件
         /// </summary>
-        public event EventHandler<PlayHistoryArgsResult> PlayHistoryCompleted
-        {
-            add
-            {
-                EventHandler<PlayHistoryArgsResult> eventHandler = this.bh;
-                EventHandler<PlayHistoryArgsResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgsResult> value2 = (EventHandler<PlayHistoryArgsResult>)Delegate.Combine(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgsResult>>(ref this.bh, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-            remove
-            {
-                EventHandler<PlayHistoryArgsResult> eventHandler = this.bh;
-                EventHandler<PlayHistoryArgsResult> eventHandler2;
-                do
-                {
-                    eventHandler2 = eventHandler;
-                    EventHandler<PlayHistoryArgsResult> value2 = (EventHandler<PlayHistoryArgsResult>)Delegate.Remove(eventHandler2, value);
-                    eventHandler = Interlocked.CompareExchange<EventHandler<PlayHistoryArgsResult>>(ref this.bh, value2, eventHandler2);
-                }
-                while (eventHandler != eventHandler2);
-            }
-        }
-        private EventHandler<PlayHistoryArgsResult> bh;
+        public event EventHandler<PlayHistoryArgsResult> PlayHistoryCompleted;
         /// <summary>
         /// 异步开始播放历史
         /// </summary>
         /// <param name="arg"></param>
         public void PlayHistoryAsync(PlayHistoryArgs arg)
         {
-            this.InvokeEventHandler<PlayHistoryArgs>(this.bg, arg);
+            this.InvokeEventHandler<PlayHistoryArgs>(this.PlayHistoryBegin, arg);
             BackgroundWorker bw = new BackgroundWorker();
             bw.DoWork += new DoWorkEventHandler(this.PlayHistoryWorkProc);
             bw.RunWorkerAsync(arg);
@@ -800,11 +638,11 @@ namespace Galnetix.Online
                 httpwebRequest.Method = "POST";
                 httpwebRequest.BeginGetResponse(delegate(IAsyncResult ar)
                 {
-                    HttpWebRequest httpwebRequest3 = (HttpWebRequest)ar.AsyncState;
+                    HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
                     HttpWebResponse httpWebResponse = null;
                     try
                     {
-                        httpWebResponse = (HttpWebResponse)httpwebRequest3.EndGetResponse(ar);
+                        httpWebResponse = (HttpWebResponse)request.EndGetResponse(ar);
                         httpWebResponse.Close();
                     }
                     catch
@@ -812,7 +650,7 @@ namespace Galnetix.Online
                         return;
                     }
 
-                    this.InvokeEventHandler<PlayHistoryArgsResult>(this.bh, result);
+                    this.InvokeEventHandler<PlayHistoryArgsResult>(this.PlayHistoryCompleted, result);
                 }, httpwebRequest);
             }
             catch
