@@ -976,8 +976,7 @@ namespace Galnetix.ViewModels
             // Code -2 has its own message; any other failure shows the general one.
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu7 + Environment.NewLine);
                     return;
@@ -1041,8 +1040,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu3);
                 }
@@ -1107,8 +1105,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     this.ErrorHandlerRelatedVideos.Reset();
                     this.ErrorHandlerRelatedVideos.HasError = true;
@@ -1215,8 +1212,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     this.ErrorHandlerRelatedVideos.Reset();
                     this.ErrorHandlerRelatedVideos.HasError = true;
@@ -1549,8 +1545,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu7);
                 }
