@@ -1109,7 +1109,7 @@ namespace Galnetix.ViewModels
                 // LoadChannelListCommand again.
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         ErrorHandlerLoadChannels.Reset();
                         ErrorHandlerLoadChannels.HasError = true;
                         ErrorHandlerLoadChannels.ErrorTitle = AppResources.TiShiYu5;
@@ -1196,7 +1196,7 @@ namespace Galnetix.ViewModels
             {
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         InteractionService.ShowMessageBox(AppResources.TiShiYu39);
                         break;
                     default:

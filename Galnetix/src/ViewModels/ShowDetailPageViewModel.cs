@@ -389,7 +389,7 @@ namespace Galnetix.ViewModels
                 if (!e.State.Success)
                 {
                     var currentCode = e.State.Code;
-                    if (currentCode == -2)
+                    if (currentCode == (int)ErrorCode.Disconnect)
                     {
                         InteractionService.ShowMessageBox("无法加载视频详情，请检查您的网络设置");
                     }
@@ -533,7 +533,7 @@ namespace Galnetix.ViewModels
                 var currentCode = e.State.Code;
                 // Code -2 gets the network message; any other failure shows its code and
                 // description.
-                if (currentCode == -2)
+                if (currentCode == (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox("无法加载视频详情，请检查您的网络设置");
                 }
@@ -639,7 +639,7 @@ namespace Galnetix.ViewModels
             {
                 var currentCode = e.State.Code;
                 // Both failure kinds build the same retry state that re-runs LoadVideoCommand.
-                if (currentCode == -2)
+                if (currentCode == (int)ErrorCode.Disconnect)
                 {
                     ErrorHandlerRelatedVideos.Reset();
                     ErrorHandlerRelatedVideos.HasError = true;
