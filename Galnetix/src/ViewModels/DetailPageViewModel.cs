@@ -1148,13 +1148,13 @@ namespace Galnetix.ViewModels
                 }
             }
             int videosCountStart = this.VideoList.Count;
-            int number = 0;
+            int added = 0;
             try
             {
-                VideoItemResult[] array = e.Results ?? new VideoItemResult[0];
-                for (int i = 0; i < array.Length; i++)
+                VideoItemResult[] results = e.Results ?? new VideoItemResult[0];
+                for (int i = 0; i < results.Length; i++)
                 {
-                    VideoItemResult result = array[i];
+                    VideoItemResult result = results[i];
                     VideoItem item = new VideoItem();
                     // Each related item reloads this page in place with its own video through
                     // DetailPageUpdateHelper.
@@ -1173,13 +1173,13 @@ namespace Galnetix.ViewModels
                     }).Count() == 0)
                     {
                         this.VideoList.Add(item);
-                        number++;
+                        added++;
                     }
                 }
                 // The load-more command is hidden after a short page, a page with any repeat, or
                 // no additions. With MaxLoadNumber 20, 20 results of which one is already held add
                 // 19, so it hides.
-                if (array.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.VideoList.Count)
+                if (results.Length < ViewModelLocator.MaxLoadNumber || added < ViewModelLocator.MaxLoadNumber || videosCountStart == this.VideoList.Count)
                 {
                     this.LoadVideoCommandVisible = false;
                 }
@@ -1254,13 +1254,13 @@ namespace Galnetix.ViewModels
                 }
             }
             int videosCountStart = this.ShowVideoList.Count;
-            int number = 0;
+            int added = 0;
             try
             {
-                VideoItemResult[] array = e.Results ?? new VideoItemResult[0];
-                for (int i = 0; i < array.Length; i++)
+                VideoItemResult[] results = e.Results ?? new VideoItemResult[0];
+                for (int i = 0; i < results.Length; i++)
                 {
-                    VideoItemResult result = array[i];
+                    VideoItemResult result = results[i];
                     VideoItem item = new VideoItem();
                     item.DetailPageUpdate += new EventHandler<DetailPageUpdateArgs>(this.DetailPageUpdateHelper);
                     item.Duration = result.Duration;
@@ -1314,10 +1314,10 @@ namespace Galnetix.ViewModels
                     }).Count() == 0)
                     {
                         this.ShowVideoList.Add(item);
-                        number++;
+                        added++;
                     }
                 }
-                if (array.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.ShowVideoList.Count)
+                if (results.Length < ViewModelLocator.MaxLoadNumber || added < ViewModelLocator.MaxLoadNumber || videosCountStart == this.ShowVideoList.Count)
                 {
                     this.LoadVideoCommandVisible = false;
                 }
@@ -1372,10 +1372,10 @@ namespace Galnetix.ViewModels
             string userName = UserLoginSession.GetUserName();
             try
             {
-                CommentResult[] array = e.Results;
-                for (int i = 0; i < array.Length; i++)
+                CommentResult[] commentResults = e.Results;
+                for (int i = 0; i < commentResults.Length; i++)
                 {
-                    CommentResult commentResult = array[i];
+                    CommentResult commentResult = commentResults[i];
                     // The total is read only while CommentTotal is 0. Clearing the page resets it
                     // to 0.
                     if (this.CommentTotal == 0)
@@ -1504,15 +1504,15 @@ namespace Galnetix.ViewModels
                 InteractionService.ShowMessageBox(AppResources.TiShiYu4);
                 return;
             }
-            var ret = this.CommentList.Where((CommentItem x) => {
+            var matches = this.CommentList.Where((CommentItem x) => {
                 return string.Equals(x.CommentId, e.CommentTempId, StringComparison.CurrentCultureIgnoreCase);
             }).ToList();
             // The match ignores case. A reply with no matching item is ignored.
-            if (ret.Count() > 0)
+            if (matches.Count() > 0)
             {
                 if (e.State.Success)
                 {
-                    var item = ret[0];
+                    var item = matches[0];
                     item.ErrorMessage = string.Empty;
                     // Success only clears the message and raises CommentTotal, which also
                     // refreshes CommentMessage. The item keeps its temporary id, name and time.
@@ -1520,7 +1520,7 @@ namespace Galnetix.ViewModels
                 }
                 else
                 {
-                    var item = ret[0];
+                    var item = matches[0];
                     // On failure the server's description is shown on the item in orange.
                     item.ErrorMessage = e.State.Description;
                     item.ErrorMessageColor = new SolidColorBrush(Colors.Orange);
