@@ -991,32 +991,32 @@ namespace Galnetix.ViewModels
             }
             try
             {
-                this.VideoDetail.Description = ((e.Results[0]).Description);
-                this.VideoDetail.ImageHDSource = ((e.Results[0]).ImageHDSource);
+                this.VideoDetail.Description = e.Results[0].Description;
+                this.VideoDetail.ImageHDSource = e.Results[0].ImageHDSource;
                 this.VideoDetail.PublishDate = e.Results[0].PublishDate;
                 this.VideoDetail.Duration = e.Results[0].Duration;
-                this.VideoDetail.TotalDown = ((e.Results[0]).TotalDown);
-                this.VideoDetail.TotalFavorites = ((e.Results[0]).TotalFavorites);
-                this.VideoDetail.TotalUp = ((e.Results[0]).TotalUp);
-                this.VideoDetail.ID = ((e.Results[0]).ID);
-                this.VideoDetail.Title = ((e.Results[0]).Title);
+                this.VideoDetail.TotalDown = e.Results[0].TotalDown;
+                this.VideoDetail.TotalFavorites = e.Results[0].TotalFavorites;
+                this.VideoDetail.TotalUp = e.Results[0].TotalUp;
+                this.VideoDetail.ID = e.Results[0].ID;
+                this.VideoDetail.Title = e.Results[0].Title;
                 this.VideoDetail.InfoType = InfoType.Text;
                 // Duration in seconds as TimeSpan text: 125 gives "00:02:05".
                 this.VideoDetail.InfoValue = TimeSpan.FromSeconds(e.Results[0].Duration).ToString();
-                double rep = ((e.Results[0]).Reputation);
+                double rep = e.Results[0].Reputation;
                 // Reputation keeps the first three characters of its text and is not rounded: 4.56
                 // gives "4.5", 10.25 gives "10.", 5 gives "5". The decimal separator follows the
                 // current culture.
                 if (rep.ToString().Length >= 3)
                 {
-                    this.VideoDetail.Reputation = ((e.Results[0]).Reputation.ToString().Substring(0, 3));
+                    this.VideoDetail.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
                 }
                 else
                 {
-                    this.VideoDetail.Reputation = ((e.Results[0]).Reputation.ToString());
+                    this.VideoDetail.Reputation = e.Results[0].Reputation.ToString();
                 }
                 this.Reputation = this.VideoDetail.Reputation;
-                this.VideoDetail.PlayCount = ((e.Results[0]).PlayCount);
+                this.VideoDetail.PlayCount = e.Results[0].PlayCount;
                 base.NotifyPropertyChanged("VideoDetail");
                 this.Title = this.VideoDetail.Title;
             }
@@ -1562,27 +1562,27 @@ namespace Galnetix.ViewModels
             }
             try
             {
-                this.ShowDetail.Description = "       " + ((e.Results[0]).Description);
-                this.ShowDetail.ImageHDSource = ((e.Results[0]).ImageHDSource).Replace("/0", "/1");
+                this.ShowDetail.Description = "       " + e.Results[0].Description;
+                this.ShowDetail.ImageHDSource = e.Results[0].ImageHDSource.Replace("/0", "/1");
                 this.ShowDetail.PublishDate = e.Results[0].CreateTime;
-                this.ShowDetail.TotalDown = ((e.Results[0]).TotalDown);
-                this.ShowDetail.TotalFavorites = ((e.Results[0]).TotalFavorites);
-                this.ShowDetail.TotalUp = ((e.Results[0]).TotalUp);
-                this.ShowDetail.ID = ((e.Results[0]).ID);
-                this.ShowDetail.Title = ((e.Results[0]).Title);
+                this.ShowDetail.TotalDown = e.Results[0].TotalDown;
+                this.ShowDetail.TotalFavorites = e.Results[0].TotalFavorites;
+                this.ShowDetail.TotalUp = e.Results[0].TotalUp;
+                this.ShowDetail.ID = e.Results[0].ID;
+                this.ShowDetail.Title = e.Results[0].Title;
                 this.ShowDetail.ShowLength = e.Results[0].ShowLength;
-                double repShow = ((e.Results[0]).Reputation);
+                double repShow = e.Results[0].Reputation;
                 // Same three-character cut as video details.
                 if (repShow.ToString().Length >= 3)
                 {
-                    this.ShowDetail.Reputation = ((e.Results[0]).Reputation.ToString().Substring(0, 3));
+                    this.ShowDetail.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
                 }
                 else
                 {
-                    this.ShowDetail.Reputation = ((e.Results[0]).Reputation.ToString());
+                    this.ShowDetail.Reputation = e.Results[0].Reputation.ToString();
                 }
                 this.Reputation = this.ShowDetail.Reputation.ToString();
-                this.ShowDetail.PlayCount =  ((e.Results[0]).PlayCount);
+                this.ShowDetail.PlayCount =  e.Results[0].PlayCount;
                 this.ShowDetail.FirstVideoId = e.Results[0].FirstVideoId;
                 this.ShowDetail.LastVideoId = e.Results[0].LastVideoId;
                 // The show's first video id, or its last one on channel 85, replaces
