@@ -418,7 +418,7 @@ namespace Galnetix.ViewModels
         /// <summary>
         /// This is a public field, not a property, so replacing it raises no change notification.
         /// </summary>
-        public PosterItem item1 = new PosterItem();
+        public PosterItem selectedPoster = new PosterItem();
 
         /// <summary>
         /// 初始化MainPageViewModel的实例
@@ -845,10 +845,10 @@ namespace Galnetix.ViewModels
             try
             {
 
-                item1 = new PosterItem();
-                // item1 carries the chosen poster over to GetVideoDetailsCompletedHelper, which
+                selectedPoster = new PosterItem();
+                // selectedPoster carries the chosen poster over to GetVideoDetailsCompletedHelper, which
                 // has no other way to reach it.
-                item1 = item;
+                selectedPoster = item;
                 // For type video, ShowId comes from the first video detail result, so navigation
                 // waits for GetVideoDetailsCompletedHelper. Other types navigate at once and use
                 // TId as ShowId. The comparison with "video" is case-sensitive.
@@ -885,8 +885,8 @@ namespace Galnetix.ViewModels
             {
                 // TId is overwritten with the ShowId of the first result before it goes into the
                 // link as ShowId.
-                item1.TId = e.Results[0].ShowId;
-                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + item1.VideoId + "&Title=" + Uri.EscapeDataString(item1.VideoTitle) + "&ShowId=" + item1.TId + "&ChannelId=", UriKind.Relative));
+                selectedPoster.TId = e.Results[0].ShowId;
+                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + selectedPoster.VideoId + "&Title=" + Uri.EscapeDataString(selectedPoster.VideoTitle) + "&ShowId=" + selectedPoster.TId + "&ChannelId=", UriKind.Relative));
 
             }
             catch
