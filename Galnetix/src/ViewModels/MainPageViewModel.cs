@@ -1025,45 +1025,45 @@ namespace Galnetix.ViewModels
             {
                 return;
             }
-            int Countnow = HotTodayList.Count;
-            int j = 0;
-            int i = 0;
+            int countBefore = HotTodayList.Count;
+            int added = 0;
+            int blockStart = 0;
             try
             {
                 #region 一次只添加20多个，按20个计算
-                if (i < e.Results.Count())
+                if (blockStart < e.Results.Count())
                 {
-                    for (int ss = 0; ss < e.Results.Count() / 20; ss++)
+                    for (int block = 0; block < e.Results.Count() / 20; block++)
                     {
-                        for (int ii = i; ii < i + 4; ii++)
+                        for (int index = blockStart; index < blockStart + 4; index++)
                         {
                             #region add
                             PosterItem video = new PosterItem();
-                            video.VideoId = e.Results[ii].VideoId;
-                            video.Type = e.Results[ii].Type;
-                            video.PlayView = e.Results[ii].PlayView;
-                            video.TId = e.Results[ii].TId;
-                            video.ImageSource = e.Results[ii].ImageSource;
-                            video.VideoTitle = e.Results[ii].VideoTitle;
-                            video.VideoId = e.Results[ii].VideoId;
+                            video.VideoId = e.Results[index].VideoId;
+                            video.Type = e.Results[index].Type;
+                            video.PlayView = e.Results[index].PlayView;
+                            video.TId = e.Results[index].TId;
+                            video.ImageSource = e.Results[index].ImageSource;
+                            video.VideoTitle = e.Results[index].VideoTitle;
+                            video.VideoId = e.Results[index].VideoId;
                             // Videos already in the list, matched by VideoId, are not added again.
-                            // j counts only the videos that were actually added.
+                            // added counts only the videos that were actually added.
                             int count = HotTodayList.Where(x => x.VideoId == video.VideoId).Count();
                             if (count == 0)
                             {
                                 HotTodayList.Add(video);
-                                j = j + 1;
+                                added = added + 1;
                             }
                             #endregion
                         }
-                        i = i + 20;
+                        blockStart = blockStart + 20;
                     }
                 }
                 #region 控制最新视频显示按钮
                 // The load button is hidden in three cases: the response holds fewer than
                 // MaxLoadNumber items, fewer than MaxLoadNumber were added, or the list did not
                 // grow at all.
-                if (e.Results.Length < ViewModelLocator.MaxLoadNumber || j < ViewModelLocator.MaxLoadNumber || Countnow == HotTodayList.Count)
+                if (e.Results.Length < ViewModelLocator.MaxLoadNumber || added < ViewModelLocator.MaxLoadNumber || countBefore == HotTodayList.Count)
                 {
                     LoadVideoCommandVisible = false;
                 }
