@@ -976,8 +976,7 @@ namespace Galnetix.ViewModels
             // Code -2 has its own message; any other failure shows the general one.
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu7 + Environment.NewLine);
                     return;
@@ -992,32 +991,32 @@ namespace Galnetix.ViewModels
             }
             try
             {
-                this.VideoDetail.Description = ((e.Results[0]).Description);
-                this.VideoDetail.ImageHDSource = ((e.Results[0]).ImageHDSource);
+                this.VideoDetail.Description = e.Results[0].Description;
+                this.VideoDetail.ImageHDSource = e.Results[0].ImageHDSource;
                 this.VideoDetail.PublishDate = e.Results[0].PublishDate;
                 this.VideoDetail.Duration = e.Results[0].Duration;
-                this.VideoDetail.TotalDown = ((e.Results[0]).TotalDown);
-                this.VideoDetail.TotalFavorites = ((e.Results[0]).TotalFavorites);
-                this.VideoDetail.TotalUp = ((e.Results[0]).TotalUp);
-                this.VideoDetail.ID = ((e.Results[0]).ID);
-                this.VideoDetail.Title = ((e.Results[0]).Title);
+                this.VideoDetail.TotalDown = e.Results[0].TotalDown;
+                this.VideoDetail.TotalFavorites = e.Results[0].TotalFavorites;
+                this.VideoDetail.TotalUp = e.Results[0].TotalUp;
+                this.VideoDetail.ID = e.Results[0].ID;
+                this.VideoDetail.Title = e.Results[0].Title;
                 this.VideoDetail.InfoType = InfoType.Text;
                 // Duration in seconds as TimeSpan text: 125 gives "00:02:05".
                 this.VideoDetail.InfoValue = TimeSpan.FromSeconds(e.Results[0].Duration).ToString();
-                double rep = ((e.Results[0]).Reputation);
+                double rep = e.Results[0].Reputation;
                 // Reputation keeps the first three characters of its text and is not rounded: 4.56
                 // gives "4.5", 10.25 gives "10.", 5 gives "5". The decimal separator follows the
                 // current culture.
                 if (rep.ToString().Length >= 3)
                 {
-                    this.VideoDetail.Reputation = ((e.Results[0]).Reputation.ToString().Substring(0, 3));
+                    this.VideoDetail.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
                 }
                 else
                 {
-                    this.VideoDetail.Reputation = ((e.Results[0]).Reputation.ToString());
+                    this.VideoDetail.Reputation = e.Results[0].Reputation.ToString();
                 }
                 this.Reputation = this.VideoDetail.Reputation;
-                this.VideoDetail.PlayCount = ((e.Results[0]).PlayCount);
+                this.VideoDetail.PlayCount = e.Results[0].PlayCount;
                 base.NotifyPropertyChanged("VideoDetail");
                 this.Title = this.VideoDetail.Title;
             }
@@ -1041,8 +1040,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu3);
                 }
@@ -1107,8 +1105,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     this.ErrorHandlerRelatedVideos.Reset();
                     this.ErrorHandlerRelatedVideos.HasError = true;
@@ -1151,13 +1148,13 @@ namespace Galnetix.ViewModels
                 }
             }
             int videosCountStart = this.VideoList.Count;
-            int number = 0;
+            int added = 0;
             try
             {
-                VideoItemResult[] array = e.Results ?? new VideoItemResult[0];
-                for (int i = 0; i < array.Length; i++)
+                VideoItemResult[] results = e.Results ?? new VideoItemResult[0];
+                for (int i = 0; i < results.Length; i++)
                 {
-                    VideoItemResult result = array[i];
+                    VideoItemResult result = results[i];
                     VideoItem item = new VideoItem();
                     // Each related item reloads this page in place with its own video through
                     // DetailPageUpdateHelper.
@@ -1176,13 +1173,13 @@ namespace Galnetix.ViewModels
                     }).Count() == 0)
                     {
                         this.VideoList.Add(item);
-                        number++;
+                        added++;
                     }
                 }
                 // The load-more command is hidden after a short page, a page with any repeat, or
                 // no additions. With MaxLoadNumber 20, 20 results of which one is already held add
                 // 19, so it hides.
-                if (array.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.VideoList.Count)
+                if (results.Length < ViewModelLocator.MaxLoadNumber || added < ViewModelLocator.MaxLoadNumber || videosCountStart == this.VideoList.Count)
                 {
                     this.LoadVideoCommandVisible = false;
                 }
@@ -1215,8 +1212,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     this.ErrorHandlerRelatedVideos.Reset();
                     this.ErrorHandlerRelatedVideos.HasError = true;
@@ -1258,13 +1254,13 @@ namespace Galnetix.ViewModels
                 }
             }
             int videosCountStart = this.ShowVideoList.Count;
-            int number = 0;
+            int added = 0;
             try
             {
-                VideoItemResult[] array = e.Results ?? new VideoItemResult[0];
-                for (int i = 0; i < array.Length; i++)
+                VideoItemResult[] results = e.Results ?? new VideoItemResult[0];
+                for (int i = 0; i < results.Length; i++)
                 {
-                    VideoItemResult result = array[i];
+                    VideoItemResult result = results[i];
                     VideoItem item = new VideoItem();
                     item.DetailPageUpdate += new EventHandler<DetailPageUpdateArgs>(this.DetailPageUpdateHelper);
                     item.Duration = result.Duration;
@@ -1318,10 +1314,10 @@ namespace Galnetix.ViewModels
                     }).Count() == 0)
                     {
                         this.ShowVideoList.Add(item);
-                        number++;
+                        added++;
                     }
                 }
-                if (array.Length < ViewModelLocator.MaxLoadNumber || number < ViewModelLocator.MaxLoadNumber || videosCountStart == this.ShowVideoList.Count)
+                if (results.Length < ViewModelLocator.MaxLoadNumber || added < ViewModelLocator.MaxLoadNumber || videosCountStart == this.ShowVideoList.Count)
                 {
                     this.LoadVideoCommandVisible = false;
                 }
@@ -1376,10 +1372,10 @@ namespace Galnetix.ViewModels
             string userName = UserLoginSession.GetUserName();
             try
             {
-                CommentResult[] array = e.Results;
-                for (int i = 0; i < array.Length; i++)
+                CommentResult[] commentResults = e.Results;
+                for (int i = 0; i < commentResults.Length; i++)
                 {
-                    CommentResult commentResult = array[i];
+                    CommentResult commentResult = commentResults[i];
                     // The total is read only while CommentTotal is 0. Clearing the page resets it
                     // to 0.
                     if (this.CommentTotal == 0)
@@ -1508,15 +1504,15 @@ namespace Galnetix.ViewModels
                 InteractionService.ShowMessageBox(AppResources.TiShiYu4);
                 return;
             }
-            var ret = this.CommentList.Where((CommentItem x) => {
+            var matches = this.CommentList.Where((CommentItem x) => {
                 return string.Equals(x.CommentId, e.CommentTempId, StringComparison.CurrentCultureIgnoreCase);
             }).ToList();
             // The match ignores case. A reply with no matching item is ignored.
-            if (ret.Count() > 0)
+            if (matches.Count() > 0)
             {
                 if (e.State.Success)
                 {
-                    var item = ret[0];
+                    var item = matches[0];
                     item.ErrorMessage = string.Empty;
                     // Success only clears the message and raises CommentTotal, which also
                     // refreshes CommentMessage. The item keeps its temporary id, name and time.
@@ -1524,7 +1520,7 @@ namespace Galnetix.ViewModels
                 }
                 else
                 {
-                    var item = ret[0];
+                    var item = matches[0];
                     // On failure the server's description is shown on the item in orange.
                     item.ErrorMessage = e.State.Description;
                     item.ErrorMessageColor = new SolidColorBrush(Colors.Orange);
@@ -1549,8 +1545,7 @@ namespace Galnetix.ViewModels
             }
             if (!e.State.Success)
             {
-                int code = e.State.Code;
-                if (code != -2)
+                if (e.State.Code != (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu7);
                 }
@@ -1567,27 +1562,27 @@ namespace Galnetix.ViewModels
             }
             try
             {
-                this.ShowDetail.Description = "       " + ((e.Results[0]).Description);
-                this.ShowDetail.ImageHDSource = ((e.Results[0]).ImageHDSource).Replace("/0", "/1");
+                this.ShowDetail.Description = "       " + e.Results[0].Description;
+                this.ShowDetail.ImageHDSource = e.Results[0].ImageHDSource.Replace("/0", "/1");
                 this.ShowDetail.PublishDate = e.Results[0].CreateTime;
-                this.ShowDetail.TotalDown = ((e.Results[0]).TotalDown);
-                this.ShowDetail.TotalFavorites = ((e.Results[0]).TotalFavorites);
-                this.ShowDetail.TotalUp = ((e.Results[0]).TotalUp);
-                this.ShowDetail.ID = ((e.Results[0]).ID);
-                this.ShowDetail.Title = ((e.Results[0]).Title);
+                this.ShowDetail.TotalDown = e.Results[0].TotalDown;
+                this.ShowDetail.TotalFavorites = e.Results[0].TotalFavorites;
+                this.ShowDetail.TotalUp = e.Results[0].TotalUp;
+                this.ShowDetail.ID = e.Results[0].ID;
+                this.ShowDetail.Title = e.Results[0].Title;
                 this.ShowDetail.ShowLength = e.Results[0].ShowLength;
-                double repShow = ((e.Results[0]).Reputation);
+                double repShow = e.Results[0].Reputation;
                 // Same three-character cut as video details.
                 if (repShow.ToString().Length >= 3)
                 {
-                    this.ShowDetail.Reputation = ((e.Results[0]).Reputation.ToString().Substring(0, 3));
+                    this.ShowDetail.Reputation = e.Results[0].Reputation.ToString().Substring(0, 3);
                 }
                 else
                 {
-                    this.ShowDetail.Reputation = ((e.Results[0]).Reputation.ToString());
+                    this.ShowDetail.Reputation = e.Results[0].Reputation.ToString();
                 }
                 this.Reputation = this.ShowDetail.Reputation.ToString();
-                this.ShowDetail.PlayCount =  ((e.Results[0]).PlayCount);
+                this.ShowDetail.PlayCount =  e.Results[0].PlayCount;
                 this.ShowDetail.FirstVideoId = e.Results[0].FirstVideoId;
                 this.ShowDetail.LastVideoId = e.Results[0].LastVideoId;
                 // The show's first video id, or its last one on channel 85, replaces

@@ -418,7 +418,7 @@ namespace Galnetix.ViewModels
         /// <summary>
         /// This is a public field, not a property, so replacing it raises no change notification.
         /// </summary>
-        public PosterItem item1 = new PosterItem();
+        public PosterItem selectedPoster = new PosterItem();
 
         /// <summary>
         /// 初始化MainPageViewModel的实例
@@ -845,10 +845,10 @@ namespace Galnetix.ViewModels
             try
             {
 
-                item1 = new PosterItem();
-                // item1 carries the chosen poster over to GetVideoDetailsCompletedHelper, which
+                selectedPoster = new PosterItem();
+                // selectedPoster carries the chosen poster over to GetVideoDetailsCompletedHelper, which
                 // has no other way to reach it.
-                item1 = item;
+                selectedPoster = item;
                 // For type video, ShowId comes from the first video detail result, so navigation
                 // waits for GetVideoDetailsCompletedHelper. Other types navigate at once and use
                 // TId as ShowId. The comparison with "video" is case-sensitive.
@@ -885,8 +885,8 @@ namespace Galnetix.ViewModels
             {
                 // TId is overwritten with the ShowId of the first result before it goes into the
                 // link as ShowId.
-                item1.TId = e.Results[0].ShowId;
-                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + item1.VideoId + "&Title=" + Uri.EscapeDataString(item1.VideoTitle) + "&ShowId=" + item1.TId + "&ChannelId=", UriKind.Relative));
+                selectedPoster.TId = e.Results[0].ShowId;
+                InteractionService.NavigatePage(new Uri("/Views/DetailPageView.xaml" + "?VideoId=" + selectedPoster.VideoId + "&Title=" + Uri.EscapeDataString(selectedPoster.VideoTitle) + "&ShowId=" + selectedPoster.TId + "&ChannelId=", UriKind.Relative));
 
             }
             catch
@@ -1025,45 +1025,45 @@ namespace Galnetix.ViewModels
             {
                 return;
             }
-            int Countnow = HotTodayList.Count;
-            int j = 0;
-            int i = 0;
+            int countBefore = HotTodayList.Count;
+            int added = 0;
+            int blockStart = 0;
             try
             {
                 #region 一次只添加20多个，按20个计算
-                if (i < e.Results.Count())
+                if (blockStart < e.Results.Count())
                 {
-                    for (int ss = 0; ss < e.Results.Count() / 20; ss++)
+                    for (int block = 0; block < e.Results.Count() / 20; block++)
                     {
-                        for (int ii = i; ii < i + 4; ii++)
+                        for (int index = blockStart; index < blockStart + 4; index++)
                         {
                             #region add
                             PosterItem video = new PosterItem();
-                            video.VideoId = e.Results[ii].VideoId;
-                            video.Type = e.Results[ii].Type;
-                            video.PlayView = e.Results[ii].PlayView;
-                            video.TId = e.Results[ii].TId;
-                            video.ImageSource = e.Results[ii].ImageSource;
-                            video.VideoTitle = e.Results[ii].VideoTitle;
-                            video.VideoId = e.Results[ii].VideoId;
+                            video.VideoId = e.Results[index].VideoId;
+                            video.Type = e.Results[index].Type;
+                            video.PlayView = e.Results[index].PlayView;
+                            video.TId = e.Results[index].TId;
+                            video.ImageSource = e.Results[index].ImageSource;
+                            video.VideoTitle = e.Results[index].VideoTitle;
+                            video.VideoId = e.Results[index].VideoId;
                             // Videos already in the list, matched by VideoId, are not added again.
-                            // j counts only the videos that were actually added.
+                            // added counts only the videos that were actually added.
                             int count = HotTodayList.Where(x => x.VideoId == video.VideoId).Count();
                             if (count == 0)
                             {
                                 HotTodayList.Add(video);
-                                j = j + 1;
+                                added = added + 1;
                             }
                             #endregion
                         }
-                        i = i + 20;
+                        blockStart = blockStart + 20;
                     }
                 }
                 #region 控制最新视频显示按钮
                 // The load button is hidden in three cases: the response holds fewer than
                 // MaxLoadNumber items, fewer than MaxLoadNumber were added, or the list did not
                 // grow at all.
-                if (e.Results.Length < ViewModelLocator.MaxLoadNumber || j < ViewModelLocator.MaxLoadNumber || Countnow == HotTodayList.Count)
+                if (e.Results.Length < ViewModelLocator.MaxLoadNumber || added < ViewModelLocator.MaxLoadNumber || countBefore == HotTodayList.Count)
                 {
                     LoadVideoCommandVisible = false;
                 }
@@ -1109,7 +1109,7 @@ namespace Galnetix.ViewModels
                 // LoadChannelListCommand again.
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         ErrorHandlerLoadChannels.Reset();
                         ErrorHandlerLoadChannels.HasError = true;
                         ErrorHandlerLoadChannels.ErrorTitle = AppResources.TiShiYu5;
@@ -1196,7 +1196,7 @@ namespace Galnetix.ViewModels
             {
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         InteractionService.ShowMessageBox(AppResources.TiShiYu39);
                         break;
                     default:
