@@ -172,13 +172,13 @@ namespace Galnetix.ViewModels
         /// </summary>
         private void RegisterSubmitCommandMethod(Grid contentPanel)
         {
-            string tempInfo = this.Email.Trim();
-            if (tempInfo.Length == 0)
+            string emailInfo = this.Email.Trim();
+            if (emailInfo.Length == 0)
             {
                 InteractionService.ShowMessageBox(AppResources.TiShiYu32);
                 return;
             }
-            if (!emailRegx.IsMatch(tempInfo))
+            if (!emailRegx.IsMatch(emailInfo))
             {
                 InteractionService.ShowMessageBox(AppResources.TiShiYu33);
                 return;
@@ -194,9 +194,9 @@ namespace Galnetix.ViewModels
             int chineseNum = 0;
             foreach (char c in nickNameInfo)
             {
-                int intAsc = System.Text.Encoding.UTF8.GetByteCount(new char[] { c });
+                int byteCount = System.Text.Encoding.UTF8.GetByteCount(new char[] { c });
 
-                if (intAsc > 1)
+                if (byteCount > 1)
                 {
                     chineseNum++;
                 }
@@ -209,20 +209,20 @@ namespace Galnetix.ViewModels
             // Both passwords come from PasswordBox controls found by position: Children[5] and
             // Children[7] of contentPanel, then two nested Grids. If the XAML layout changes,
             // these casts or indexes throw.
-            string tempInfo2 = ((PasswordBox)((Grid)((Grid)((Grid)contentPanel).Children[5]).Children[0]).Children[0]).Password;
-            string tempInfo3 = ((PasswordBox)((Grid)((Grid)((Grid)contentPanel).Children[7]).Children[0]).Children[0]).Password;
-            if (tempInfo2.Length == 0)
+            string passwordInfo = ((PasswordBox)((Grid)((Grid)contentPanel.Children[5]).Children[0]).Children[0]).Password;
+            string passwordVerifierInfo = ((PasswordBox)((Grid)((Grid)contentPanel.Children[7]).Children[0]).Children[0]).Password;
+            if (passwordInfo.Length == 0)
             {
                 InteractionService.ShowMessageBox(AppResources.TiShiYu36);
                 return;
             }
             // Length is counted in UTF-16 characters, 6 to 16 inclusive.
-            if (tempInfo2.Length < 6 || tempInfo2.Length > 16)
+            if (passwordInfo.Length < 6 || passwordInfo.Length > 16)
             {
                 InteractionService.ShowMessageBox(AppResources.TiShiYu37);
                 return;
             }
-            if (tempInfo3 != tempInfo2)
+            if (passwordVerifierInfo != passwordInfo)
             {
                 InteractionService.ShowMessageBox(AppResources.TiShiYu38);
                 return;
@@ -232,7 +232,7 @@ namespace Galnetix.ViewModels
             GalnetixService userRegistervideoService = new GalnetixService();
             userRegistervideoService.RegisterUserBegin += new EventHandler<UserRegArgs>(this.UserRegisterCommandBeginHelper);
             userRegistervideoService.RegisterUserCompleted += new EventHandler<UserRegResult>(this.UserRegisterCommandCompletedHelper);
-            userRegistervideoService.RegisterUserAsync(new UserRegArgs { email = tempInfo, puid = nickNameInfo, pwd = tempInfo2 });
+            userRegistervideoService.RegisterUserAsync(new UserRegArgs { email = emailInfo, puid = nickNameInfo, pwd = passwordInfo });
         }
 
         /// <summary>
@@ -267,12 +267,12 @@ namespace Galnetix.ViewModels
             }
             else
             {
-                // When set, NavigateParam must be an Action. Any other type makes temp null, and
-                // the call throws.
+                // When set, NavigateParam must be an Action. Any other type makes callback null,
+                // and the call throws.
                 if (this.NavigateParam != null)
                 {
-                    Action temp = this.NavigateParam as Action;
-                    temp();
+                    Action callback = this.NavigateParam as Action;
+                    callback();
                 }
                 else
                 {
@@ -300,8 +300,8 @@ namespace Galnetix.ViewModels
         /// </summary>
         private void UserLoginCommandMethod(string password)
         {
-            string tempInfo = this.UserName.Trim();
-            if (tempInfo.Length == 0)
+            string userNameInfo = this.UserName.Trim();
+            if (userNameInfo.Length == 0)
             {
                 InteractionService.ShowMessageBox(AppResources.TiShiYu42);
                 InteractionService.HitAppButtonCount = 0;
@@ -321,7 +321,7 @@ namespace Galnetix.ViewModels
                 GalnetixService userLoginvideoService = new GalnetixService();
                 userLoginvideoService.LoginUserBegin += new EventHandler<UserLoginArgs>(this.UserLoginCommandBeginHelper);
                 userLoginvideoService.LoginUserCompleted += new EventHandler<UserLoginResult>(this.UserLoginCommandCompletedHelper);
-                userLoginvideoService.LoginUserAsync(new UserLoginArgs { uname = tempInfo, pwd = password });
+                userLoginvideoService.LoginUserAsync(new UserLoginArgs { uname = userNameInfo, pwd = password });
             }
 
         }
@@ -375,8 +375,8 @@ namespace Galnetix.ViewModels
                 ViewModelLocator.UserProfilePage.MyFavorite.GetTotalCommand.Execute(null);
                 if (this.NavigateParam != null)
                 {
-                    Action temp = this.NavigateParam as Action;
-                    temp();
+                    Action callback = this.NavigateParam as Action;
+                    callback();
                 }
                 else
                 {
