@@ -162,10 +162,10 @@ namespace Galnetix.ViewModels
                 byte[] content = null;
                 // The frame is copied into memory so its file is closed before the bitmap reads
                 // from it.
-                using (var csvStream = new IsolatedStorageFileStream(captureFileName, FileMode.Open, FileAccess.Read, isf))
+                using (var captureStream = new IsolatedStorageFileStream(captureFileName, FileMode.Open, FileAccess.Read, isf))
                 {
-                    content = new byte[csvStream.Length];
-                    csvStream.Read(content, 0, (int)csvStream.Length);
+                    content = new byte[captureStream.Length];
+                    captureStream.Read(content, 0, (int)captureStream.Length);
                 }
                 MemoryStream ms = new MemoryStream(content);
                 bi.SetSource(ms);
