@@ -215,10 +215,9 @@ namespace Galnetix.ViewModels
                     var m = new VideoItem();
                     m.Duration = item.Duration;
                     m.InfoValue = item.PlayCount;
-                    var reputaion=item.Reputation;
                     // Keeps the first three characters of the rating text, so 5.73 becomes "5.7".
                     // Shorter text is kept whole.
-                    if (reputaion.ToString().Length >= 3)
+                    if (item.Reputation.ToString().Length >= 3)
                     {
                         m.Reputation = item.Reputation.ToString().Substring(0, 3);
                     }
@@ -432,21 +431,21 @@ namespace Galnetix.ViewModels
         private void PageLoadedCommandMethod()
         {
             // Without page arguments, nothing is cleared and no tab is selected.
-            var javaObj = NavigateParam as RankingPageViewModelArgs;
-            if (javaObj == null)
+            var args = NavigateParam as RankingPageViewModelArgs;
+            if (args == null)
             {
                 return;
             }
 
             // Only the first load clears all lists and selects the requested tab. The flag is
             // cleared on the argument object itself, so returning to the page keeps the data.
-            if (javaObj.IsFirstLoadVideo)
+            if (args.IsFirstLoadVideo)
             {
                 CleanData();
-                javaObj.IsFirstLoadVideo = false;
+                args.IsFirstLoadVideo = false;
                 // The setter always raises PivotIndex, so the selected tab starts loading here
                 // even when the index is unchanged.
-                PivotIndex = javaObj.PivotIndex;
+                PivotIndex = args.PivotIndex;
             }
         }
 
