@@ -15,7 +15,7 @@ namespace Galnetix.ViewModels
     /// </summary>
     public class MyFavoriteVideoListContext : UserProfileContextBase
     {
-        public int i;
+        public int Offset;
 
         protected override void RegisterCommands()
         {
@@ -30,10 +30,10 @@ namespace Galnetix.ViewModels
         {
             // The counter goes up before each request, so the first load asks for Offset 1, the
             // next for 2, at 12 items each.
-            i = i + 1;
+            Offset = Offset + 1;
             FavoriteVideoArgs args = new FavoriteVideoArgs();
             args.PageSize = 12;
-            args.Offset = i;
+            args.Offset = Offset;
             args.Fields = "vid|titl|repu|img|pv";
             GalnetixService svc = new GalnetixService();
             svc.GetFavoriteVideoBegin += this.LoadVideoCommandMethodBeginHelper;

@@ -15,7 +15,7 @@ namespace Galnetix.ViewModels
     /// </summary>
     public class MyUploadVideoListContext : UserProfileContextBase
     {
-        public int i;
+        public int Offset;
 
         protected override void RegisterCommands()
         {
@@ -31,10 +31,10 @@ namespace Galnetix.ViewModels
         {
             // The counter goes up before each request, so the first load asks for Offset 1, at 12
             // items per page.
-            i = i + 1;
+            Offset = Offset + 1;
             UploadVideoArgs args = new UploadVideoArgs();
             args.PageSize = 12;
-            args.Offset = i;
+            args.Offset = Offset;
             args.Fields = "vid|titl|repu|img|pv";
             GalnetixService svc = new GalnetixService();
             svc.GetUploadVideoBegin += this.LoadVideoCommandMethodBeginHelper;

@@ -470,7 +470,7 @@ namespace Galnetix.ViewModels
 
         /// <summary>
         /// Empties the play history, favourite and upload lists. Favourites also get VideoList
-        /// cleared explicitly. The i fields of MyFavorite and MyUpload go back to 0, while
+        /// cleared explicitly. The Offset fields of MyFavorite and MyUpload go back to 0, while
         /// MyPlayHistory's is not touched.
         /// </summary>
         public void CleanDataCommandMethod()
@@ -479,8 +479,8 @@ namespace Galnetix.ViewModels
             this.MyFavorite.CleanData();
             this.MyFavorite.VideoList.Clear();
             this.MyUpload.CleanData();
-            this.MyFavorite.i = 0;
-            this.MyUpload.i = 0;
+            this.MyFavorite.Offset = 0;
+            this.MyUpload.Offset = 0;
         }
 
     }
