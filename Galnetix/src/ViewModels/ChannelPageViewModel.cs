@@ -588,13 +588,13 @@ namespace Galnetix.ViewModels
             #region 筛选的TYPE
             // Type is worked out again on every page load from channelId. Ids in this list give
             // "show" and all others give "video".
-            List<string> mlist = new List<string>();
-            mlist.Add("97");
-            mlist.Add("96");
-            mlist.Add("85");
-            mlist.Add("100");
-            mlist.Add("95");
-            if (mlist.Contains(channelId))
+            List<string> showItemChannelIdList = new List<string>();
+            showItemChannelIdList.Add("97");
+            showItemChannelIdList.Add("96");
+            showItemChannelIdList.Add("85");
+            showItemChannelIdList.Add("100");
+            showItemChannelIdList.Add("95");
+            if (showItemChannelIdList.Contains(channelId))
             {
                     Type = "show";
                     IsVisibilityFilter = true;
