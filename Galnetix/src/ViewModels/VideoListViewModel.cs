@@ -623,7 +623,7 @@ namespace Galnetix.ViewModels
                     try
                     {
                         // Row count before this page. If it does not grow, View More is hidden.
-                        int currentCount1 = musicListForShow.Count;
+                        int currentCount = musicListForShow.Count;
 
                         // Results are laid out two per row: result i fills FirstItem and result i
                         // + 1 fills SecondItem. With 5 results the rows take 0–1, 2–3 and 4 alone.
@@ -721,9 +721,9 @@ namespace Galnetix.ViewModels
                                 // A row is skipped if its first video already starts a row or its
                                 // second video already ends one. The two positions are checked
                                 // separately, not against each other.
-                                int listCount1 = MusicListForShow.Where(x => x.FirstItem.VideoId == item.FirstItem.VideoId).Count();
-                                int listCount4 = MusicListForShow.Where(x => x.SecondItem.VideoId == item.SecondItem.VideoId).Count();
-                                if (listCount4 == 0 && listCount1 == 0)
+                                int firstItemMatches = MusicListForShow.Where(x => x.FirstItem.VideoId == item.FirstItem.VideoId).Count();
+                                int secondItemMatches = MusicListForShow.Where(x => x.SecondItem.VideoId == item.SecondItem.VideoId).Count();
+                                if (secondItemMatches == 0 && firstItemMatches == 0)
                                 {
                                     MusicListForShow.Add(item);
 
@@ -736,7 +736,7 @@ namespace Galnetix.ViewModels
                         {
                             // An unchanged count means this page added nothing new, so View More
                             // is hidden.
-                            if (currentCount1 == MusicListForShow.Count)
+                            if (currentCount == MusicListForShow.Count)
                             {
                                 LoadVideoCommandVisible = false;
                             }
@@ -927,9 +927,9 @@ namespace Galnetix.ViewModels
                             // first slots, second against second.
                             if (channelId == "97" || channelId == "96" || channelId == "85" || channelId == "100")//出品、动漫、热播
                             {
-                                int listCount1 = VideoListForShow.Where(x => x.FirstItem.VideoId == item.FirstItem.VideoId).Count();
-                                int listCount4 = VideoListForShow.Where(x => x.SecondItem.VideoId == item.SecondItem.VideoId).Count();
-                                if (listCount4 == 0 && listCount1 == 0)
+                                int firstItemMatches = VideoListForShow.Where(x => x.FirstItem.VideoId == item.FirstItem.VideoId).Count();
+                                int secondItemMatches = VideoListForShow.Where(x => x.SecondItem.VideoId == item.SecondItem.VideoId).Count();
+                                if (secondItemMatches == 0 && firstItemMatches == 0)
                                 {
                                     VideoListForShow.Add(item);
 
