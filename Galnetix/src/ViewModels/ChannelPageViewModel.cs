@@ -421,7 +421,7 @@ namespace Galnetix.ViewModels
 
                         // This matches the default branch except that LoadImageVisible is also
                         // shown.
-                        case -2:
+                        case (int)ErrorCode.Disconnect:
                             this.ErrorHandler.Reset();
                             this.ErrorHandler.HasError = true;
                             this.ErrorHandler.ErrorTitle = AppResources.TiShiYu5;

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Galnetix.Models;
 using Galnetix.Online;
 using Galnetix.Online.EventArguments;
 using Galnetix.Pattern;
@@ -252,7 +253,7 @@ namespace Galnetix.ViewModels
             {
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         InteractionService.ShowMessageBox(AppResources.TiShiYu39);
                         break;
                     case -4:
@@ -349,7 +350,7 @@ namespace Galnetix.ViewModels
                 ViewModelLocator.MainPage.UserSession.IsUserLogin = false;
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         InteractionService.ShowMessageBox(AppResources.TiShiYu39);
                         InteractionService.HitAppButtonCount = 0;
                         break;

@@ -147,7 +147,7 @@ namespace Galnetix.ViewModels
                 // LoadVideoCommand again.
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         ErrorHandler.Reset();
                         ErrorHandler.HasError = true;
                         ErrorHandler.ErrorTitle = AppResources.TiShiYu5;

@@ -415,7 +415,7 @@ namespace Galnetix.ViewModels
                     return;
                 }
                 // Code -2 gets the same retry panel as other failures, plus LoadImageVisible.
-                if (e.State.Code == -2)
+                if (e.State.Code == (int)ErrorCode.Disconnect)
                 {
                     ErrorHandler.Reset();
                     ErrorHandler.HasError = true;
@@ -583,7 +583,7 @@ namespace Galnetix.ViewModels
                     LoadVideoCommandMethodForShows();
                     return;
                 }
-                if (e.State.Code == -2)
+                if (e.State.Code == (int)ErrorCode.Disconnect)
                 {
                     ErrorHandler.Reset();
                     ErrorHandler.HasError = true;
