@@ -62,9 +62,9 @@ namespace Galnetix
                     {
                         if (InteractionService.ShowMessageBox("您当前没有网络连接，是否进入离线观看。", "", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                         {
-                            (RootFrame as Frame).Dispatcher.BeginInvoke(() =>
+                            RootFrame.Dispatcher.BeginInvoke(() =>
                             {
-                                (RootFrame as Frame).Navigate(new Uri("/Views/LocalVideoPageView.xaml", UriKind.Relative));
+                                RootFrame.Navigate(new Uri("/Views/LocalVideoPageView.xaml", UriKind.Relative));
                                 // Set only on the offline path, inside the deferred callback after
                                 // Navigate has been called.
                                 PhoneApplicationService.Current.State["StartStatus"] = true;
@@ -89,9 +89,9 @@ namespace Galnetix
             }
             else
             {
-                (RootFrame as Frame).Dispatcher.BeginInvoke(() =>
+                RootFrame.Dispatcher.BeginInvoke(() =>
                 {
-                    (RootFrame as Frame).Navigate(new Uri("/Views/MainPageView.xaml", UriKind.Relative));
+                    RootFrame.Navigate(new Uri("/Views/MainPageView.xaml", UriKind.Relative));
                 });
             }
         }
@@ -240,9 +240,9 @@ namespace Galnetix
                         {
                             if (InteractionService.ShowMessageBox("您当前没有网络连接，是否进入离线观看。", "", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                             {
-                                (RootFrame as Frame).Dispatcher.BeginInvoke(() =>
+                                RootFrame.Dispatcher.BeginInvoke(() =>
                                 {
-                                    (RootFrame as Frame).Navigate(new Uri("/Views/LocalVideoPageView.xaml", UriKind.Relative));
+                                    RootFrame.Navigate(new Uri("/Views/LocalVideoPageView.xaml", UriKind.Relative));
                                 });
                             }
                             else
@@ -254,9 +254,9 @@ namespace Galnetix
                         {
                             if (InteractionService.ShowMessageBox("您的手机网络连接可能已断开，请检查您的网络数据连接，或稍后重试。", "", MessageBoxButton.OKCancel) == MessageBoxResult.OK)
                             {
-                                (RootFrame as Frame).Dispatcher.BeginInvoke(() =>
+                                RootFrame.Dispatcher.BeginInvoke(() =>
                                 {
-                                    (RootFrame as Frame).Navigate(new Uri("/Views/MainPageView.xaml", UriKind.Relative));
+                                    RootFrame.Navigate(new Uri("/Views/MainPageView.xaml", UriKind.Relative));
                                 });
                             }
                             else
