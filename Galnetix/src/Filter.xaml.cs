@@ -101,7 +101,7 @@ namespace Galnetix
                 ScrollViewer scroller = FindChildOfType<ScrollViewer>(this.listBox);
                 if (scroller != null)
                 {
-                    if ((Double)(scroller.VerticalOffset + 0.1) >= scroller.ScrollableHeight && ViewModelLocator.FilterPage.ContextFilter.LoadVideoCommandVisible == true)
+                    if (scroller.VerticalOffset + 0.1 >= scroller.ScrollableHeight && ViewModelLocator.FilterPage.ContextFilter.LoadVideoCommandVisible == true)
                     {
                         // Runs without arguments, unlike the first load, which passes
                         // VideoListContextArgs.

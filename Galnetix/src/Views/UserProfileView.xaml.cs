@@ -74,7 +74,7 @@ namespace Galnetix.Views
                 // The command is skipped when there is no view model or the list is already empty.
                 if ((ThisViewMode != null) && (ThisViewMode.ViewHistory.VideoList.Count>0))
                 {
-                    ThisViewMode.ViewHistory.DeleteAllCommand.Execute((object)null);
+                    ThisViewMode.ViewHistory.DeleteAllCommand.Execute(null);
                 }
             }
         }
