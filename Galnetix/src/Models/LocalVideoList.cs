@@ -247,7 +247,7 @@ namespace Galnetix.Models
             if (!e.State.Success)
             {
                 int errorCode = e.State.Code;
-                if (errorCode == -2)
+                if (errorCode == (int)ErrorCode.Disconnect)
                 {
                     InteractionService.ShowMessageBox(AppResources.TiShiYu65);
                     StorageService.GetInstance().LocalVideo.Remove(this);

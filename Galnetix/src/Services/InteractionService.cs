@@ -264,7 +264,7 @@ namespace Galnetix.Services
                 //如错误码-2,提示用户只能通过WIFI观看
                 switch (e.State.Code)
                 {
-                    case -2:
+                    case (int)ErrorCode.Disconnect:
                         ShowMessageBox(AppResources.TiShiYu65);
                         playVideoCount = 0;//只有在失败的时候重置为0
                         break;
