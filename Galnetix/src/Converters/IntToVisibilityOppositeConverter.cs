@@ -12,10 +12,10 @@ namespace Galnetix.Converters
     {
         public object Convert(object value, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            int zero = 0;
+            int count = 0;
             // One-way converter: any value whose text parses as a nonzero integer gives Collapsed.
             // So 5 collapses, while 0, "abc" or "2.5" stay Visible. A null value throws.
-            if (Int32.TryParse(value.ToString(), out zero) && zero != 0)
+            if (Int32.TryParse(value.ToString(), out count) && count != 0)
             {
                 return Visibility.Collapsed;
             }
