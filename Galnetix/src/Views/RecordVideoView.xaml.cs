@@ -39,7 +39,7 @@ namespace Galnetix.Views
 
         DispatcherTimer _timer;
         TimeSpan ts;
-        int i = 0;
+        int elapsedSeconds = 0;
         /// <summary>
         /// Counts one tick per second and shows the elapsed time without zero padding, so 65 ticks
         /// shows "0:1:5".
@@ -48,8 +48,8 @@ namespace Galnetix.Views
         {
             this.Dispatcher.BeginInvoke(()=>
             { 
-                i++;
-                ts = new TimeSpan(0, 0, i);
+                elapsedSeconds++;
+                ts = new TimeSpan(0, 0, elapsedSeconds);
                 this.timerText.Text = ts.Hours.ToString() + ":" + ts.Minutes.ToString() + ":" + ts.Seconds.ToString();
             });
         }
@@ -111,7 +111,7 @@ namespace Galnetix.Views
                     this.UpdateUI(AppResources.MyUploadTitle15 + "...");
                     // The elapsed-time counter runs only when a camera was found, from zero for
                     // each new recorder.
-                    i = 0;
+                    elapsedSeconds = 0;
                     this._timer.Start();
                 }
                 else
