@@ -163,12 +163,12 @@ namespace Galnetix.Views
         {
             // The caret is saved before truncation because assigning Text moves it. A saved caret
             // beyond the new length is clamped to the end.
-            int i = this.textBoxNewComment.SelectionStart;
+            int selectionStart = this.textBoxNewComment.SelectionStart;
             // Because of >=, text exactly at MaxLength is also reassigned, with unchanged content.
             if (this.textBoxNewComment.Text.Length >= this.textBoxNewComment.MaxLength)
             {
                 this.textBoxNewComment.Text = this.textBoxNewComment.Text.Substring(0, this.textBoxNewComment.MaxLength);
-                this.textBoxNewComment.SelectionStart = i <= this.textBoxNewComment.Text.Length ? i : this.textBoxNewComment.Text.Length;
+                this.textBoxNewComment.SelectionStart = selectionStart <= this.textBoxNewComment.Text.Length ? selectionStart : this.textBoxNewComment.Text.Length;
             }
 
             this.scrollViewerComments.ScrollToVerticalOffset(this.stackPanelComments.ActualHeight);
