@@ -234,9 +234,7 @@ namespace Galnetix.Services
                     IsolatedStorageSettings.ApplicationSettings["PhoneApplicationId"] = Guid.NewGuid().ToString();
                 }
 
-                string tmpId = IsolatedStorageSettings.ApplicationSettings["PhoneApplicationId"].ToString();
-
-                return tmpId;
+                return IsolatedStorageSettings.ApplicationSettings["PhoneApplicationId"].ToString();
             }
         }
         
