@@ -366,7 +366,6 @@ namespace Galnetix.ViewModels
                     IsMyComment = (i > 0)
                 });
             }
-            return;
         }
 
         public override void Cleanup() {
@@ -390,11 +389,9 @@ namespace Galnetix.ViewModels
             this.ShareToSinaCommand = new ActionCommand(this.ShareToSinaCommandMethod);
             this.GetShowsCount = new ActionCommand(this.GetShowsCountMethod);
             this.DownLoadVideoCommand = new ActionCommand(this.DownLoadVideoMethod);
-            return;
         }
 
         private void IsVisiblyCommentCommandMethod() {
-            return;
         }
 
         private void PageLoadedCommandMethod() {
@@ -445,7 +442,6 @@ namespace Galnetix.ViewModels
             {
                 this.IsVisilibityPlayButton = true;
             }
-            return;
         }
 
         /// <summary>
@@ -475,7 +471,6 @@ namespace Galnetix.ViewModels
             {
                 this.PivotRelatedTitle = "相关";
             }
-            return;
         }
 
         /// <summary>
@@ -497,7 +492,6 @@ namespace Galnetix.ViewModels
                 }
             }
             this.LoadVideoDetailHelper();
-            return;
         }
 
         private void LoadRelatedVideosCommandMethod() {
@@ -517,7 +511,6 @@ namespace Galnetix.ViewModels
                 }
             }
             this.LoadRelatedForVideosHelper();
-            return;
         }
 
         private void LoadCommentsCommandMethod() {
@@ -533,7 +526,6 @@ namespace Galnetix.ViewModels
             svc.GetCommentsBegin += GetCommentsBeginHelper;
             svc.GetCommentsCompleted += GetCommentsCompletedHelper;
             svc.GetCommentsAsync(args);
-            return;
         }
 
         /// <summary>
@@ -583,7 +575,6 @@ namespace Galnetix.ViewModels
             this.CommentList = new ObservableCollection<CommentItem>();
             comments.Clear();
             videos.Clear();
-            return;
         }
 
         private void PlayVideoCommandMethod() {
@@ -620,7 +611,6 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         /// <summary>
@@ -650,7 +640,6 @@ namespace Galnetix.ViewModels
             svc.EvaluateVideoBegin += EvaluateVideoBeginHelper;
             svc.EvaluateVideoCompleted += EvaluateVideoCompletedHelper;
             svc.EvaluateVideoAsync(args);
-            return;
         }
 
         private void AddFavoriteCommandMethod() {
@@ -661,7 +650,6 @@ namespace Galnetix.ViewModels
             svc.AddFavoriteVideoBegin += AddFavoriteVideoBeginHelper;
             svc.AddFavoriteVideoCompleted += AddFavoriteVideoCompletedHelper;
             svc.AddFavoriteVideoAsync(args);
-            return;
         }
 
         /// <summary>
@@ -718,7 +706,6 @@ namespace Galnetix.ViewModels
             {
                 CommentListFirstLoaded(this, null);
             }
-            return;
         }
 
         private void ShareToSinaCommandMethod() {
@@ -727,7 +714,6 @@ namespace Galnetix.ViewModels
                 // are.
                 Uri = new Uri(string.Format("http://v.t.sina.com.cn/share/share.php?appkey=YOUR_SINA_APP_KEY&url=http://v.video.example/v_show/id_{0}.html&title={1}&ralateUid=YOUR_SINA_UID&source=VideoSite&sourceUrl=http%3A%2F%2Fwww.video.example%2F&content=utf8&pic={2}", this.navigateParam.VideoId, HttpUtility.HtmlEncode(this.navigateParam.VideoTitle), this.VideoDetail.ImageHDSource))
             }.Show();
-            return;
         }
 
         private void DownLoadVideoMethod() {
@@ -811,7 +797,6 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         /// <summary>
@@ -864,7 +849,6 @@ namespace Galnetix.ViewModels
             this.navigateParam.VideoId = e.VideoId;
             this.navigateParam.VideoTitle = e.VideoTitle;
             this.PivotIndex = 0;
-            return;
         }
 
         private void LoadVideoDetailHelper() {
@@ -876,7 +860,6 @@ namespace Galnetix.ViewModels
             svc.GetVideoDetailsBegin += GetVideoDetailsBeginHelper;
             svc.GetVideoDetailsCompleted += GetVideoDetailsCompletedHelper;
             svc.GetVideoDetailsAsync(args);
-            return;
         }
 
         private void LoadShowDetailHelper() {
@@ -888,7 +871,6 @@ namespace Galnetix.ViewModels
             svc.GetShowDetailsBegin += GetShowDetailsBeginHelper;
             svc.GetShowDetailsCompleted += GetShowDetailsCompletedHelper;
             svc.GetShowDetailsAsync(args);
-            return;
         }
 
         private void LoadRelatedForVideosHelper() {
@@ -903,7 +885,6 @@ namespace Galnetix.ViewModels
             svc.GetRelatedVideosBegin += GetRelatedVideosBeginHelper;
             svc.GetRelatedVideosCompleted += GetRelatedVideosCompletedHelper;
             svc.GetRelatedVideosAsync(args);
-            return;
         }
 
         private void LoadRelatedForShowsHelper() {
@@ -917,7 +898,6 @@ namespace Galnetix.ViewModels
             svc.GetShowVideosBegin += GetShowVideosBeginHelper;
             svc.GetShowVideosCompleted += GetShowVideosCompletedHelper;
             svc.GetShowVideosAsync(args);
-            return;
         }
 
         private void GetShowsCountMethod() {
@@ -931,7 +911,6 @@ namespace Galnetix.ViewModels
             svc.GetShowVideosBeginCount += svc_GetShowVideosBeginCount;
             svc.GetShowVideosCompletedCount += svc_GetShowVideosCompletedCount;
             svc.GetShowVideosAsyncCount(args);
-            return;
         }
 
         private void svc_GetShowVideosCompletedCount(object sender, VideoItemResultArgs e) {
@@ -949,12 +928,10 @@ namespace Galnetix.ViewModels
                 this.PivotRelatedTitle = "剧集";
                 this.LoadVideoDetailCommand.Execute(null);
             }
-            return;
         }
 
         private void svc_GetShowVideosBeginCount(object sender, ShowVideoArgs e) {
             this.RequestBusySignal();
-            return;
         }
 
         /// <summary>
@@ -963,7 +940,6 @@ namespace Galnetix.ViewModels
         /// </summary>
         private void GetVideoDetailsBeginHelper(object sender, VideoDetailArgs e) {
             this.RequestBusySignal();
-            return;
         }
 
         private void GetVideoDetailsCompletedHelper(object sender, VideoItemResultArgs<VideoDetailResult> e) {
@@ -1023,12 +999,10 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         private void EvaluateVideoBeginHelper(object sender, EvaluateVideoArgs e) {
             this.RequestBusySignal();
-            return;
         }
 
         private void EvaluateVideoCompletedHelper(object sender, VideoItemResultArgs<object> e) {
@@ -1080,7 +1054,6 @@ namespace Galnetix.ViewModels
             StorageService.GetInstance().DownHistorySave(VideoDetail.ID);
             this.IsEvaluated = true;
             InteractionService.ShowMessageBox("踩成功");
-            return;
         }
 
         /// <summary>
@@ -1090,7 +1063,6 @@ namespace Galnetix.ViewModels
         private void GetRelatedVideosBeginHelper(object sender, RelatedVideoArgs e) {
             this.RequestBusySignal();
             this.CanLoadVideo = false;
-            return;
         }
 
         private void GetRelatedVideosCompletedHelper(object sender, VideoItemResultArgs e) {
@@ -1191,13 +1163,11 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         private void GetShowVideosBeginHelper(object sender, ShowVideoArgs e) {
             this.RequestBusySignal();
             this.CanLoadVideo = false;
-            return;
         }
 
         private void GetShowVideosCompletedHelper(object sender, VideoItemResultArgs e) {
@@ -1329,7 +1299,6 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         /// <summary>
@@ -1339,7 +1308,6 @@ namespace Galnetix.ViewModels
         private void GetCommentsBeginHelper(object sender, CommentArgs e) {
             this.RequestBusySignal();
             this.CanLoadComments = false;
-            return;
         }
 
         private void GetCommentsCompletedHelper(object sender, VideoItemResultArgs<CommentResult> e) {
@@ -1432,12 +1400,10 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         private void AddFavoriteVideoBeginHelper(object sender, AddOrRemoveVideoArgs e) {
             this.RequestBusySignal();
-            return;
         }
 
         private void AddFavoriteVideoCompletedHelper(object sender, VideoItemResultArgs<object> e) {
@@ -1487,12 +1453,10 @@ namespace Galnetix.ViewModels
             // On success the session's favorite count is raised locally.
             ++ViewModelLocator.MainPage.UserSession.FavoriteVideoCount;
             InteractionService.ShowMessageBox(AppResources.TiShiYu1);
-            return;
         }
 
         private void NewCommentBeginHelper(object sender, NewCommentArgs e) {
             this.RequestBusySignal();
-            return;
         }
 
         private void NewCommentCompletedHelper(object sender, NewCommentResultArgs e) {
@@ -1526,12 +1490,10 @@ namespace Galnetix.ViewModels
                     item.ErrorMessageColor = new SolidColorBrush(Colors.Orange);
                 }
             }
-            return;
         }
 
         private void GetShowDetailsBeginHelper(object sender, ShowDetailArgs e) {
             this.RequestBusySignal();
-            return;
         }
 
         private void GetShowDetailsCompletedHelper(object sender, VideoItemResultArgs<ShowDetailResult> e) {
@@ -1631,7 +1593,6 @@ namespace Galnetix.ViewModels
             catch
             {
             }
-            return;
         }
 
         /// <summary>
@@ -1668,7 +1629,6 @@ namespace Galnetix.ViewModels
             IsolatedStorageSettings.ApplicationSettings["DetailVisible"] = ViewModelLocator.DetailPage.CanLoadVideo;
             IsolatedStorageSettings.ApplicationSettings["DetailCommandVisible"] = ViewModelLocator.DetailPage.LoadVideoCommandVisible;
             IsolatedStorageSettings.ApplicationSettings["DetailPivot"] = ViewModelLocator.DetailPage.PivotIndex;
-            return;
         }
 
         /// <summary>
@@ -1720,7 +1680,6 @@ namespace Galnetix.ViewModels
                 // because the ID is not saved.
                 ViewModelLocator.DetailPage.PivotIndex = (int)IsolatedStorageSettings.ApplicationSettings["DetailPivot"];
             }
-            return;
         }
     }
 }
