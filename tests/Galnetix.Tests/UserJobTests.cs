@@ -227,6 +227,8 @@ namespace Galnetix.Tests
                 phone.Type("tagsTextBox", "旅行 海边");
                 phone.AppBar(0, false);
                 phone.Tap(AppResources.MyUploadTitle9);
+                Assert.True(SpinWait.SpinUntil(() => second != null && second.TheUploadStatus == UploadVideoPageViewModel.UploadStatus.Pause, TimeSpan.FromSeconds(30)));
+                phone.Settle();
                 Assert.Contains("ItemsControl#2 (ItemsControl) 1 items: \"落日 | " + AppResources.TiShiYu46, phone.Screen());
                 phone.Item("ItemsControl#2", 0, AppResources.ButtonText7);
                 Assert.True(SpinWait.SpinUntil(() => second.ProgressRecorded != null, TimeSpan.FromSeconds(30)));
