@@ -7,6 +7,7 @@ namespace Galnetix.Tests
     using System.Linq;
     using System.Net;
     using System.Threading;
+    using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
@@ -206,17 +207,9 @@ namespace Galnetix.Tests
                 {
                     foreach (UploadVideoPageViewModel.UploadingItem item in e.NewItems ?? new object[0])
                     {
-                        if (second == null && item.Title == "落日")
+                        if (item.Title == "落日")
                         {
                             second = item;
-                            int changes = 0;
-                            item.PropertyChanged += (o, p) =>
-                            {
-                                if (++changes == 2)
-                                {
-                                    item.DetailCommand.Execute(null);
-                                }
-                            };
                         }
                     }
                 };
@@ -226,9 +219,17 @@ namespace Galnetix.Tests
                 phone.Type("titleTextBox", "落日");
                 phone.Type("tagsTextBox", "旅行 海边");
                 phone.AppBar(0, false);
-                phone.Tap(AppResources.MyUploadTitle9);
-                Assert.True(SpinWait.SpinUntil(() => second != null && second.TheUploadStatus == UploadVideoPageViewModel.UploadStatus.Pause, TimeSpan.FromSeconds(30)));
-                phone.Settle();
+
+                // The server is held until the running upload is paused, so the upload cannot end first.
+                Task<string> accepted;
+                lock (server)
+                {
+                    accepted = Task.Run(() => phone.Tap(AppResources.MyUploadTitle9));
+                    Assert.True(SpinWait.SpinUntil(() => second != null && second.TheUploadStatus == UploadVideoPageViewModel.UploadStatus.Uploading, TimeSpan.FromSeconds(10)));
+                    Dispatcher.UI.Invoke(() => second.DetailCommand.Execute(null));
+                }
+
+                accepted.Wait();
                 Assert.Contains("ItemsControl#2 (ItemsControl) 1 items: \"落日 | " + AppResources.TiShiYu46, phone.Screen());
                 phone.Item("ItemsControl#2", 0, AppResources.ButtonText7);
                 Assert.True(SpinWait.SpinUntil(() => second.ProgressRecorded != null, TimeSpan.FromSeconds(30)));
